@@ -1,0 +1,115 @@
+using System;
+using System.Threading;
+using System.Windows.Forms;
+
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.UI;
+
+using Microsoft.Win32;
+
+using RbmCommon.Helpers;
+using RbmCommon.Models;
+using RbmCommon.UI.Dialogs;
+using RbmCommon.UI.ViewModels;
+
+using RbmDataExporter.Handlers;
+
+using ReversibleBIMModule.Helpers;
+using ReversibleBIMModule.Helpers.ExtensibleStorage;
+
+using RevitModelData = ReversibleBIMModule.Models.RevitModelData;
+
+using DataRectangle = Autodesk.Revit.DB.Rectangle;
+using ReversibleBIMModule.Interfaces;
+
+namespace ReversibleBIMModule.Commands
+{
+    /// <summary>
+    /// Revit command that exports the unformatted materials of each element using a template.
+    /// </summary>
+    [Transaction(TransactionMode.Manual)]
+    internal class ExportMaterialsPerElementUnformattedCommand : ExternalCommandBase
+    {
+        public override Result HandleCommand(RevitModelData revitModelData, IApplicationCommand applicationCommand)
+        {
+            VerifySecurityEvidenceForIsolatedStorage(GetType().Assembly);
+
+            // A dialog result other than true ends the command.
+            var saveFileDialog = RbmDataExporter.Helpers.SaveFileDialogHelper.GetSaveFileDialog("Materials per element unformatted");
+
+            var dialogResult = saveFileDialog.ShowDialog();
+
+            // Cancel operation if user did not provided file name
+            if (dialogResult != true)
+                return Result.Succeeded;
+
+            // Prepare progress dialog
+            var progressFormData = new ProgressFormData
+            {
+                ProgressMax = 100,
+                ProgressStep = 0,
+                CancelRequested = false,
+                CloseOnMax = false,
+                ProgressText = "Collecting elements"
+            };
+
+            // Start progress dialog in seperate thread
+            var progressFormThread = new Thread(data =>
+            {
+                // Prepare progress dialog
+                var objects = data as object[];
+                if (objects == null) return;
+
+                // The progress form closes only when CancelRequested is set.
+                var progress = new ProgressForm(objects[0] as ProgressFormData);
+                var revitRectangle = objects[1] as DataRectangle;
+                if (revitRectangle != null) progress.RevitRectangle = new[] { revitRectangle.Left, revitRectangle.Top, revitRectangle.Right, revitRectangle.Bottom };
+                progress.ShowDialog();
+            })
+            {
+                // Progress bar has properties that requires STA
+                ApartmentState = ApartmentState.STA
+            };
+            // Passes the progress data and the Revit window bounds to the progress thread.
+            progressFormThread.Start(new object[] { progressFormData, new DataRectangle(revitModelData.UiApplication.MainWindowExtents) });
+            // Lets the progress window appear before collection starts.
+            Thread.Sleep(300);
+
+            // A null Elements result means collection was cancelled or found no elements.
+            var modelReport = CommonRevitAPIMethods.GetModelReportElements(revitModelData, new ElementExStorage(), new AssemblyExStorage(), ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData), ref progressFormData);
+
+            // Cancel export if user cancel element collection or no elements are found
+            if (modelReport.Elements == null)
+                return Result.Succeeded;
+
+            // Switches to an indeterminate bar, because the export step cannot be cancelled.
+            progressFormData.ResetSteps();
+            progressFormData.IsIndeterminate = true;
+            progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
+            Thread.Sleep(300);
+
+            // Debug information
+            var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
+
+            // Execute the command
+            try
+            {
+                csvWriteStopwatch.Start();
+                // Takes the template path as well as the output file.
+                ExportExcelReport.ExportElementsPerFunctionUnformatted(applicationCommand.TemplatesPath, saveFileDialog.FileName, modelReport);
+                csvWriteStopwatch.Stop();
+
+                // The finally block closes the progress window whether or not the export succeeds.
+                Helpers.MessageHelper.ShowInformation(revitModelData.RevitWindowHandle, "Report created!");
+            }
+            finally
+            {
+                // Kill progress window
+                progressFormData.CancelRequested = true;
+            }
+
+            // Return result
+            return Result.Succeeded;
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Runtime.InteropServices;
+using Autodesk.Revit.UI;
+
+namespace ReversibleBIMModule.Handlers
+{
+    /// <summary>
+    /// Raise external event as soon as possible
+    /// </summary>
+    internal class RaiseExtenralEventASAP
+    {
+        [DllImport("user32.dll")]
+        private static extern IntPtr GetForegroundWindow();
+
+        [DllImport("user32.dll")]
+        private static extern bool SetForegroundWindow(IntPtr hWnd);
+
+        public static void RaiseExternalEvent2018()
+        {
+            IntPtr watermarkHwnd = GetForegroundWindow();
+        }
+
+        public static void RaiseExternalEvent(UIApplication uIApplication)
+        {
+            {
+                IntPtr watermarkHwnd = GetForegroundWindow();
+
+                SetForegroundWindow(uIApplication.MainWindowHandle);
+                SetForegroundWindow(watermarkHwnd);
+            }
+        }
+    }
+}

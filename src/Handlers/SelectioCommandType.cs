@@ -1,0 +1,15 @@
+namespace ReversibleBIMModule.Handlers
+{
+    //Enums
+    internal enum SelectioCommandType
+    {
+        /// <summary>
+        /// Values are matched by name in shown code only; their order carries no meaning here.
+        /// </summary>
+        ElementsOfSameType,
+        MultipleElementsInSequence,
+        LastInSequence,
+        SingleElement,
+        MultipleElements
+    };
+}
