@@ -7,7 +7,6 @@ using Autodesk.Revit.UI;
 using RbmCommon;
 using RbmCommon.Helpers;
 using RbmCommon.Models;
-using RbmCommon.Models.DTO;
 using ReversibleBIMModule.Helpers;
 using ReversibleBIMModule.Interfaces;
 using ReversibleBIMModule.UI.Dialogs;

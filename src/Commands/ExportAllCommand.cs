@@ -83,8 +83,8 @@ namespace ReversibleBIMModule.Commands
                                                                                    ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData),
                                                                                    ref progressFormData);
 
-            // Null elements here mean the collection was cancelled or did not complete. Returning
-            // here skips the finally block, and the progress form is not told to close.
+            // Null elements here mean the collection was cancelled or did not complete; either way
+            // CancelRequested is already set, so the progress form closes.
             if (modelExport.Elements is null)
             {
                 return Result.Succeeded;

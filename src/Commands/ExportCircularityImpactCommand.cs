@@ -16,7 +16,7 @@ using RbmDataExporter.Handlers;
 
 using ReversibleBIMModule.Helpers;
 
-using RevitModelData = ReversibleBIMModule.Models.RevitModelData;
+using RevitModelData = ReversibleBIMModule.RevitModelData;
 
 using DataRectangle = Autodesk.Revit.DB.Rectangle;
 using ReversibleBIMModule.Interfaces;

@@ -18,7 +18,7 @@ using RbmDataExporter.Handlers;
 using ReversibleBIMModule.Helpers;
 using ReversibleBIMModule.Helpers.ExtensibleStorage;
 
-using RevitModelData = ReversibleBIMModule.Models.RevitModelData;
+using RevitModelData = ReversibleBIMModule.RevitModelData;
 
 using DataRectangle = Autodesk.Revit.DB.Rectangle;
 using ReversibleBIMModule.Interfaces;

@@ -102,32 +102,40 @@ namespace ReversibleBIMModule.Handlers
             // This short pause gives the progress form time to appear before the detection work
             // starts.
             Thread.Sleep(300);
-            // With nothing selected, the whole model is scanned and saved. With a selection, only
-            // the first element is checked, and the elements connected to it are selected, not
-            // saved.
-            if (selectedElements.Count == 0)
+            try
             {
-                Dictionary<ElementId, SolidElementConnection> collidingElements = DetectConnectionHelper.ComputeModelElementsConnections(revitModelData, ref progressFormData);
-                // A cancel from the progress form skips the save, so a partial result never
-                // reaches storage.
-                if (!progressFormData.CancelRequested)
+                // With nothing selected, the whole model is scanned and saved. With a selection, only
+                // the first element is checked, and the elements connected to it are selected, not
+                // saved.
+                if (selectedElements.Count == 0)
                 {
-                    DetectConnectionHelper.SaveModelIntersections(revitModelData, collidingElements, deleteUnusedConnections);
+                    Dictionary<ElementId, SolidElementConnection> collidingElements = DetectConnectionHelper.ComputeModelElementsConnections(revitModelData, ref progressFormData);
+                    // A cancel from the progress form skips the save, so a partial result never
+                    // reaches storage.
+                    if (!progressFormData.CancelRequested)
+                    {
+                        DetectConnectionHelper.SaveModelIntersections(revitModelData, collidingElements, deleteUnusedConnections);
+                    }
+                    collidingElements.Clear();
                 }
-                collidingElements.Clear();
+                else
+                {
+                    // A non-physical first selection returns without any message.
+                    if (!CommonRevitAPIMethods.IsPhysicalElement(selectedElements[0]))
+                    {
+                        return Autodesk.Revit.UI.Result.Succeeded;
+                    }
+                    ICollection<ElementId> collidingElementIds = DetectConnectionHelper.GetElementsConnectedToElement(revitModelData, selectedElements[0], ref progressFormData);
+                    if (!progressFormData.CancelRequested)
+                    {
+                        CommonRevitAPIMethods.SelectElements(revitModelData, collidingElementIds);
+                    }
+                }
             }
-            else
+            finally
             {
-                // A non-physical first selection returns without any message.
-                if (!CommonRevitAPIMethods.IsPhysicalElement(selectedElements[0]))
-                {
-                    return Autodesk.Revit.UI.Result.Succeeded;
-                }
-                ICollection<ElementId> collidingElementIds = DetectConnectionHelper.GetElementsConnectedToElement(revitModelData, selectedElements[0], ref progressFormData);
-                if (!progressFormData.CancelRequested)
-                {
-                    CommonRevitAPIMethods.SelectElements(revitModelData, collidingElementIds);
-                }
+                // Closes the progress window when the work ends.
+                progressFormData.CancelRequested = true;
             }
             return Autodesk.Revit.UI.Result.Succeeded;
         }

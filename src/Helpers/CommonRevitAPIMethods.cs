@@ -654,7 +654,11 @@ namespace ReversibleBIMModule.Helpers
                     {
                         MessageHelper.ShowWarning(revitModelData.RevitWindowHandle, "Material is not defined or this material does not exist in RBIM database!\nPlease define material first!\nElement with undefined material will be selected!");
                         SelectElements(revitModelData, new List<ElementId>() { element.Id });
-                        return null;
+                        // The callers read a null Elements as a cancelled run; this also closes
+                        // their progress window.
+                        progressDialogVM.CancelRequested = true;
+                        modelExport.Elements = null;
+                        return modelExport;
                     }
 
                     var elementInfo = GetElementInfo(revitModelData, element, typeMaterialsLookup[element.GetTypeId().IntegerValue], intermediaryTypeLookup);
@@ -766,9 +770,9 @@ namespace ReversibleBIMModule.Helpers
             // Each setup call advances the bar once, matching the +3 in ProgressMax.
             Dictionary<int, string> loadBearingTypes = GetLoadbearingTypes(revitModelData, ref physicalElements);
             progressDialogVM.ProgressStep++;
-            Dictionary<int, Dictionary<int, int>> nextElementConnectionsLookup = ReusePotentialAnalyzerHelper.GetFollowingElementsConnections(revitModelData);
+            Dictionary<int, RbmCommon.Models.ReusePotentialElement> nextElementConnectionsLookup = ReusePotentialAnalyzerHelper.GetFollowingElementsConnections(revitModelData);
             progressDialogVM.ProgressStep++;
-            Dictionary<int, Dictionary<int, int>> previousElementConnectionsLookup = ReusePotentialAnalyzerHelper.GetPreviousElementsConnections(revitModelData);
+            Dictionary<int, RbmCommon.Models.ReusePotentialElement> previousElementConnectionsLookup = ReusePotentialAnalyzerHelper.GetPreviousElementsConnections(revitModelData);
             ReusePotentialIndicatorHelper reusePotentialIndicatorHelper = new ReusePotentialIndicatorHelper(revitModelData, loadBearingTypes, nextElementConnectionsLookup, previousElementConnectionsLookup);
 
             // Indicators are computed for every physical element in the model, not only for the

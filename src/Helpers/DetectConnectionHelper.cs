@@ -116,9 +116,8 @@ namespace ReversibleBIMModule.Helpers
             var elementsToPruneFromComparrison = new HashSet<ElementId>();
             foreach (var elementId in modelSolid.ConnectedToElements)
             {
-                // Indexing assumes every connected id is also a key in the dictionary; an id
-                // outside it throws KeyNotFoundException.
-                if (!connectedElements[elementId].ConnectedToElements.Contains(modelSolid.ElementId))
+                // An id outside the compared elements is not a connection.
+                if (!connectedElements.TryGetValue(elementId, out var connectedElement) || !connectedElement.ConnectedToElements.Contains(modelSolid.ElementId))
                 {
                     elementsToPruneFromComparrison.Add(elementId);
                 }
@@ -201,7 +200,7 @@ namespace ReversibleBIMModule.Helpers
                 var elementsToPruneFromComparrison = new HashSet<ElementId>();
                 foreach (var elementId in modelElement.Value.ConnectedToElements)
                 {
-                    if (!modelElements[elementId].ConnectedToElements.Contains(modelElement.Key))
+                    if (!modelElements.TryGetValue(elementId, out var connectedElement) || !connectedElement.ConnectedToElements.Contains(modelElement.Key))
                     {
                         elementsToPruneFromComparrison.Add(elementId);
                     }

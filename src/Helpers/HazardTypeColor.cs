@@ -17,13 +17,16 @@ namespace ReversibleBIMModule.Helpers
                 // No hazard gives a null colour, so callers must handle null.
                 case HazardType.None:
                     return null;
-                // Asbestos and radioactivity share red.
+                // Asbestos, radioactivity and vapour hazards share red.
                 case HazardType.Asbestos:
                 case HazardType.Radioaktivity:
+                case HazardType.VapourRecover:
                     return Red;
                 case HazardType.Mold:
+                case HazardType.OtherDispatch:
                     return Orange;
                 case HazardType.OtherChemicals:
+                case HazardType.Chemical:
                     return Yellow;
                 default:
                     // An enum value with no case throws, so each new HazardType needs a case here.

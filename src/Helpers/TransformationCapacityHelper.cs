@@ -1,5 +1,4 @@
 using Autodesk.Revit.DB;
-using RbmCoreLibrary.RevitObjects;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using ReversibleBIMModule.NewStorages;
 using System.Collections.Generic;
 
 namespace ReversibleBIMModule.Interfaces
@@ -29,7 +28,7 @@ namespace ReversibleBIMModule.Interfaces
         /// <param name="element">Element onto which an Extensible Storage should exist</param>
         /// <param name="isReadonly">Whether the extensibleStorage object should be kept in a Read-Only state</param>
         /// <returns>Returns an instance of <see cref="T" /> of the extensibleStorage</returns>
-        T GetOrCreateExtensibileStorageOnElement(Element element, bool isReadonly);
+        T GetOrCreateExtensibileStorageOnElement(Element element, bool isReadonly = true);
 
         /// <summary>
         /// Overwrites the sequence data of an Extensible Storage on an <see cref="Element" />

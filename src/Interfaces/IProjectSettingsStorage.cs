@@ -1,4 +1,3 @@
-using ReversibleBIMModule.NewStorages;
 using System;
 using System.Linq;
 

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using ReversibleBIMModule.NewStorages;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -30,7 +29,7 @@ namespace ReversibleBIMModule.Interfaces
         /// <param name="element">Element onto which will have the extensible storage, it will be loaded or added</param>
         /// <param name="isReadonly"><seealso cref="True"/> whether the extensibleStorage object should allows changes or not</param>
         /// <returns></returns>
-        T GetOrCreateExtensibileStorageOnElement(Element element, bool isReadonly);
+        T GetOrCreateExtensibileStorageOnElement(Element element, bool isReadonly = true);
 
         /// <summary>
         /// Rewrites an existing <see cref="ExtensibleStorage" /> object onto an <see cref="Element" /> from the <see cref="ProjectSchema_Common" />.<br />

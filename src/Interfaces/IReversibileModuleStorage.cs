@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using ReversibleBIMModule.NewStorages;
 using System;
 using System.Collections.Generic;
 using System.Linq;

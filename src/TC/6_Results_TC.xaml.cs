@@ -60,7 +60,7 @@ namespace ReversibleBIMModule.TC
                 else if (structuralSpanMilimmeters > 7199)
                     return 0.9;
             }
-            else if (structureType == "load-bearing-facade structure")
+            else if (structureType == "load-bearing-façade structure")
             {
                 // This score rises and then falls with span. It peaks at 0.9 for 9000 to 10999 and
                 // drops back to 0.3 from 16000 upward.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using ReversibleBIMModule.Helpers.ExtensibleStorage.ReversibileModule;
 using RbmCommon.UI.ViewModels;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;

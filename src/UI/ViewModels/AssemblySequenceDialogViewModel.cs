@@ -1,6 +1,5 @@
 using ReversibleBIMModule.Handlers;
 using ReversibleBIMModule.Helpers;
-using ReversibleBIMModule.UI.Views;
 using RbmCommon;
 using RbmCommon.UI;
 using System;

@@ -310,14 +310,14 @@ namespace ReversibleBIMModule.UI.ViewModels
                 }
             }
 
-            // A result of -1 is treated as the connections having been deleted, so the rows are
+            // A result of DeleteConection means the connections were deleted, so the rows are
             // removed from the grid instead of updated.
-            if ((int)ConnectionTypeHelper
+            if (ConnectionTypeHelper
                 .UpdateConnectionOnMultipleElements(revitModelData,
                                                    this.ElementBasicInfo.ElementId,
                                                    this.SelectedRows.Select(x => x.ElementBasicInfo.ElementId).ToList(),
                                                    connectionTypeViewModel.DeleteConnection,
-                                                   connectionTypeViewModel.CheckedSubType) == -1)
+                                                   connectionTypeViewModel.CheckedSubType) == ConnectionSubType.DeleteConection)
             {
                 foreach (SingleConnectionViewModel item in this.SelectedRows)
                     this.SingleElementConnections.Remove(item);

@@ -1,0 +1,12 @@
+// Stand-in for Revit's API (RevitAPI.dll): the application services object reached as
+// Document.Application.
+
+namespace Autodesk.Revit.ApplicationServices
+{
+    /// <summary>The Revit session as seen from a document.</summary>
+    public class Application
+    {
+        /// <summary>Getter as in Revit; the setter is stand-in only. Defaults to "RevitUser".</summary>
+        public string Username { get; set; } = "RevitUser";
+    }
+}
