@@ -115,6 +115,12 @@ namespace ReversibleBIMModule.Commands
                 ref progressData,
                 null);
 
+            // Null elements: the collection was cancelled or a type has no RBIM material.
+            if (modelExport.Elements is null)
+            {
+                return Autodesk.Revit.UI.Result.Succeeded;
+            }
+
             Dictionary<string, Dictionary<string, List<ElementReportData>>> groupedElements = TypeCatalogHelper.GroupAndFilterElements(revitModelData, modelExport);
 
             foreach (KeyValuePair<string, Dictionary<string, List<ElementReportData>>> familyType in groupedElements)

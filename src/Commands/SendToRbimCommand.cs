@@ -6,6 +6,7 @@ using RbmCommon.Helpers;
 using RbmCommon.Models;
 using RbmCommon.UI.Dialogs;
 using RbmCommon.UI.ViewModels;
+using System.Threading;
 using System.Windows;
 
 namespace ReversibleBIMModule.Commands
@@ -14,8 +15,8 @@ namespace ReversibleBIMModule.Commands
     internal class SendToRbimCommand : ExternalCommandBase
     {
         /// <summary>
-        /// Only prompts for login when the stored token is not valid; nothing is sent after the
-        /// login dialog closes.
+        /// Prompts for login when the stored token is not valid, then sends the elements with their
+        /// RP indicators to the RBIM platform and tells the user the result.
         /// </summary>
         public override Autodesk.Revit.UI.Result HandleCommand(RevitModelData revitModelData, IApplicationCommand applicationCommand)
         {
@@ -31,6 +32,46 @@ namespace ReversibleBIMModule.Commands
                         return Autodesk.Revit.UI.Result.Succeeded;
                     }
                 }
+            }
+
+            // Prepare progress dialog
+            var progressFormData = new ProgressFormData { CloseOnMax = false, ProgressText = "Collecting elements" };
+
+            // Start progress dialog in seperate thread
+            var progressFormThread = new Thread(data =>
+            {
+                var objects = data as object[];
+                if (objects == null) return;
+
+                var progress = new ProgressForm(objects[0] as ProgressFormData);
+                var revitRectangle = objects[1] as Autodesk.Revit.DB.Rectangle;
+                if (revitRectangle != null) progress.RevitRectangle = new[] { revitRectangle.Left, revitRectangle.Top, revitRectangle.Right, revitRectangle.Bottom };
+                progress.ShowDialog();
+            })
+            {
+                // Progress bar has properties that requires STA
+                ApartmentState = ApartmentState.STA
+            };
+            progressFormThread.Start(new object[] { progressFormData, new Autodesk.Revit.DB.Rectangle(revitModelData.UiApplication.MainWindowExtents) });
+            Thread.Sleep(300);
+
+            try
+            {
+                ModelExport modelExport = GetExportElements(revitModelData, ref progressFormData);
+                if (modelExport == null)
+                    return Autodesk.Revit.UI.Result.Succeeded;
+
+                progressFormData.IsIndeterminate = true;
+                progressFormData.ProgressText = "Sending to RBIM... This operation can't be canceled!";
+                if (revitModelData.RestClient.SendModelExport(modelExport, out string errorMessage))
+                    MessageHelper.ShowInformation(revitModelData.RevitWindowHandle, "Model sent to RBIM!");
+                else
+                    MessageHelper.ShowError(revitModelData.RevitWindowHandle, errorMessage);
+            }
+            finally
+            {
+                // Kill progress window
+                progressFormData.CancelRequested = true;
             }
 
             return Autodesk.Revit.UI.Result.Succeeded;

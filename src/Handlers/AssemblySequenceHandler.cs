@@ -51,6 +51,7 @@ namespace ReversibleBIMModule.Handlers
 
             if (assemblySequenceDialog.IsClosed)
             {
+                UIApplication.Idling -= UiApplication_Idling;
                 if (ExternalEvent != null) ExternalEvent.Dispose();
                 return;
             }
@@ -103,7 +104,6 @@ namespace ReversibleBIMModule.Handlers
                     //SequenceCount holds the current number of elements that are in the assembly sequence.
                     //If this number is lower then there is a 'gap' in the sequence and we need to resequence it.
                     AssemblySequenceHelper.OverwriteModelData(revitModelData, AssemblySequenceHelper.GetElementsForGapFixing(revitModelData, extStorageInReusedElements));
-                    return;
                 }
             }
 

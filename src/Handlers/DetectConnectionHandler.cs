@@ -49,8 +49,8 @@ namespace ReversibleBIMModule.Handlers
                     return Autodesk.Revit.UI.Result.Succeeded;
                 }
             }
-            // The Yes/No/Cancel answer decides this flag. Yes keeps connections that were not
-            // found again, No deletes them, and Cancel or closing the box returns.
+            // The Yes/No/Cancel answer decides this flag. Yes keeps typed and removed connections
+            // that were not found again, No deletes them, and Cancel or closing the box returns.
             bool deleteUnusedConnections = true;
             MessageBoxResult dialogResult = System.Windows.MessageBox.Show("Do you want to update connections?\n" +
                 "Otherwise connections will be overwritten.\n" +
@@ -84,7 +84,7 @@ namespace ReversibleBIMModule.Handlers
                 DetectConnectionHelper.PruneModelFromDeletedConnections(revitModelData, storage);
                 transaction.Commit();
             }
-            progressFormData = new ProgressFormData() { ProgressMax = 100, ProgressStep = 0, CancelRequested = false, ProgressText = "Collecting elements" };
+            progressFormData = new ProgressFormData() { ProgressMax = 100, ProgressStep = 0, CancelRequested = false, CloseOnMax = false, ProgressText = "Collecting elements" };
             // The progress form runs on its own STA thread, so it can redraw and take a cancel
             // request while Revit's thread does the detection. It shares progressFormData with
             // that work.

@@ -445,8 +445,8 @@ namespace ReversibleBIMModule.Helpers
         var loopedExData = sequenceStorage.GetOrCreateExtensibileStorageOnElement(currentElementFromLoop);
         if (!loopedExData.IsValid || !loopedExData.SchemaExists)
         {
-          // Elements without valid storage are not added, but the next id is not moved on, so the
-          // same id is read again on the following pass.
+          // Elements without valid storage are not added; the walk moves on along their links.
+          nextId = forward ? loopedExData.Next : loopedExData.Previous;
           continue;
         }
 

@@ -350,8 +350,9 @@ namespace ReversibleBIMModule.Helpers
                         {
                             continue;
                         }
+                        // A type without an RBIM material has a null entry and is coloured by its connections.
                         var material = materialsPerType[element.GetTypeId().IntegerValue];
-                        if (material.IsHazardousMaterial)
+                        if (material?.IsHazardousMaterial == true)
                         {
                             switch (material.GetMaterialHazardType())
                             {

@@ -373,7 +373,7 @@ namespace ReversibleBIMModule.Helpers
             rbimParameters.Add(new RbimParameter() { Name = "RBIM Recovering LC Option", Value = data.RecoveringLCOption });
             rbimParameters.Add(new RbimParameter() { Name = "RBIM Spaces", Value = data.Space });
             rbimParameters.Add(new RbimParameter() { Name = "RBIM Product", Value = data.Product });
-            rbimParameters.Add(new RbimParameter() { Name = "RBIM Assembly Sequence", Value = data.AssemblySequenceNumber.ToString() });
+            rbimParameters.Add(new RbimParameter() { Name = "RBIM Assembly Sequence", Value = data.AssemblySequenceNumber });
             rbimParameters.Add(new RbimParameter() { Name = "RBIM Total RP", Value = data.TotalRPReport.ToString() });
 
 

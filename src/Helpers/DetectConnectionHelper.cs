@@ -110,6 +110,8 @@ namespace ReversibleBIMModule.Helpers
 
             // perform intersection and update connections in the solid connection class
             SolidGeometryHelper.IntersectSolids(revitModelData, ref connectedElements, ref progressDialogVM);
+            // A cancel during the intersection leaves an empty dictionary.
+            if (connectedElements.Count == 0) return;
 
             // ensure validity of connection, if A-B intersects and B-A does not then A-B intersection is not valid
             var modelSolid = connectedElements[targetElement.Id];
@@ -163,8 +165,8 @@ namespace ReversibleBIMModule.Helpers
             IntersectModelElementsForTargetElement(revitModelData, ref elementsToCheck, element, ref progressDialogVM);
             stopwatch.Stop();
             // The target element must be among the bounding-box results, otherwise this lookup
-            // throws.
-            return elementsToCheck[element.Id].ConnectedToElements;
+            // throws; an empty dictionary means the intersection was cancelled.
+            return elementsToCheck.Count == 0 ? new List<ElementId>() : elementsToCheck[element.Id].ConnectedToElements;
         }
 
         internal static Dictionary<ElementId, SolidElementConnection> ComputeModelElementsConnections(RevitModelData revitModelData, ref ProgressFormData progressDialogVM)

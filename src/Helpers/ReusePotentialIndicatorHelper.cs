@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using ReversibleBIMModule.Helpers.Exceptions;
 using RbmCommon.Models;
 
@@ -547,7 +546,7 @@ namespace ReversibleBIMModule.Helpers
             {
 
                 CommonRevitAPIMethods.SelectElements(this.revitModelData, new int[] { reusePotentialElement.ElementId }); ;
-                MessageHelper.ShowError((Window)null, $"Element has no connections!\nCan't calculate RP(c2)!\nElement ID: {reusePotentialElement.ElementId}");
+                MessageHelper.ShowError(this.revitModelData.RevitWindowHandle, $"Element has no connections!\nCan't calculate RP(c2)!\nElement ID: {reusePotentialElement.ElementId}");
                 throw;
             }
             switch (maxConnectionInElement)

@@ -15,6 +15,7 @@ namespace ReversibleBIMModule.RevitAppMenu
         ConnectionType,
         PartID,
         ViewElementData,
+        RbimPropertyPane,
         AssemblySequence,
         Tools,
         Reporting,

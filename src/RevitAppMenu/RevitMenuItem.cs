@@ -120,6 +120,24 @@ namespace ReversibleBIMModule.RevitAppMenu
 				}
 			},
 			{
+				ItemKey.RbimPropertyPane,
+				new List<RevitCommand>
+				{
+					new RevitCommand
+					{
+						AddSeparator = true,
+						CommandName = nameof(RbimPropertyPaneCommand),
+						DisplayName = "RBIM Parameters",
+						ToolTip = "Show or hide the RBIM Parameters pane",
+						LongDescription = @"Show or hide the pane that lists the RBIM parameters of the selected element.",
+						ToolTipFile = string.Empty,
+						ImageName = "ViewElementData",
+						ClassName = typeof(RbimPropertyPaneCommand).FullName,
+						HelpUrl = string.Empty
+					}
+				}
+			},
+			{
 				ItemKey.Tools,
 				new List<RevitCommand>
 				{

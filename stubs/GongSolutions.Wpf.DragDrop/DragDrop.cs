@@ -1,16 +1,160 @@
 // Replacement for the gong-wpf-dragdrop package, which no registry here serves: only what the add-in uses.
+using System;
 using System.Collections;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace GongSolutions.Wpf.DragDrop
 {
+    /// <summary>
+    /// Drag and drop between ItemsControls: IsDragSource lets the items of a control be dragged,
+    /// IsDropTarget lets them be dropped on a control, and DropHandler (DefaultDropHandler when not
+    /// set) decides what a drop over the target does.
+    /// </summary>
     public static class DragDrop
     {
+        private const string DataFormat = "GongSolutions.Wpf.DragDrop";
+
+        // Typed object so that DefaultDropHandler can be used where WPF's controls cannot load.
+        private static object pressedSource;
+        private static Point pressedPosition;
+
         /// <summary>
         /// Moves the dragged items from their source collection into the target collection.
         /// </summary>
         public static IDropTarget DefaultDropHandler { get; } = new DefaultDropHandler();
+
+        public static readonly DependencyProperty IsDragSourceProperty = DependencyProperty.RegisterAttached(
+            "IsDragSource", typeof(bool), typeof(DragDrop), new PropertyMetadata(false, OnIsDragSourceChanged));
+
+        public static readonly DependencyProperty IsDropTargetProperty = DependencyProperty.RegisterAttached(
+            "IsDropTarget", typeof(bool), typeof(DragDrop), new PropertyMetadata(false, OnIsDropTargetChanged));
+
+        public static readonly DependencyProperty DropHandlerProperty = DependencyProperty.RegisterAttached(
+            "DropHandler", typeof(IDropTarget), typeof(DragDrop));
+
+        public static bool GetIsDragSource(UIElement target) => (bool)target.GetValue(IsDragSourceProperty);
+
+        public static void SetIsDragSource(UIElement target, bool value) => target.SetValue(IsDragSourceProperty, value);
+
+        public static bool GetIsDropTarget(UIElement target) => (bool)target.GetValue(IsDropTargetProperty);
+
+        public static void SetIsDropTarget(UIElement target, bool value) => target.SetValue(IsDropTargetProperty, value);
+
+        public static IDropTarget GetDropHandler(UIElement target) => (IDropTarget)target.GetValue(DropHandlerProperty);
+
+        public static void SetDropHandler(UIElement target, IDropTarget value) => target.SetValue(DropHandlerProperty, value);
+
+        private static void OnIsDragSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (!(d is ItemsControl control))
+            {
+                return;
+            }
+            control.PreviewMouseLeftButtonDown -= DragSource_PreviewMouseLeftButtonDown;
+            control.PreviewMouseMove -= DragSource_PreviewMouseMove;
+            if ((bool)e.NewValue)
+            {
+                control.PreviewMouseLeftButtonDown += DragSource_PreviewMouseLeftButtonDown;
+                control.PreviewMouseMove += DragSource_PreviewMouseMove;
+            }
+        }
+
+        private static void OnIsDropTargetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (!(d is ItemsControl control))
+            {
+                return;
+            }
+            control.AllowDrop = (bool)e.NewValue;
+            control.PreviewDragOver -= DropTarget_PreviewDragOver;
+            control.PreviewDrop -= DropTarget_PreviewDrop;
+            if ((bool)e.NewValue)
+            {
+                control.PreviewDragOver += DropTarget_PreviewDragOver;
+                control.PreviewDrop += DropTarget_PreviewDrop;
+            }
+        }
+
+        private static void DragSource_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            var control = (ItemsControl)sender;
+            // Only a press on an item can start a drag, not one on a scroll bar or a header.
+            pressedSource = ItemsControl.ContainerFromElement(control, e.OriginalSource as DependencyObject) != null ? control : null;
+            pressedPosition = e.GetPosition(control);
+        }
+
+        private static void DragSource_PreviewMouseMove(object sender, MouseEventArgs e)
+        {
+            var control = (ItemsControl)sender;
+            if (pressedSource != control || e.LeftButton != MouseButtonState.Pressed)
+            {
+                return;
+            }
+            Vector moved = e.GetPosition(control) - pressedPosition;
+            if (Math.Abs(moved.X) < SystemParameters.MinimumHorizontalDragDistance && Math.Abs(moved.Y) < SystemParameters.MinimumVerticalDragDistance)
+            {
+                return;
+            }
+            pressedSource = null;
+            var dragInfo = new DragInfo(control);
+            if (dragInfo.Data != null)
+            {
+                System.Windows.DragDrop.DoDragDrop(control, new DataObject(DataFormat, dragInfo), DragDropEffects.Move);
+            }
+        }
+
+        private static void DropTarget_PreviewDragOver(object sender, DragEventArgs e)
+        {
+            var control = (ItemsControl)sender;
+            DropInfo dropInfo = CreateDropInfo(control, e);
+            if (dropInfo != null)
+            {
+                (GetDropHandler(control) ?? DefaultDropHandler).DragOver(dropInfo);
+            }
+            e.Effects = dropInfo != null && dropInfo.IsDropAllowed ? DragDropEffects.Move : DragDropEffects.None;
+            e.Handled = true;
+        }
+
+        private static void DropTarget_PreviewDrop(object sender, DragEventArgs e)
+        {
+            var control = (ItemsControl)sender;
+            DropInfo dropInfo = CreateDropInfo(control, e);
+            if (dropInfo != null)
+            {
+                IDropTarget handler = GetDropHandler(control) ?? DefaultDropHandler;
+                handler.DragOver(dropInfo);
+                if (dropInfo.IsDropAllowed)
+                {
+                    handler.Drop(dropInfo);
+                }
+            }
+            e.Handled = true;
+        }
+
+        private static DropInfo CreateDropInfo(ItemsControl control, DragEventArgs e)
+        {
+            if (!(e.Data.GetData(DataFormat) is DragInfo dragInfo))
+            {
+                return null;
+            }
+            // The insert index is that of the item under the mouse, or the one after it when the
+            // mouse is on its lower half; below the last item it is the end of the list.
+            IEnumerable target = DragInfo.ItemsOf(control);
+            var items = target.Cast<object>().ToList();
+            int insertIndex = items.Count;
+            if (ItemsControl.ContainerFromElement(control, e.OriginalSource as DependencyObject) is FrameworkElement container)
+            {
+                int index = items.IndexOf(control.ItemContainerGenerator.ItemFromContainer(container));
+                if (index >= 0)
+                {
+                    insertIndex = e.GetPosition(container).Y > container.ActualHeight / 2 ? index + 1 : index;
+                }
+            }
+            return new DropInfo(dragInfo, target, insertIndex);
+        }
     }
 
     /// <summary>
@@ -20,9 +164,7 @@ namespace GongSolutions.Wpf.DragDrop
     {
         public virtual void DragOver(IDropInfo dropInfo)
         {
-            dropInfo.Effects = dropInfo.Data != null && dropInfo.TargetCollection is IList target && !target.IsReadOnly
-                ? DragDropEffects.Move
-                : DragDropEffects.None;
+            dropInfo.IsDropAllowed = dropInfo.Data != null && dropInfo.TargetCollection is IList target && !target.IsReadOnly;
         }
 
         public virtual void Drop(IDropInfo dropInfo)

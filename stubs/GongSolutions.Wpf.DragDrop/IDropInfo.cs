@@ -1,6 +1,5 @@
 // Replacement for the gong-wpf-dragdrop package, which no registry here serves: only what the add-in uses.
 using System.Collections;
-using System.Windows;
 
 namespace GongSolutions.Wpf.DragDrop
 {
@@ -16,6 +15,9 @@ namespace GongSolutions.Wpf.DragDrop
 
         IDragInfo DragInfo { get; }
 
+        /// <summary>
+        /// The target's items: its ItemsSource, or the source collection of a bound collection view.
+        /// </summary>
         IEnumerable TargetCollection { get; }
 
         /// <summary>
@@ -23,7 +25,11 @@ namespace GongSolutions.Wpf.DragDrop
         /// </summary>
         int InsertIndex { get; }
 
-        DragDropEffects Effects { get; set; }
+        /// <summary>
+        /// Set by DragOver: whether the drop is accepted (a move). It stands for the package's
+        /// Effects and is a plain flag, so that drop handlers run without WPF.
+        /// </summary>
+        bool IsDropAllowed { get; set; }
     }
 
     /// <summary>
@@ -31,6 +37,9 @@ namespace GongSolutions.Wpf.DragDrop
     /// </summary>
     public interface IDragInfo
     {
+        /// <summary>
+        /// The source's items: its ItemsSource, or the source collection of a bound collection view.
+        /// </summary>
         IEnumerable SourceCollection { get; }
     }
 }

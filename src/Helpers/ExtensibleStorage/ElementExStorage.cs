@@ -159,7 +159,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
 
             Dictionary<int, int> connections = MergeConnections(oldConnections, newConnections);
 
-            if (connections.Count == oldConnections.Count)   // Nothing changed
+            if (connections.Count == oldConnections.Count && connections.All(x => oldConnections.TryGetValue(x.Key, out int value) && value == x.Value))   // Nothing changed
             {
                 return existingStorage;
             }

@@ -69,10 +69,12 @@ namespace RbmCommon.Models
                     continue;
                 }
 
-                foreach (string variantName in new[] { material.GetMaterialName(true, false), material.GetMaterialName(false, true) })
-                {
-                    materials.Add(variantName, new RbimMaterial(variantName, material.TechnicalLifecycle, HazardType.OtherChemicals, material.Density, material.EmbodiedCarbon));
-                }
+                // A hazardous coating is a chemical hazard; a material marked hazardous is one
+                // whose vapours must be recovered.
+                string coatedName = material.GetMaterialName(true, false);
+                materials.Add(coatedName, new RbimMaterial(coatedName, material.TechnicalLifecycle, HazardType.Chemical, material.Density, material.EmbodiedCarbon));
+                string hazardousName = material.GetMaterialName(false, true);
+                materials.Add(hazardousName, new RbimMaterial(hazardousName, material.TechnicalLifecycle, HazardType.VapourRecover, material.Density, material.EmbodiedCarbon));
             }
 
             return materials;

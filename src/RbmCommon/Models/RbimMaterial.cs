@@ -54,7 +54,7 @@ namespace RbmCommon.Models
         }
 
         /// <summary>
-        /// Display text of the hazard type; HazardType has aliases, so ToString() is not used.
+        /// Display text of the hazard type.
         /// </summary>
         public string GetMaterialHazardTypeString()
         {
@@ -70,6 +70,12 @@ namespace RbmCommon.Models
                     return "Mold";
                 case HazardType.OtherChemicals:
                     return "Other chemicals";
+                case HazardType.VapourRecover:
+                    return "Vapour recover";
+                case HazardType.VapourDispense:
+                    return "Vapour dispense";
+                case HazardType.OtherDispatch:
+                    return "Other dispatch";
                 default:
                     return hazardType.ToString();
             }

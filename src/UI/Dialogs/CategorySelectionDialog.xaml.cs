@@ -88,11 +88,11 @@ namespace ReversibleBIMModule.UI.Dialogs
         }
 
         /// <summary>
-        /// Only the first top-level item counts as the root here.
+        /// Every top-level item counts as a root.
         /// </summary>
         bool IsParentRootNode(TreeViewItem treeViewItem)
         {
-            return this.categoryTree.Items[0] == treeViewItem.Parent;
+            return this.categoryTree.Items.Contains(treeViewItem.Parent);
         }
         private void categoryTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
@@ -130,7 +130,7 @@ namespace ReversibleBIMModule.UI.Dialogs
                 return;
             }
 
-            // A direct child of the first root gives "A-B". Deeper items take the grandparent as
+            // A direct child of a root gives "A-B". Deeper items take the grandparent as
             // the first part, e.g. "A-B-C".
             if (IsParentRootNode(selectedTreeViewItem))
             {

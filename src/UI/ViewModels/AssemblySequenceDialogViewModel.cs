@@ -568,7 +568,7 @@ namespace ReversibleBIMModule.UI.ViewModels
         {
             if (!HasElementsInSequence)
             {
-                return true;
+                return false;
             }
 
             if (ElementsInSequence.Count > 0)

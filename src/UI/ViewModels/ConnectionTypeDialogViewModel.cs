@@ -224,7 +224,8 @@ namespace ReversibleBIMModule.UI.ViewModels
                 WindowTitle = "Edit connection between elements";
             }
 
-            ButtonUpdateClickCommand = new RelayCommand(OnUpdateConnectionButtonClick);
+            // The action needs a checked subtype unless the connection is deleted.
+            ButtonUpdateClickCommand = new RelayCommand(OnUpdateConnectionButtonClick, o => IsValidForUpdate || DeleteConnection);
             CheckBoxClickCommand = new RelayCommand(OnCheckBoxClick);
 
             // Placeholder node in case no subtype in the tree matches. CreateCategoriesTree

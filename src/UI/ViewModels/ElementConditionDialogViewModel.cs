@@ -25,6 +25,7 @@ namespace ReversibleBIMModule.UI.ViewModels
             set
             {
                 selectedConditionIndex = value;
+                selectedCondition = Conditions[value];
                 OnPropertyChanged("SelectedConditionIndex");
             }
         }

@@ -26,6 +26,7 @@ namespace ReversibleBIMModule.UI.ViewModels
             set
             {
                 selectedTypologyIndex = value;
+                selectedTypology = DisassemblyTypologies[value];
                 OnPropertyChanged("SelectedTypologyIndex");
             }
         }

@@ -25,6 +25,7 @@ namespace ReversibleBIMModule.UI.ViewModels
             set
             {
                 selectedConditionIndex = value;
+                selectedSelectedProductType = ProductTypes[value];
                 OnPropertyChanged("SelectedProductTypeIndex");
             }
         }
