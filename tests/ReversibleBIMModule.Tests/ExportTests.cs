@@ -210,7 +210,7 @@ namespace ReversibleBIMModule.Tests
         [Fact]
         public void RpIndicatorsAreWrittenPerElementInSequence()
         {
-            // CalculateReuseIndicators names a WPF type (RP5's error box), so the values are set here.
+            // Set by hand, with the placeholders R2 = 1000 and R4 = NaN that the report shows as n/a.
             var elements = ReusePotentialAnalyzerHelper.GetAllReusePotentialElements(model.Data);
             foreach (var indicator in elements.Values.Select(x => x.ReusePotentialIndicator))
             {

@@ -53,8 +53,7 @@ namespace ReversibleBIMModule.Tests
         [Fact]
         public void SendToRbimDeliversExportElementsOnlyWithValidToken()
         {
-            // Two walls outside any assembly sequence, so no RP indicators are computed:
-            // ReusePotentialIndicatorHelper names a WPF type, which Mono cannot load.
+            // Two walls outside any assembly sequence, so no RP indicators are computed.
             var model = new TestModel();
             var type = model.AddRbimType("Wall", "Concrete", GlobalSettings.RbimLoadBearingParameterGuid);
             var ids = new List<ElementId> { model.AddRbimBox(0, type).Id, model.AddRbimBox(1, type).Id };
