@@ -1,11 +1,12 @@
 using System;
-using System.Collections.Generic;
-using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
-using System.Xml.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
 using RbmCommon.Models;
 
 namespace RbmCommon.Rest
@@ -22,16 +23,17 @@ namespace RbmCommon.Rest
     {
         private const string PlatformUrlVariable = "RBIM_PLATFORM_URL";
 
+        private static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings
+        {
+            ContractResolver = new CamelCasePropertyNamesContractResolver(),
+            Converters = { new StringEnumConverter() }
+        };
+
         private static string platformUrl;
 
-        private readonly HttpClient httpClient;
+        private readonly HttpClient httpClient = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         private string token;
         private DateTime tokenExpiresUtc;
-
-        public RestClientAPI()
-        {
-            httpClient = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
-        }
 
         /// <summary>
         /// Base address of the RBIM platform, e.g. http://127.0.0.1:5080/. Unless set here, it is
@@ -58,39 +60,14 @@ namespace RbmCommon.Rest
         public bool LogIn(string userName, string password, out string errorMessage)
         {
             token = null;
-            string body = JsonText.Write(new Dictionary<string, object> { ["userName"] = userName, ["password"] = password });
-            if (!TrySend(HttpMethod.Post, "api/login", body, false, out HttpStatusCode status, out string answer, out errorMessage))
-            {
-                return false;
-            }
+            JObject answer = Post("api/login", new { userName, password }, out HttpStatusCode status, out errorMessage);
             if (status != HttpStatusCode.OK)
             {
-                errorMessage = GetMessage(answer, status);
                 return false;
             }
-
-            try
-            {
-                XElement root = JsonText.Read(answer);
-                string newToken = root.Element("token")?.Value;
-                DateTime expiresUtc = DateTime.Parse(
-                    root.Element("expiresAt")?.Value ?? string.Empty,
-                    CultureInfo.InvariantCulture,
-                    DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
-                if (string.IsNullOrEmpty(newToken))
-                {
-                    throw new FormatException("The answer holds no token.");
-                }
-                token = newToken;
-                tokenExpiresUtc = expiresUtc;
-                errorMessage = null;
-                return true;
-            }
-            catch (Exception exc) when (exc is FormatException || exc is System.Xml.XmlException)
-            {
-                errorMessage = "The RBIM platform gave an answer that could not be read: " + exc.Message;
-                return false;
-            }
+            token = (string)answer["token"];
+            tokenExpiresUtc = ((DateTime)answer["expiresAt"]).ToUniversalTime();
+            return true;
         }
 
         /// <summary>
@@ -99,32 +76,18 @@ namespace RbmCommon.Rest
         /// </summary>
         public bool SendModelExport(ModelExport modelExport, out string errorMessage)
         {
-            if (modelExport?.ExportElements == null)
-            {
-                errorMessage = "There is nothing to send.";
-                return false;
-            }
             if (!IsValidToken)
             {
                 errorMessage = "Please log in to the RBIM platform first.";
                 return false;
             }
 
-            string body = JsonText.Write(new Dictionary<string, object> { ["exportElements"] = modelExport.ExportElements });
-            if (!TrySend(HttpMethod.Post, "api/exports", body, true, out HttpStatusCode status, out string answer, out errorMessage))
-            {
-                return false;
-            }
-            if (status == HttpStatusCode.OK || status == HttpStatusCode.Created)
-            {
-                return true;
-            }
+            Post("api/exports", new { exportElements = modelExport.ExportElements }, out HttpStatusCode status, out errorMessage);
             if (status == HttpStatusCode.Unauthorized)
             {
                 token = null;
             }
-            errorMessage = GetMessage(answer, status);
-            return false;
+            return status == HttpStatusCode.OK || status == HttpStatusCode.Created;
         }
 
         public void Dispose()
@@ -132,28 +95,25 @@ namespace RbmCommon.Rest
             httpClient.Dispose();
         }
 
-        private bool TrySend(HttpMethod method, string path, string jsonBody, bool withToken, out HttpStatusCode status, out string answer, out string errorMessage)
+        /// <summary>
+        /// Posts the value as JSON and returns the platform's JSON answer. errorMessage is null on
+        /// a success status, otherwise the platform's message or why it could not be reached.
+        /// </summary>
+        private JObject Post(string path, object value, out HttpStatusCode status, out string errorMessage)
         {
             status = 0;
-            answer = null;
-            string baseAddress = PlatformUrl;
-            if (string.IsNullOrWhiteSpace(baseAddress))
+            if (string.IsNullOrWhiteSpace(PlatformUrl))
             {
                 errorMessage = "The address of the RBIM platform is not set (environment variable " + PlatformUrlVariable + ").";
-                return false;
-            }
-            if (!Uri.TryCreate(baseAddress.Trim().TrimEnd('/') + "/", UriKind.Absolute, out Uri baseUri))
-            {
-                errorMessage = "The address of the RBIM platform is not valid: " + baseAddress;
-                return false;
+                return null;
             }
 
             try
             {
-                using (HttpRequestMessage request = new HttpRequestMessage(method, new Uri(baseUri, path)))
+                using (var request = new HttpRequestMessage(HttpMethod.Post, PlatformUrl.TrimEnd('/') + "/" + path))
                 {
-                    request.Content = new StringContent(jsonBody, Encoding.UTF8, "application/json");
-                    if (withToken)
+                    request.Content = new StringContent(JsonConvert.SerializeObject(value, JsonSettings), Encoding.UTF8, "application/json");
+                    if (token != null)
                     {
                         request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
                     }
@@ -162,33 +122,18 @@ namespace RbmCommon.Rest
                     using (HttpResponseMessage response = httpClient.SendAsync(request).GetAwaiter().GetResult())
                     {
                         status = response.StatusCode;
-                        answer = response.Content == null ? string.Empty : response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+                        string text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
+                        JObject answer = text.TrimStart().StartsWith("{") ? JObject.Parse(text) : new JObject();
+                        errorMessage = response.IsSuccessStatusCode ? null : (string)answer["message"] ?? "The RBIM platform answered " + (int)status + " " + status + ".";
+                        return answer;
                     }
                 }
-                errorMessage = null;
-                return true;
             }
-            catch (Exception exc) when (exc is HttpRequestException || exc is OperationCanceledException || exc is WebException)
+            catch (HttpRequestException exc)
             {
-                errorMessage = "The RBIM platform at " + baseUri + " could not be reached: " + (exc.InnerException?.Message ?? exc.Message);
-                return false;
+                errorMessage = "The RBIM platform could not be reached: " + (exc.InnerException?.Message ?? exc.Message);
+                return null;
             }
-        }
-
-        private static string GetMessage(string answer, HttpStatusCode status)
-        {
-            try
-            {
-                string message = JsonText.Read(answer).Element("message")?.Value;
-                if (!string.IsNullOrWhiteSpace(message))
-                {
-                    return message;
-                }
-            }
-            catch (System.Xml.XmlException)
-            {
-            }
-            return "The RBIM platform answered " + (int)status + " " + status + ".";
         }
     }
 }
