@@ -132,6 +132,8 @@ namespace ReversibleBIMModule
             }
             if (currentElementId == selectedIds.First()) return; //dont make unnessecary updates
             currentElementId = selectedIds.First();
+            // The user may have switched documents since the pane was toggled.
+            if (!revitModelData.RvtDocument.Equals(uiApplication.ActiveUIDocument.Document)) revitModelData = new RevitModelData(uiApplication);
             viewModel.RbimProperties = Helpers.CommonRevitAPIMethods.GetRbimParameters(revitModelData, currentElementId);
         }
 
@@ -141,7 +143,7 @@ namespace ReversibleBIMModule
             if (RbimPropertyPaneSingleton == null) return;
             uiApplication = uiApp;
             // Rebuilt on every toggle; the idle listener reads this instance when loading
-            // parameters.
+            // parameters and rebuilds it when the active document has changed.
             revitModelData = new RevitModelData(uiApp);
 
             // Shown hides and hidden shows; the resulting visibility event then adds or removes

@@ -85,7 +85,7 @@ namespace ReversibleBIMModule.Commands
             {
                 MessageHelper.ShowError(
                         RevitModelData.RevitWindowHandle,
-                        "Deleted element detected!\nOne or more elements has invalid connection with element which does not exist in model (element is deleted).\nPlease, run \"Clean model\" tool first and try again!\n" + exc.StackTrace);
+                        "Deleted element detected!\nOne or more elements has invalid connection with element which does not exist in model (element is deleted).\nPlease, run \"10. Refresh model\" tool first and try again!\n" + exc.StackTrace);
             }
             catch (InvalidParameterValueException invalidParameterValueExc)
             {

@@ -37,7 +37,10 @@ namespace ReversibleBIMModule.Commands
             ReportFromToConnectionListUControlViewModel reportFromToConnectionListUControlViewModel = new ReportFromToConnectionListUControlViewModel();
             // Only the dictionary values are listed, so the report rows follow the helper's
             // dictionary order.
-            reportFromToConnectionListUControlViewModel.ReportElements = ReusePotentialAnalyzerHelper.GetFollowingElementsConnections(revitModelData).Values.ToList();
+            var connections = ReusePotentialAnalyzerHelper.GetFollowingElementsConnections(revitModelData);
+            if (connections is null)
+                return Result.Succeeded;
+            reportFromToConnectionListUControlViewModel.ReportElements = connections.Values.ToList();
 
 
             // The dialog is disposed on leaving the block, so it is used once per run.

@@ -32,7 +32,10 @@ namespace ReversibleBIMModule.Commands
 
             ReportFromToConnectionListUControlViewModel reportFromToConnectionListUControlViewModel = new ReportFromToConnectionListUControlViewModel();
             // The rows come from the preceding-element map and keep its dictionary order.
-            reportFromToConnectionListUControlViewModel.ReportElements = ReusePotentialAnalyzerHelper.GetPreviousElementsConnections(revitModelData).Values.ToList();
+            var connections = ReusePotentialAnalyzerHelper.GetPreviousElementsConnections(revitModelData);
+            if (connections is null)
+                return Result.Succeeded;
+            reportFromToConnectionListUControlViewModel.ReportElements = connections.Values.ToList();
 
             using (ReportDialog reportDialog = new ReportDialog(new ReportDialogViewModel(header, reportFromToConnectionListUControlViewModel)))
             {

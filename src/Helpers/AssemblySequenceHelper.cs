@@ -113,12 +113,13 @@ namespace ReversibleBIMModule.Helpers
       // Sorting with the SequenceElement comparer and rebuilding the dictionary keeps that sort
       // order when enumerated, which the gap numbering and the link writers rely on.
       var orderedElements = elementsInSequence.OrderBy(x => x.Value, new SequenceElement()).ToDictionary(x => x.Key, y => y.Value);
-      int sequenceNumber = orderedElements.First().Value.SequenceNumber;
-      int groupId = orderedElements.First().Value.GroupId;
+      // The first element, grouped or not, keeps the first stored number.
+      int sequenceNumber = orderedElements.First().Value.SequenceNumber - 1;
+      int groupId = int.MinValue;
 
       // Consecutive elements with the same group id keep one number; ungrouped elements (-1) each
-      // advance it. The first ungrouped element is therefore numbered one above the first stored
-      // number. Example: stored 1,1,4,7 with groups 5,5,-1,-1 becomes 1,1,2,3.
+      // advance it. Example: stored 1,1,4,7 with groups 5,5,-1,-1 becomes 1,1,2,3, and stored
+      // 1,3,4 ungrouped becomes 1,2,3.
       foreach (var element in orderedElements)
       {
         if (groupId != element.Value.GroupId)
@@ -269,6 +270,9 @@ namespace ReversibleBIMModule.Helpers
       var allElementsInModel = PruneModelFromCopiedElements(revitModelData, sequenceStorage);
 
       CreateOrOverwriteAsemblySequenceInModel(revitModelData, sequenceStorage, projectStorage, orderedElements);
+      // Elements taken out of the sequence in the dialog lose their sequence data, as in RemoveElementFromSequence.
+      foreach (int elementId in allElementsInModel.Keys.Except(orderedElements.Keys))
+        _ = revitModelData.RvtDocument.GetElement(new ElementId(elementId)).DeleteEntity(AssemblySequenceExStorage.ExDataSchema);
     }
 
     internal static void CreateOrOverwriteAsemblySequenceInModel(

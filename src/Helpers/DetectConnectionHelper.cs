@@ -301,8 +301,6 @@ namespace ReversibleBIMModule.Helpers
                         transactionCleanConnectionsOnElement.Commit();
                     }
                 }
-                // The second pass indexes this map by every connected id, so a connection to an
-                // element without schema storage throws there.
                 allConnectionsInModel.Add(element.Id.IntegerValue, elementConnectionsOverwriteStorage);
             }
 
@@ -315,10 +313,11 @@ namespace ReversibleBIMModule.Helpers
 
                 foreach (var elementConnection in elementConnections)
                 {
-                    // One-sided connections are dropped by leaving them out of the rewritten map.
-                    if (allConnectionsInModel[elementConnection.Key].ContainsKey(currentElement))
+                    // One-sided connections, and those to elements without schema storage, are
+                    // dropped by leaving them out of the rewritten map.
+                    if (allConnectionsInModel.TryGetValue(elementConnection.Key, out var otherConnections) && otherConnections.ContainsKey(currentElement))
                     {
-                        var otherElementConnectionType = allConnectionsInModel[elementConnection.Key][currentElement];
+                        var otherElementConnectionType = otherConnections[currentElement];
                         if (otherElementConnectionType != elementConnection.Value)
                         {
                             // When the two sides disagree, -2 on either side wins; any other

@@ -85,6 +85,9 @@ namespace ReversibleBIMModule.Helpers
             var elementsInAssemblySequence = GetElementsInAssemblySequenceWithDetectedConnecitons(revitModelData, reversibileStorage);
 
             var allPotentialElements = CommonRevitAPIMethods.GetReusePotentialElements(revitModelData, reversibileStorage, assemblyStorage, elementsInAssemblySequence);
+            // Null: a type has no RBIM material; GetReusePotentialElements has warned and selected it.
+            if (allPotentialElements is null)
+                return null;
 
             // The map returned by GetReusePotentialElements is built by that point, so the id list
             // can be cleared here. Nothing below reads it.
@@ -142,6 +145,9 @@ namespace ReversibleBIMModule.Helpers
             var elementsInAssemblySequence = GetElementsInAssemblySequenceWithDetectedConnecitons(revitModelData, reversibileStorage);
 
             var allPotentialElements = CommonRevitAPIMethods.GetReusePotentialElements(revitModelData, reversibileStorage, assemblyStorage, elementsInAssemblySequence);
+            // Null: a type has no RBIM material; GetReusePotentialElements has warned and selected it.
+            if (allPotentialElements is null)
+                return null;
 
             elementsInAssemblySequence.Clear();
 

@@ -76,6 +76,7 @@ namespace ReversibleBIMModule.RevitAppMenu
             // CommandName serves as the button's internal name, so it must be unique within the
             // panel.
             PulldownButtonData pulldownButtonData = new PulldownButtonData(commandInfo.CommandName, commandInfo.DisplayName);
+            pulldownButtonData.ToolTip = commandInfo.ToolTip;
             if (!string.IsNullOrEmpty(commandInfo.ImageName))
             {
                 pulldownButtonData.LargeImage = GetImage(commandInfo.ImageName, true);
@@ -97,6 +98,7 @@ namespace ReversibleBIMModule.RevitAppMenu
             // Unlike pulldowns, push buttons need the assembly path and full class name of the
             // command they run.
             PushButtonData pushButtonData = new PushButtonData(commandInfo.CommandName, commandInfo.DisplayName, commandInfo.AssemblyName, commandInfo.ClassName);
+            pushButtonData.ToolTip = commandInfo.ToolTip;
             if (!string.IsNullOrEmpty(commandInfo.ImageName))
             {
                 pushButtonData.LargeImage = GetImage(commandInfo.ImageName, true);

@@ -4,14 +4,15 @@ using System.Collections;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
 namespace GongSolutions.Wpf.DragDrop
 {
     /// <summary>
     /// Drag and drop between ItemsControls: IsDragSource lets the items of a control be dragged,
-    /// IsDropTarget lets them be dropped on a control, and DropHandler (DefaultDropHandler when not
-    /// set) decides what a drop over the target does.
+    /// IsDropTarget lets them be dropped on a control, and DropHandler decides what a drop over the
+    /// target does.
     /// </summary>
     public static class DragDrop
     {
@@ -49,33 +50,17 @@ namespace GongSolutions.Wpf.DragDrop
 
         private static void OnIsDragSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!(d is ItemsControl control))
-            {
-                return;
-            }
-            control.PreviewMouseLeftButtonDown -= DragSource_PreviewMouseLeftButtonDown;
-            control.PreviewMouseMove -= DragSource_PreviewMouseMove;
-            if ((bool)e.NewValue)
-            {
-                control.PreviewMouseLeftButtonDown += DragSource_PreviewMouseLeftButtonDown;
-                control.PreviewMouseMove += DragSource_PreviewMouseMove;
-            }
+            var control = (ItemsControl)d;
+            control.PreviewMouseLeftButtonDown += DragSource_PreviewMouseLeftButtonDown;
+            control.PreviewMouseMove += DragSource_PreviewMouseMove;
         }
 
         private static void OnIsDropTargetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!(d is ItemsControl control))
-            {
-                return;
-            }
-            control.AllowDrop = (bool)e.NewValue;
-            control.PreviewDragOver -= DropTarget_PreviewDragOver;
-            control.PreviewDrop -= DropTarget_PreviewDrop;
-            if ((bool)e.NewValue)
-            {
-                control.PreviewDragOver += DropTarget_PreviewDragOver;
-                control.PreviewDrop += DropTarget_PreviewDrop;
-            }
+            var control = (ItemsControl)d;
+            control.AllowDrop = true;
+            control.PreviewDragOver += DropTarget_PreviewDragOver;
+            control.PreviewDrop += DropTarget_PreviewDrop;
         }
 
         private static void DragSource_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -99,7 +84,7 @@ namespace GongSolutions.Wpf.DragDrop
                 return;
             }
             pressedSource = null;
-            var dragInfo = new DragInfo(control);
+            var dragInfo = new DragInfo((MultiSelector)control);
             if (dragInfo.Data != null)
             {
                 System.Windows.DragDrop.DoDragDrop(control, new DataObject(DataFormat, dragInfo), DragDropEffects.Move);
@@ -112,7 +97,7 @@ namespace GongSolutions.Wpf.DragDrop
             DropInfo dropInfo = CreateDropInfo(control, e);
             if (dropInfo != null)
             {
-                (GetDropHandler(control) ?? DefaultDropHandler).DragOver(dropInfo);
+                GetDropHandler(control).DragOver(dropInfo);
             }
             e.Effects = dropInfo != null && dropInfo.IsDropAllowed ? DragDropEffects.Move : DragDropEffects.None;
             e.Handled = true;
@@ -124,7 +109,7 @@ namespace GongSolutions.Wpf.DragDrop
             DropInfo dropInfo = CreateDropInfo(control, e);
             if (dropInfo != null)
             {
-                IDropTarget handler = GetDropHandler(control) ?? DefaultDropHandler;
+                IDropTarget handler = GetDropHandler(control);
                 handler.DragOver(dropInfo);
                 if (dropInfo.IsDropAllowed)
                 {
@@ -148,10 +133,7 @@ namespace GongSolutions.Wpf.DragDrop
             if (ItemsControl.ContainerFromElement(control, e.OriginalSource as DependencyObject) is FrameworkElement container)
             {
                 int index = items.IndexOf(control.ItemContainerGenerator.ItemFromContainer(container));
-                if (index >= 0)
-                {
-                    insertIndex = e.GetPosition(container).Y > container.ActualHeight / 2 ? index + 1 : index;
-                }
+                insertIndex = e.GetPosition(container).Y > container.ActualHeight / 2 ? index + 1 : index;
             }
             return new DropInfo(dragInfo, target, insertIndex);
         }
@@ -164,37 +146,25 @@ namespace GongSolutions.Wpf.DragDrop
     {
         public virtual void DragOver(IDropInfo dropInfo)
         {
-            dropInfo.IsDropAllowed = dropInfo.Data != null && dropInfo.TargetCollection is IList target && !target.IsReadOnly;
+            dropInfo.IsDropAllowed = true;
         }
 
         public virtual void Drop(IDropInfo dropInfo)
         {
-            if (dropInfo.Data == null || !(dropInfo.TargetCollection is IList target))
-            {
-                return;
-            }
+            var target = (IList)dropInfo.TargetCollection;
+            var source = (IList)dropInfo.DragInfo.SourceCollection;
+            var items = dropInfo.Data is IEnumerable enumerable ? enumerable.Cast<object>().ToList() : new[] { dropInfo.Data }.ToList();
+            int insertIndex = dropInfo.InsertIndex;
 
-            var items = dropInfo.Data is IEnumerable enumerable && !(dropInfo.Data is string)
-                ? enumerable.Cast<object>().ToList()
-                : new[] { dropInfo.Data }.ToList();
-            int insertIndex = dropInfo.InsertIndex < 0 || dropInfo.InsertIndex > target.Count ? target.Count : dropInfo.InsertIndex;
-
-            if (dropInfo.DragInfo?.SourceCollection is IList source)
+            foreach (var item in items)
             {
-                foreach (var item in items)
+                int index = source.IndexOf(item);
+                // Removing an item above the insert point in the same list shifts the point up.
+                if (ReferenceEquals(source, target) && index < insertIndex)
                 {
-                    int index = source.IndexOf(item);
-                    if (index < 0)
-                    {
-                        continue;
-                    }
-                    // Removing an item above the insert point in the same list shifts the point up.
-                    if (ReferenceEquals(source, target) && index < insertIndex)
-                    {
-                        insertIndex--;
-                    }
-                    source.RemoveAt(index);
+                    insertIndex--;
                 }
+                source.RemoveAt(index);
             }
 
             foreach (var item in items)

@@ -8,24 +8,14 @@ using System.Windows.Controls.Primitives;
 namespace GongSolutions.Wpf.DragDrop
 {
     /// <summary>
-    /// A drag from an ItemsControl: its selected items (one item, or a list of several).
+    /// A drag from a MultiSelector (a DataGrid): its selected items (one item, or a list of several).
     /// </summary>
     internal class DragInfo : IDragInfo
     {
-        internal DragInfo(ItemsControl source)
+        internal DragInfo(MultiSelector source)
         {
             SourceCollection = ItemsOf(source);
-            IList selected = source is MultiSelector multiSelector ? multiSelector.SelectedItems
-                : source is ListBox listBox ? listBox.SelectedItems
-                : null;
-            if (selected != null && selected.Count > 1)
-            {
-                Data = selected.Cast<object>().ToList();
-            }
-            else if (source is Selector selector)
-            {
-                Data = selector.SelectedItem;
-            }
+            Data = source.SelectedItems.Count > 1 ? source.SelectedItems.Cast<object>().ToList() : source.SelectedItem;
         }
 
         public object Data { get; }
@@ -33,11 +23,11 @@ namespace GongSolutions.Wpf.DragDrop
         public IEnumerable SourceCollection { get; }
 
         /// <summary>
-        /// The control's ItemsSource, unwrapped from a collection view, or its Items.
+        /// The control's ItemsSource, unwrapped from a collection view.
         /// </summary>
         internal static IEnumerable ItemsOf(ItemsControl control)
         {
-            return control.ItemsSource is ICollectionView view ? view.SourceCollection : control.ItemsSource ?? control.Items;
+            return control.ItemsSource is ICollectionView view ? view.SourceCollection : control.ItemsSource;
         }
     }
 

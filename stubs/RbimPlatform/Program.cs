@@ -13,7 +13,7 @@ namespace RbimPlatform
     {
         public static int Main(string[] args)
         {
-            if (args.Length < 1 || !int.TryParse(args[0], out int port) || port < 0 || port > 65535)
+            if (args.Length < 1 || !int.TryParse(args[0], out int port))
             {
                 Console.Error.WriteLine("Stand-in for the RBIM platform server.");
                 Console.Error.WriteLine("Usage: RbimPlatform PORT user:password [user:password ...]");

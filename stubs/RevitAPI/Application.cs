@@ -6,7 +6,7 @@ namespace Autodesk.Revit.ApplicationServices
     /// <summary>The Revit session as seen from a document.</summary>
     public class Application
     {
-        /// <summary>Getter as in Revit; the setter is stand-in only. Defaults to "RevitUser".</summary>
-        public string Username { get; set; } = "RevitUser";
+        /// <summary>Always "RevitUser" in the stand-in.</summary>
+        public string Username { get; } = "RevitUser";
     }
 }

@@ -10,15 +10,11 @@ namespace Autodesk.Revit.Attributes
     {
         public TransactionAttribute(TransactionMode mode)
         {
-            Mode = mode;
         }
-
-        public TransactionMode Mode { get; }
     }
 
     public enum TransactionMode
     {
         Manual = 1,
-        ReadOnly = 2,
     }
 }

@@ -145,6 +145,8 @@ namespace ReversibleBIMModule.Tests
             Detect(overwrite: true);
             model.Document.Delete(c.Id);
             model.InTransaction(() => storage.InsertOrUpdateConnectionType(a, ib, -2));
+            // A link to an element that exists but has no connection storage is one-sided too.
+            model.InTransaction(() => storage.InsertOrUpdateConnectionType(a, model.AddBox(8, 0, 0, 9, 1, 1).Id.IntegerValue, -1));
             model.InTransaction(() =>
             {
                 DetectConnectionHelper.PruneModelFromDeletedConnections(model.Data, storage);

@@ -85,6 +85,8 @@ namespace ReversibleBIMModule.Tests
                 rows.Where(x => !x.IsSeparator).Select(x => (x.GeneratedAssemblySequenceNumber, x.GroupId)));
             Assert.Equal(new[] { true, false, true, true, false }, rows.Where(x => !x.IsSeparator).Select(x => x.InGroup));
             Assert.All(rows.Where(x => x.IsSeparator), x => Assert.Equal("", x.GeneratedAsemlbySequenceNumberString));
+            // The gap fix after a deleted element keeps the first number: stored 1, 3, 4 become 1, 2, 3.
+            Assert.Equal(new[] { 1, 2, 3 }, AssemblySequenceHelper.GetElementsForGapFixing(null, new[] { 1, 3, 4 }.ToDictionary(x => x, x => new SequenceElement { ElementId = x, SequenceNumber = x })).Values.Select(x => x.SequenceNumber));
         }
 
         [Fact]

@@ -61,12 +61,12 @@ namespace RbmCommon.Models
         /// <summary>
         /// Connected element id to connection value (a ConnectionSubType as int).
         /// </summary>
-        public Dictionary<int, int> ElementConnections { get; set; } = new Dictionary<int, int>();
+        public Dictionary<int, int> ElementConnections { get; set; }
 
         /// <summary>
         /// ElementConnections with the values as ConnectionSubType, filled by the callers that need it.
         /// </summary>
-        public Dictionary<int, ConnectionSubType> ElementConnectionsAsEnum { get; set; } = new Dictionary<int, ConnectionSubType>();
+        public Dictionary<int, ConnectionSubType> ElementConnectionsAsEnum { get; set; }
 
         public int ElementId { get; }
 
@@ -201,7 +201,7 @@ namespace RbmCommon.Models
                     return 1;
                 }
 
-                return Math.Min(1, Math.Max(0, TotalRP));
+                return TotalRP;
             }
         }
 
@@ -227,7 +227,7 @@ namespace RbmCommon.Models
         /// </summary>
         public int GetElementFunctionAsFlag(string rbimParameterName)
         {
-            if (rbimParameterName != null && FunctionsByParameterName.TryGetValue(rbimParameterName, out string function))
+            if (FunctionsByParameterName.TryGetValue(rbimParameterName, out string function))
             {
                 return function == ElementFunction ? 1 : 0;
             }
@@ -237,32 +237,17 @@ namespace RbmCommon.Models
 
         /// <summary>
         /// Orders by the numeric assembly sequence number (rows without a number last), then by
-        /// ElementId; null comes first.
+        /// ElementId.
         /// </summary>
         public int Compare(ElementReportData x, ElementReportData y)
         {
-            if (ReferenceEquals(x, y))
-            {
-                return 0;
-            }
-
-            if (x == null)
-            {
-                return -1;
-            }
-
-            if (y == null)
-            {
-                return 1;
-            }
-
             int result = GetSequenceNumber(x).CompareTo(GetSequenceNumber(y));
             return result != 0 ? result : x.ElementId.CompareTo(y.ElementId);
         }
 
         private static int GetSequenceNumber(ElementReportData data)
         {
-            return int.TryParse(data.AssemblySequenceNumber, NumberStyles.Integer, CultureInfo.InvariantCulture, out int number) ? number : int.MaxValue;
+            return int.TryParse(data.AssemblySequenceNumber, out int number) ? number : int.MaxValue;
         }
     }
 }

@@ -40,11 +40,6 @@ namespace RbmCommon.Models
         /// </summary>
         public static RbimMaterial GetRbimMaterial(string rbimMaterialParameterValue)
         {
-            if (rbimMaterialParameterValue == null)
-            {
-                return null;
-            }
-
             return MaterialsByName.TryGetValue(rbimMaterialParameterValue, out RbimMaterial material) ? material : null;
         }
 
@@ -53,7 +48,7 @@ namespace RbmCommon.Models
         /// </summary>
         public static List<RbimMaterial> GetMaterialsWithoutAdditionalHazards()
         {
-            return new List<RbimMaterial>(BaseMaterials);
+            return BaseMaterials;
         }
 
         private static Dictionary<string, RbimMaterial> CreateMaterialsByName()

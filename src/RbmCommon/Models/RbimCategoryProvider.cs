@@ -78,20 +78,13 @@ namespace RbmCommon.Models
         /// <summary>
         /// Builds the tree for a function: a single root item (the function, with '-' replaced by a
         /// space) whose children are the categories and whose grandchildren are the subcategories.
-        /// An unknown function gives an empty list. Call it on the UI thread.
+        /// Call it on the UI thread.
         /// </summary>
         public static IEnumerable GetTreeViewItems(string elementFunction)
         {
-            List<TreeViewItem> items = new List<TreeViewItem>();
-
-            if (elementFunction == null || !CategoriesByFunction.TryGetValue(elementFunction, out Dictionary<string, string[]> categories))
-            {
-                return items;
-            }
-
             TreeViewItem root = new TreeViewItem { Header = elementFunction.Replace('-', ' '), IsExpanded = true };
 
-            foreach (KeyValuePair<string, string[]> category in categories)
+            foreach (KeyValuePair<string, string[]> category in CategoriesByFunction[elementFunction])
             {
                 TreeViewItem categoryItem = new TreeViewItem { Header = category.Key };
 
@@ -103,8 +96,7 @@ namespace RbmCommon.Models
                 root.Items.Add(categoryItem);
             }
 
-            items.Add(root);
-            return items;
+            return new List<TreeViewItem> { root };
         }
     }
 }

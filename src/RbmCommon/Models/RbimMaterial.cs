@@ -60,22 +60,10 @@ namespace RbmCommon.Models
         {
             switch (hazardType)
             {
-                case HazardType.None:
-                    return "None";
-                case HazardType.Asbestos:
-                    return "Asbestos";
-                case HazardType.Radioaktivity:
-                    return "Radioactivity";
-                case HazardType.Mold:
-                    return "Mold";
                 case HazardType.OtherChemicals:
                     return "Other chemicals";
                 case HazardType.VapourRecover:
                     return "Vapour recover";
-                case HazardType.VapourDispense:
-                    return "Vapour dispense";
-                case HazardType.OtherDispatch:
-                    return "Other dispatch";
                 default:
                     return hazardType.ToString();
             }

@@ -60,25 +60,10 @@ namespace RbmCommon.Models
         public ReusePotentialIndicator ReusePotentialIndicator { get; }
 
         /// <summary>
-        /// Orders by SequenceNumber, then by ElementId; null comes first.
+        /// Orders by SequenceNumber, then by ElementId.
         /// </summary>
         public int Compare(ReusePotentialElement x, ReusePotentialElement y)
         {
-            if (ReferenceEquals(x, y))
-            {
-                return 0;
-            }
-
-            if (x == null)
-            {
-                return -1;
-            }
-
-            if (y == null)
-            {
-                return 1;
-            }
-
             int result = x.SequenceNumber.CompareTo(y.SequenceNumber);
             return result != 0 ? result : x.ElementId.CompareTo(y.ElementId);
         }

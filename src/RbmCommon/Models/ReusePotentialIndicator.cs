@@ -27,7 +27,7 @@ namespace RbmCommon.Models
 
         /// <summary>
         /// The mean of the indicators that hold a score (a value above 0 and at most 1), rounded to
-        /// one decimal (halves away from zero) and kept within 0.1 to 1.0. Indicators left at 0,
+        /// one decimal (halves away from zero) and at least 0.1. Indicators left at 0,
         /// NaN (R4 without connections) or 1000 (R2 when no rule matched) are left out; with none
         /// left the total is 0.1.
         /// </summary>
@@ -53,7 +53,7 @@ namespace RbmCommon.Models
                 }
 
                 double total = Math.Round(sum / count, 1, MidpointRounding.AwayFromZero);
-                return Math.Min(1.0, Math.Max(0.1, total));
+                return Math.Max(0.1, total);
             }
         }
     }

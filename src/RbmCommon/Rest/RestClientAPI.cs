@@ -123,8 +123,8 @@ namespace RbmCommon.Rest
                     {
                         status = response.StatusCode;
                         string text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
-                        JObject answer = text.TrimStart().StartsWith("{") ? JObject.Parse(text) : new JObject();
-                        errorMessage = response.IsSuccessStatusCode ? null : (string)answer["message"] ?? "The RBIM platform answered " + (int)status + " " + status + ".";
+                        JObject answer = JObject.Parse(text);
+                        errorMessage = response.IsSuccessStatusCode ? null : (string)answer["message"];
                         return answer;
                     }
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using RbmCommon.Helpers.Description;
 using RbmCommon.Models;
 
 namespace RbmDataExporter.Handlers
@@ -66,11 +67,9 @@ namespace RbmDataExporter.Handlers
         internal const double NodeSpacing = 90;
         internal const double MinRadius = 150;
         internal const double Margin = 160;
-        internal const string DefaultEdgeColor = "#808080";
 
         /// <summary>
-        /// Nodes in the order of data (an element listed twice is one node), then any connected
-        /// element that data does not list. Edges come from the entries whose
+        /// Nodes in the order of data, then any connected element that data does not list. Edges come from the entries whose
         /// DrawElementConnections is true; a pair of elements gets one edge. Labels are
         /// "id", the family and type, and the level when showLevelOfEachConnection is true.
         /// </summary>
@@ -78,17 +77,9 @@ namespace RbmDataExporter.Handlers
         {
             var graph = new ConnectionGraph();
             var nodes = new Dictionary<int, GraphNode>();
-            var entries = (data ?? Enumerable.Empty<ExportConnectionData>()).Where(x => x?.BasicInfo != null).ToList();
-
-            foreach (var entry in entries)
+            foreach (var entry in data)
             {
                 int id = entry.BasicInfo.ElementId;
-                if (nodes.TryGetValue(id, out GraphNode existing))
-                {
-                    existing.DrawConnections |= entry.DrawElementConnections;
-                    continue;
-                }
-
                 var node = new GraphNode
                 {
                     ElementId = id,
@@ -102,23 +93,20 @@ namespace RbmDataExporter.Handlers
 
             var drawnPairs = new HashSet<Tuple<int, int>>();
 
-            foreach (var entry in entries.Where(x => x.DrawElementConnections && x.Connections != null))
+            foreach (var entry in data.Where(x => x.DrawElementConnections))
             {
                 int fromId = entry.BasicInfo.ElementId;
 
                 foreach (var connection in entry.Connections.OrderBy(x => x.Key))
                 {
                     int toId = connection.Key;
-                    if (toId == fromId)
-                        continue;
-
                     var pair = Tuple.Create(Math.Min(fromId, toId), Math.Max(fromId, toId));
                     if (!drawnPairs.Add(pair))
                         continue;
 
                     if (!nodes.ContainsKey(toId))
                     {
-                        var node = new GraphNode { ElementId = toId, Label = toId.ToString(), DrawConnections = false };
+                        var node = new GraphNode { ElementId = toId, Label = toId.ToString() };
                         nodes.Add(toId, node);
                         graph.Nodes.Add(node);
                     }
@@ -129,9 +117,9 @@ namespace RbmDataExporter.Handlers
                         FromElementId = fromId,
                         ToElementId = toId,
                         ConnectionValue = connection.Value,
-                        Description = ExportExcelReport.GetConnectionDescription(subType),
+                        Description = SystemEnumDescription.GetSystemEnumDescription(subType),
                         IsHazardous = ExportExcelReport.IsHazardousConnection(subType),
-                        Color = GetColor(subType)
+                        Color = ConnectionSubTypesColors.ConnectionColorAsRGBString[subType.ToString()]
                     });
                 }
             }
@@ -139,18 +127,6 @@ namespace RbmDataExporter.Handlers
             PlaceOnCircle(graph);
 
             return graph;
-        }
-
-        /// <summary>
-        /// The colour of ConnectionSubTypesColors for the subtype, or grey when it has none.
-        /// </summary>
-        internal static string GetColor(ConnectionSubType subType)
-        {
-            var colors = ConnectionSubTypesColors.ConnectionColorAsRGBString;
-            if (colors != null && colors.TryGetValue(subType.ToString(), out string color) && !string.IsNullOrWhiteSpace(color))
-                return color;
-
-            return DefaultEdgeColor;
         }
 
         private static string GetLabel(ElementInfo info, bool showLevel)
@@ -178,7 +154,7 @@ namespace RbmDataExporter.Handlers
 
             for (int i = 0; i < count; i++)
             {
-                double angle = 2 * Math.PI * i / Math.Max(1, count) - Math.PI / 2;
+                double angle = 2 * Math.PI * i / count - Math.PI / 2;
                 graph.Nodes[i].X = centre + radius * Math.Cos(angle);
                 graph.Nodes[i].Y = centre + radius * Math.Sin(angle);
             }

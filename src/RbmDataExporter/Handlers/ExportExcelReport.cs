@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 
+using RbmCommon.Helpers.Description;
 using RbmCommon.Models;
 
 using RbmDataExporter.Helpers;
@@ -16,15 +16,8 @@ namespace RbmDataExporter.Handlers
     /// </summary>
     public static class ExportExcelReport
     {
-        /// <summary>Template names: the files are &lt;templatesPath&gt;\&lt;name&gt;.xlsx.</summary>
-        internal const string ConnectionsPerElementTemplate = "ConnectionsPerElement";
-        internal const string MaterialsPerElementUnformattedTemplate = "MaterialsPerElementUnformatted";
-        internal const string HazardousElementsPerFunctionTemplate = "HazardousElementsPerFunction";
-        internal const string ReuseStrategiesTemplate = "ReuseStrategies";
-
         /// <summary>
-        /// The functions in the order of CommonRevitAPIMethods.GetElementFunction; other names sort
-        /// after them, and "Unknown" comes last.
+        /// The functions in the order of CommonRevitAPIMethods.GetElementFunction, "Unknown" last.
         /// </summary>
         internal static readonly string[] FunctionOrder =
         {
@@ -35,10 +28,10 @@ namespace RbmDataExporter.Handlers
             "Intermediary",
             "Multifunctional",
             "Vertical Communication",
-            "Equipment"
+            "Equipment",
+            "Unknown"
         };
 
-        internal const string UnknownFunction = "Unknown";
         internal const string NoLevel = "No level";
 
         private const string AreaHeader = "Area (m²)";
@@ -68,7 +61,7 @@ namespace RbmDataExporter.Handlers
         /// </summary>
         public static void ExportElementsPerFunctionUnformatted(string templatesPath, string filePath, ModelExport modelExport)
         {
-            ExportExcelFile(templatesPath, filePath, MaterialsPerElementUnformattedTemplate, modelExport);
+            ExcelSheetWriter.SaveFromTemplate(GetTemplateFilePath(templatesPath, "MaterialsPerElementUnformatted"), filePath, BuildElementsPerFunctionUnformatted(modelExport));
         }
 
         /// <summary>
@@ -81,12 +74,12 @@ namespace RbmDataExporter.Handlers
         }
 
         /// <summary>
-        /// "Connections per element": one row per connection of each element, read from
-        /// ElementConnectionsAsEnum, from the ConnectionsPerElement template.
+        /// "Connections per element": one row per connection of each element, from the
+        /// ConnectionsPerElement template.
         /// </summary>
         public static void ExportConnectionsPerElement(string templatesPath, string filePath, ModelExport modelExport)
         {
-            ExportExcelFile(templatesPath, filePath, ConnectionsPerElementTemplate, modelExport);
+            ExcelSheetWriter.SaveFromTemplate(GetTemplateFilePath(templatesPath, "ConnectionsPerElement"), filePath, BuildConnectionsPerElement(modelExport));
         }
 
         /// <summary>
@@ -96,7 +89,7 @@ namespace RbmDataExporter.Handlers
         /// </summary>
         public static void ExportHazardousElementsPerFunction(string templatesPath, string filePath, ModelExport modelExport)
         {
-            ExportExcelFile(templatesPath, filePath, HazardousElementsPerFunctionTemplate, modelExport);
+            ExcelSheetWriter.SaveFromTemplate(GetTemplateFilePath(templatesPath, "HazardousElementsPerFunction"), filePath, BuildHazardousElementsPerFunction(modelExport));
         }
 
         /// <summary>
@@ -110,14 +103,12 @@ namespace RbmDataExporter.Handlers
         }
 
         /// <summary>
-        /// Fills the template &lt;templatesPath&gt;\&lt;templateName&gt;.xlsx with the report of that
-        /// name and saves it at filePath. Known names: ReuseStrategies, ConnectionsPerElement,
-        /// MaterialsPerElementUnformatted, HazardousElementsPerFunction.
+        /// "Reuse strategies": fills the template &lt;templatesPath&gt;\&lt;templateName&gt;.xlsx (the
+        /// callers name ReuseStrategies) and saves it at filePath.
         /// </summary>
         public static void ExportExcelFile(string templatesPath, string filePath, string templateName, ModelExport modelExport)
         {
-            ReportTable table = BuildTemplateReport(templateName, modelExport);
-            ExcelSheetWriter.SaveFromTemplate(GetTemplateFilePath(templatesPath, templateName), filePath, table);
+            ExcelSheetWriter.SaveFromTemplate(GetTemplateFilePath(templatesPath, templateName), filePath, BuildReuseStrategies(modelExport));
         }
 
         /// <summary>
@@ -138,23 +129,6 @@ namespace RbmDataExporter.Handlers
             return templatesPath + "\\" + templateName + ".xlsx";
         }
 
-        internal static ReportTable BuildTemplateReport(string templateName, ModelExport modelExport)
-        {
-            switch (templateName)
-            {
-                case ReuseStrategiesTemplate:
-                    return BuildReuseStrategies(modelExport);
-                case ConnectionsPerElementTemplate:
-                    return BuildConnectionsPerElement(modelExport);
-                case MaterialsPerElementUnformattedTemplate:
-                    return BuildElementsPerFunctionUnformatted(modelExport);
-                case HazardousElementsPerFunctionTemplate:
-                    return BuildHazardousElementsPerFunction(modelExport);
-                default:
-                    throw new ArgumentException("Unknown report template: " + templateName, nameof(templateName));
-            }
-        }
-
         internal static ReportTable BuildElementsPerFunction(ModelExport modelExport)
         {
             var table = new ReportTable("Materials per element",
@@ -162,9 +136,9 @@ namespace RbmDataExporter.Handlers
                                         AreaHeader, VolumeHeader, TonnageHeader, CarbonFactorHeader, CarbonHeader,
                                         LifecycleHeader, "Condition", "Total RP");
 
-            var elements = GetElements(modelExport);
+            var elements = modelExport.Elements;
 
-            foreach (var group in GroupByFunction(elements, modelExport))
+            foreach (var group in GroupByFunction(elements))
             {
                 table.AddRow(ReportRowKind.Group, group.Key);
 
@@ -172,7 +146,7 @@ namespace RbmDataExporter.Handlers
                 {
                     table.AddRow(ReportRowKind.Data,
                                  element.ElementId, element.FamilyName, element.TypeName, element.Category, element.LevelName,
-                                 GetMaterialName(element, modelExport),
+                                 element.MaterialName,
                                  element.Area, element.Volume, element.MaterialTonnage, element.EmbodiedCarbon,
                                  GetCarbon(element), element.RemainingLifecycle, GetCondition(element), GetTotalRP(element));
                 }
@@ -194,13 +168,13 @@ namespace RbmDataExporter.Handlers
                                         LifecycleHeader, "Condition", "On-site reuse", "Disassembly typology", "Space", "Product",
                                         "Assembly sequence", "Total RP");
 
-            foreach (var group in GroupByFunction(GetElements(modelExport), modelExport))
+            foreach (var group in GroupByFunction(modelExport.Elements))
             {
                 foreach (var element in group)
                 {
                     table.AddRow(ReportRowKind.Data,
                                  group.Key, element.ElementId, element.FamilyName, element.TypeName, element.Category, element.LevelName,
-                                 GetMaterialName(element, modelExport),
+                                 element.MaterialName,
                                  element.Area, element.Volume, element.MaterialTonnage, element.ReusedMaterialTonnage,
                                  element.EmbodiedCarbon, element.ReusedCarbon, GetCarbon(element), GetReusedCarbon(element),
                                  element.RemainingLifecycle, GetCondition(element), element.OnSiteReuse,
@@ -218,18 +192,18 @@ namespace RbmDataExporter.Handlers
                                         "Level", "Material", "Element ID", "Family", "Type", "Category", "Function",
                                         VolumeHeader, TonnageHeader, CarbonHeader);
 
-            var elements = GetElements(modelExport);
+            var elements = modelExport.Elements;
 
             foreach (var level in GroupByLevel(elements))
             {
                 table.AddRow(ReportRowKind.Group, level.Key);
 
-                var levelElements = level.OrderBy(x => GetMaterialName(x, modelExport), StringComparer.OrdinalIgnoreCase).ToList();
+                var levelElements = level.OrderBy(x => x.MaterialName, StringComparer.OrdinalIgnoreCase).ToList();
                 foreach (var element in levelElements)
                 {
                     table.AddRow(ReportRowKind.Data,
-                                 level.Key, GetMaterialName(element, modelExport), element.ElementId, element.FamilyName,
-                                 element.TypeName, element.Category, GetFunction(element, modelExport),
+                                 level.Key, element.MaterialName, element.ElementId, element.FamilyName,
+                                 element.TypeName, element.Category, element.ElementFunction,
                                  element.Volume, element.MaterialTonnage, GetCarbon(element));
                 }
 
@@ -246,11 +220,11 @@ namespace RbmDataExporter.Handlers
             var table = new ReportTable("Totals per level and material",
                                         "Level", "Material", "Number of elements", VolumeHeader, TonnageHeader, CarbonHeader);
 
-            var elements = GetElements(modelExport);
+            var elements = modelExport.Elements;
 
             foreach (var level in GroupByLevel(elements))
             {
-                var materials = level.GroupBy(x => GetMaterialName(x, modelExport))
+                var materials = level.GroupBy(x => x.MaterialName)
                                      .OrderBy(x => x.Key, StringComparer.OrdinalIgnoreCase);
 
                 foreach (var material in materials)
@@ -278,16 +252,16 @@ namespace RbmDataExporter.Handlers
                                         "Element ID", "Family", "Type", "Material", "On-site reuse", "Total RP",
                                         TonnageHeader, ReusedTonnageHeader, CarbonFactorHeader, CarbonHeader, ReusedCarbonHeader);
 
-            var elements = GetElements(modelExport);
+            var elements = modelExport.Elements;
 
-            foreach (var group in GroupByFunction(elements, modelExport))
+            foreach (var group in GroupByFunction(elements))
             {
                 table.AddRow(ReportRowKind.Group, group.Key);
 
                 foreach (var element in group)
                 {
                     table.AddRow(ReportRowKind.Data,
-                                 element.ElementId, element.FamilyName, element.TypeName, GetMaterialName(element, modelExport),
+                                 element.ElementId, element.FamilyName, element.TypeName, element.MaterialName,
                                  element.OnSiteReuse, GetTotalRP(element),
                                  element.MaterialTonnage, element.ReusedMaterialTonnage, element.EmbodiedCarbon,
                                  GetCarbon(element), GetReusedCarbon(element));
@@ -309,10 +283,10 @@ namespace RbmDataExporter.Handlers
                                         "Element ID", "Assembly sequence", "Family", "Type", "Function", "Level",
                                         "Number of connections", "Connected element ID", "Connection type", "Hazardous connection");
 
-            foreach (var element in GetElements(modelExport))
+            foreach (var element in modelExport.Elements)
             {
                 var connections = GetConnections(element);
-                string function = GetFunction(element, modelExport);
+                string function = element.ElementFunction;
 
                 if (connections.Count == 0)
                 {
@@ -327,7 +301,7 @@ namespace RbmDataExporter.Handlers
                     table.AddRow(ReportRowKind.Data,
                                  element.ElementId, element.AssemblySequenceNumber, element.FamilyName, element.TypeName,
                                  function, element.LevelName, connections.Count,
-                                 connection.Key, GetConnectionDescription(connection.Value), IsHazardousConnection(connection.Value));
+                                 connection.Key, SystemEnumDescription.GetSystemEnumDescription(connection.Value), IsHazardousConnection(connection.Value));
                 }
             }
 
@@ -340,7 +314,7 @@ namespace RbmDataExporter.Handlers
                                         "Function", "Element ID", "Family", "Type", "Category", "Level", "Material",
                                         "Hazard", "Hazardous connections");
 
-            foreach (var group in GroupByFunction(GetElements(modelExport), modelExport))
+            foreach (var group in GroupByFunction(modelExport.Elements))
             {
                 foreach (var element in group)
                 {
@@ -348,15 +322,15 @@ namespace RbmDataExporter.Handlers
 
                     var hazards = new List<string>();
                     if (element.HasHazardousMaterial)
-                        hazards.Add(element.Material?.GetMaterialHazardTypeString() ?? "Material");
+                        hazards.Add(element.Material.GetMaterialHazardTypeString());
                     if (hazardousConnections.Count != 0)
                         hazards.Add("Connection");
 
                     table.AddRow(ReportRowKind.Data,
                                  group.Key, element.ElementId, element.FamilyName, element.TypeName, element.Category,
-                                 element.LevelName, GetMaterialName(element, modelExport),
+                                 element.LevelName, element.MaterialName,
                                  string.Join(", ", hazards),
-                                 string.Join("; ", hazardousConnections.Select(x => x.Key + " (" + GetConnectionDescription(x.Value) + ")")));
+                                 string.Join("; ", hazardousConnections.Select(x => x.Key + " (" + SystemEnumDescription.GetSystemEnumDescription(x.Value) + ")")));
                 }
             }
 
@@ -370,12 +344,12 @@ namespace RbmDataExporter.Handlers
                                         "Material", "Condition", LifecycleHeader, "On-site reuse", "Disassembly typology",
                                         "Total RP", "Reuse strategy");
 
-            foreach (var element in GetElements(modelExport))
+            foreach (var element in modelExport.Elements)
             {
                 table.AddRow(ReportRowKind.Data,
-                             element.ElementId, element.AssemblySequenceNumber, GetFunction(element, modelExport),
+                             element.ElementId, element.AssemblySequenceNumber, element.ElementFunction,
                              element.FamilyName, element.TypeName, element.Category, element.LevelName,
-                             GetMaterialName(element, modelExport), GetCondition(element), element.RemainingLifecycle,
+                             element.MaterialName, GetCondition(element), element.RemainingLifecycle,
                              element.OnSiteReuse, GetTypologyText(element.DisassemblyTypology), GetTotalRP(element),
                              element.RecoveringLCOption);
             }
@@ -389,13 +363,12 @@ namespace RbmDataExporter.Handlers
                                         "Element ID", "Assembly sequence", "Family and type", "Function",
                                         "RP1", "RP2", "RP3", "RP4", "RP5", "RP6", "RP7", "RP8", "Total RP");
 
-            foreach (var element in reusePotentialElements ?? Enumerable.Empty<ReusePotentialElement>())
+            foreach (var element in reusePotentialElements)
             {
                 var indicator = element.ReusePotentialIndicator;
 
                 table.AddRow(ReportRowKind.Data,
-                             element.ElementId, element.SequenceNumber, element.ElementBasicInfo?.FamilyTypeName,
-                             string.IsNullOrWhiteSpace(element.ElementFunction) ? UnknownFunction : element.ElementFunction,
+                             element.ElementId, element.SequenceNumber, element.ElementBasicInfo.FamilyTypeName, element.ElementFunction,
                              GetIndicator(indicator.R1), GetIndicator(indicator.R2), GetIndicator(indicator.R3), GetIndicator(indicator.R4),
                              GetIndicator(indicator.R5), GetIndicator(indicator.R6), GetIndicator(indicator.R7), GetIndicator(indicator.R8),
                              indicator.TotalRPScore);
@@ -408,65 +381,13 @@ namespace RbmDataExporter.Handlers
 
         #region Helpers
 
-        private static List<ElementReportData> GetElements(ModelExport modelExport)
-        {
-            if (modelExport is null)
-                throw new ArgumentNullException(nameof(modelExport));
-
-            return modelExport.Elements ?? new List<ElementReportData>();
-        }
-
         /// <summary>
-        /// The element's function, or the function of its type when the element has none.
+        /// Groups in FunctionOrder; the elements keep their order inside a group.
         /// </summary>
-        internal static string GetFunction(ElementReportData element, ModelExport modelExport)
+        internal static IEnumerable<IGrouping<string, ElementReportData>> GroupByFunction(IEnumerable<ElementReportData> elements)
         {
-            if (!string.IsNullOrWhiteSpace(element.ElementFunction))
-                return element.ElementFunction;
-
-            if (modelExport.TypeFunctionLookup != null
-                && modelExport.TypeFunctionLookup.TryGetValue(element.TypeId, out string function)
-                && !string.IsNullOrWhiteSpace(function))
-                return function;
-
-            return UnknownFunction;
-        }
-
-        /// <summary>
-        /// The element's material name, or the name of its type's material when the element has
-        /// none.
-        /// </summary>
-        internal static string GetMaterialName(ElementReportData element, ModelExport modelExport)
-        {
-            if (!string.IsNullOrWhiteSpace(element.MaterialName))
-                return element.MaterialName;
-
-            if (modelExport.TypeMaterialLookup != null
-                && modelExport.TypeMaterialLookup.TryGetValue(element.TypeId, out RbimMaterial material)
-                && material != null)
-                return material.Name;
-
-            return string.Empty;
-        }
-
-        /// <summary>
-        /// Groups in FunctionOrder, then other names alphabetically, then "Unknown"; the elements keep
-        /// their order inside a group.
-        /// </summary>
-        internal static IEnumerable<IGrouping<string, ElementReportData>> GroupByFunction(IEnumerable<ElementReportData> elements, ModelExport modelExport)
-        {
-            return elements.GroupBy(x => GetFunction(x, modelExport))
-                           .OrderBy(x => GetFunctionRank(x.Key))
-                           .ThenBy(x => x.Key, StringComparer.OrdinalIgnoreCase);
-        }
-
-        internal static int GetFunctionRank(string function)
-        {
-            if (function == UnknownFunction)
-                return FunctionOrder.Length + 1;
-
-            int index = Array.IndexOf(FunctionOrder, function);
-            return index < 0 ? FunctionOrder.Length : index;
+            return elements.GroupBy(x => x.ElementFunction)
+                           .OrderBy(x => Array.IndexOf(FunctionOrder, x.Key));
         }
 
         /// <summary>
@@ -479,21 +400,12 @@ namespace RbmDataExporter.Handlers
         }
 
         /// <summary>
-        /// Connections read from ElementConnectionsAsEnum, or from ElementConnections when the caller
-        /// did not fill it (it is empty then), ordered by the connected element's id.
+        /// The element's connections, ordered by the connected element's id.
         /// </summary>
         internal static List<KeyValuePair<int, ConnectionSubType>> GetConnections(ElementReportData element)
         {
-            IEnumerable<KeyValuePair<int, ConnectionSubType>> connections;
-
-            if (element.ElementConnectionsAsEnum != null && element.ElementConnectionsAsEnum.Count != 0)
-                connections = element.ElementConnectionsAsEnum;
-            else if (element.ElementConnections != null)
-                connections = element.ElementConnections.Select(x => new KeyValuePair<int, ConnectionSubType>(x.Key, (ConnectionSubType)x.Value));
-            else
-                connections = Enumerable.Empty<KeyValuePair<int, ConnectionSubType>>();
-
-            return connections.OrderBy(x => x.Key).ToList();
+            return element.ElementConnections.OrderBy(x => x.Key)
+                          .Select(x => new KeyValuePair<int, ConnectionSubType>(x.Key, (ConnectionSubType)x.Value)).ToList();
         }
 
         /// <summary>
@@ -502,19 +414,6 @@ namespace RbmDataExporter.Handlers
         internal static bool IsHazardousConnection(ConnectionSubType connectionSubType)
         {
             return (int)connectionSubType >= 250;
-        }
-
-        /// <summary>
-        /// The [Description] text of the subtype, or its name, or its number when it is not a member.
-        /// </summary>
-        internal static string GetConnectionDescription(ConnectionSubType connectionSubType)
-        {
-            var field = typeof(ConnectionSubType).GetField(connectionSubType.ToString());
-            var description = field?.GetCustomAttributes(typeof(DescriptionAttribute), false)
-                                   .OfType<DescriptionAttribute>()
-                                   .FirstOrDefault();
-
-            return description?.Description ?? connectionSubType.ToString();
         }
 
         /// <summary>
@@ -561,10 +460,7 @@ namespace RbmDataExporter.Handlers
         /// </summary>
         private static string GetTypologyText(DisassemblyTypology typology)
         {
-            if (ElementDisassemblyTypologyProvider.DisassemblyTypologyMapping.TryGetValue(typology, out string text))
-                return text;
-
-            return typology == DisassemblyTypology.Invalid ? "Not defined" : typology.ToString();
+            return ElementDisassemblyTypologyProvider.DisassemblyTypologyMapping.TryGetValue(typology, out string text) ? text : "Not defined";
         }
 
         private static object[] QuantityTotalsRow(string label, List<ElementReportData> elements)

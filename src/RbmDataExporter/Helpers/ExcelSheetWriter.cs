@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 
 using ClosedXML.Excel;
 
@@ -43,9 +42,6 @@ namespace RbmDataExporter.Helpers
         /// </summary>
         internal static void SaveFromTemplate(string templateFilePath, string filePath, ReportTable table)
         {
-            if (!File.Exists(templateFilePath))
-                throw new FileNotFoundException("The Excel template was not found: " + templateFilePath, templateFilePath);
-
             using (var workbook = new XLWorkbook(templateFilePath))
             {
                 WriteTable(workbook.Worksheet(1), table);
@@ -78,7 +74,7 @@ namespace RbmDataExporter.Helpers
             int rowNumber = 2;
             foreach (var row in table.Rows)
             {
-                for (int column = 0; column < row.Cells.Length && column < columnCount; column++)
+                for (int column = 0; column < row.Cells.Length; column++)
                 {
                     var cell = sheet.Cell(rowNumber, column + 1);
                     SetCellValue(cell, row.Cells[column]);
@@ -102,8 +98,8 @@ namespace RbmDataExporter.Helpers
         }
 
         /// <summary>
-        /// Numbers stay numbers (doubles shown with two decimals), bools become "Yes"/"No", NaN and
-        /// infinities become "n/a", null leaves the cell empty and anything else is written as text.
+        /// Numbers stay numbers (doubles shown with two decimals), bools become "Yes"/"No" and null
+        /// leaves the cell empty.
         /// </summary>
         internal static void SetCellValue(IXLCell cell, object value)
         {
@@ -117,18 +113,12 @@ namespace RbmDataExporter.Helpers
                 case int number:
                     cell.Value = (double)number;
                     break;
-                case double number when double.IsNaN(number) || double.IsInfinity(number):
-                    cell.Value = "n/a";
-                    break;
                 case double number:
                     cell.Value = number;
                     cell.Style.NumberFormat.Format = DecimalFormat;
                     break;
                 case bool flag:
                     cell.Value = flag ? "Yes" : "No";
-                    break;
-                default:
-                    cell.Value = value.ToString();
                     break;
             }
         }

@@ -19,32 +19,19 @@ namespace RbmDataExporter.Helpers
                 Title = "Save Excel report",
                 Filter = "Excel workbook (*.xlsx)|*.xlsx",
                 DefaultExt = ".xlsx",
-                AddExtension = true,
-                OverwritePrompt = true,
                 FileName = defaultFileName
             };
         }
 
         /// <summary>
-        /// Lets the user pick a folder, with the window of ownerHandle as owner (none for
-        /// IntPtr.Zero). Returns the folder, or null when the user cancels.
+        /// Lets the user pick a folder, with the window of ownerHandle as owner. Returns the folder,
+        /// or null when the user cancels.
         /// </summary>
         public static string GetDirectoryPicker(IntPtr ownerHandle)
         {
-            using (var dialog = new FolderBrowserDialog
+            using (var dialog = new FolderBrowserDialog { Description = "Select the folder for the Excel reports" })
             {
-                Description = "Select the folder for the Excel reports",
-                ShowNewFolderButton = true
-            })
-            {
-                DialogResult result = ownerHandle == IntPtr.Zero
-                    ? dialog.ShowDialog()
-                    : dialog.ShowDialog(new OwnerWindow(ownerHandle));
-
-                if (result != DialogResult.OK || string.IsNullOrWhiteSpace(dialog.SelectedPath))
-                    return null;
-
-                return dialog.SelectedPath;
+                return dialog.ShowDialog(new OwnerWindow(ownerHandle)) == DialogResult.OK ? dialog.SelectedPath : null;
             }
         }
 

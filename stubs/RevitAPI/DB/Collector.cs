@@ -80,13 +80,6 @@ namespace Autodesk.Revit.DB
             return this;
         }
 
-        public FilteredElementCollector Excluding(ICollection<ElementId> idsToExclude)
-        {
-            var excluded = new HashSet<int>(idsToExclude.Select(x => x.IntegerValue));
-            conditions.Add(x => !excluded.Contains(x.Id.IntegerValue));
-            return this;
-        }
-
         public IList<Element> ToElements()
         {
             return Collect().ToList();
@@ -148,11 +141,6 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>True when the element passes the filter.</summary>
-        public bool PassesFilter(Element element)
-        {
-            return Passes(element);
-        }
-
         internal abstract bool Passes(Element element);
 
         public void Dispose()
@@ -207,11 +195,6 @@ namespace Autodesk.Revit.DB
         public LogicalAndFilter(IList<ElementFilter> filters)
         {
             this.filters = filters?.ToList() ?? throw new ArgumentNullException(nameof(filters));
-        }
-
-        public LogicalAndFilter(ElementFilter filter1, ElementFilter filter2)
-            : this(new List<ElementFilter> { filter1, filter2 })
-        {
         }
 
         internal override bool Passes(Element element)
@@ -326,7 +309,7 @@ namespace Autodesk.Revit.DB
             Parameter = parameter ?? throw new ArgumentNullException(nameof(parameter));
         }
 
-        public ElementId Parameter { get; }
+        internal ElementId Parameter { get; }
 
         internal override Parameter GetParameter(Element element)
         {
@@ -377,11 +360,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly Outline outline;
         private readonly double tolerance;
-
-        public BoundingBoxIntersectsFilter(Outline outline)
-            : this(outline, 0)
-        {
-        }
 
         public BoundingBoxIntersectsFilter(Outline outline, double tolerance)
         {

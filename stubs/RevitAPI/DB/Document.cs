@@ -27,17 +27,15 @@ namespace Autodesk.Revit.DB
         /// every document gets a solid fill pattern ("&lt;Solid fill&gt;") and an active 3D view
         /// ("{3D}"), as Revit's templates do.
         /// </summary>
-        public Document(string title = "Project1", string pathName = "", bool isFamilyDocument = false, Autodesk.Revit.ApplicationServices.Application application = null)
+        public Document(bool isFamilyDocument = false, Autodesk.Revit.ApplicationServices.Application application = null)
         {
-            Title = title;
-            PathName = pathName ?? string.Empty;
             IsFamilyDocument = isFamilyDocument;
             Application = application ?? new Autodesk.Revit.ApplicationServices.Application();
             ParameterBindings = new BindingMap();
             Selection = new List<ElementId>();
             if (isFamilyDocument)
             {
-                FamilyManager = new FamilyManager(this);
+                FamilyManager = new FamilyManager();
             }
             else
             {
@@ -52,16 +50,10 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>The document's title (stand-in: given at creation).</summary>
-        public string Title { get; }
-
-        /// <summary>The document's file path (stand-in: given at creation, empty when unsaved).</summary>
-        public string PathName { get; }
-
         public bool IsFamilyDocument { get; }
 
-        /// <summary>Getter as in Revit; the setter is stand-in only.</summary>
-        public bool IsWorkshared { get; set; }
+        /// <summary>Always false in the stand-in.</summary>
+        public bool IsWorkshared { get; }
 
         public Autodesk.Revit.ApplicationServices.Application Application { get; }
 
@@ -77,7 +69,7 @@ namespace Autodesk.Revit.DB
         public FamilyManager FamilyManager { get; }
 
         /// <summary>True while a Transaction is open on this document.</summary>
-        public bool IsModifiable => OpenTransaction != null;
+        internal bool IsModifiable => OpenTransaction != null;
 
         /// <summary>Returns the element with this id, or null for an unknown or null id.</summary>
         public Element GetElement(ElementId id)
@@ -127,7 +119,7 @@ namespace Autodesk.Revit.DB
 
         /// <summary>
         /// Stand-in only: copies an element under a new id, with its category, type, level, box,
-        /// parameters, materials and extensible-storage entities (entities unchanged, so their stored
+        /// parameters and extensible-storage entities (entities unchanged, so their stored
         /// ElementId still names the original). Undone by a roll-back when a transaction is open.
         /// </summary>
         public Element CopyElement(ElementId elementId)
@@ -151,7 +143,7 @@ namespace Autodesk.Revit.DB
         /// </summary>
         public SharedParameterElement AddSharedParameter(Guid guid, string name, StorageType storageType, bool isTypeParameter, bool bind = true)
         {
-            var sharedParameter = new SharedParameterElement(this, guid, name, storageType);
+            var sharedParameter = new SharedParameterElement(this, guid, name);
             if (bind)
             {
                 Binding binding = isTypeParameter ? (Binding)new TypeBinding(new CategorySet()) : new InstanceBinding(new CategorySet());
@@ -194,11 +186,6 @@ namespace Autodesk.Revit.DB
             elements.Remove(id.IntegerValue);
         }
 
-        internal bool Contains(ElementId id)
-        {
-            return id is not null && elements.ContainsKey(id.IntegerValue);
-        }
-
         internal int UndoLogCount => undoLog.Count;
 
         /// <summary>Throws when no transaction is open, as Revit does for model changes.</summary>
@@ -215,6 +202,23 @@ namespace Autodesk.Revit.DB
         {
             EnsureModifiable();
             undoLog.Add(undo);
+        }
+
+        /// <summary>Records how to restore map[key] (its value or its absence); throws when no transaction is open.</summary>
+        internal void RecordEntryChange<TKey, TValue>(IDictionary<TKey, TValue> map, TKey key)
+        {
+            bool had = map.TryGetValue(key, out TValue previous);
+            RecordChange(() =>
+            {
+                if (had)
+                {
+                    map[key] = previous;
+                }
+                else
+                {
+                    map.Remove(key);
+                }
+            });
         }
 
         /// <summary>Records how to undo a stand-in construction change when a transaction is open.</summary>

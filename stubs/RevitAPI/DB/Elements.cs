@@ -23,11 +23,6 @@ namespace Autodesk.Revit.DB
             IntegerValue = (int)parameterId;
         }
 
-        public ElementId(BuiltInCategory categoryId)
-        {
-            IntegerValue = (int)categoryId;
-        }
-
         public int IntegerValue { get; }
 
         public static ElementId InvalidElementId => new ElementId(-1);
@@ -86,20 +81,14 @@ namespace Autodesk.Revit.DB
         private readonly string name;
 
         /// <summary>
-        /// Stand-in only: creates a plain element (a wall, floor, material...) and adds it to the
-        /// document. <paramref name="box"/> is its axis-aligned geometry (null: no geometry).
+        /// Creates an element (category null: none) and adds it to the document.
+        /// <paramref name="box"/> is its axis-aligned geometry (null: no geometry).
         /// </summary>
-        public Element(Document document, BuiltInCategory category, ElementType type = null, Level level = null, BoundingBoxXYZ box = null, string name = null)
-            : this(document, document?.GetCategory(category), type, level, box, name)
-        {
-        }
-
-        /// <summary>Stand-in only: as above with a custom Category (or null for none).</summary>
-        public Element(Document document, Category category, ElementType type = null, Level level = null, BoundingBoxXYZ box = null, string name = null)
+        internal Element(Document document, BuiltInCategory? category, ElementType type = null, Level level = null, BoundingBoxXYZ box = null, string name = null)
         {
             Document = document ?? throw new ArgumentNullException(nameof(document));
             Id = new ElementId(document.NewId());
-            Category = category;
+            Category = category is null ? null : document.GetCategory(category.Value);
             TypeId = type?.Id ?? ElementId.InvalidElementId;
             LevelId = level?.Id ?? ElementId.InvalidElementId;
             this.name = name;
@@ -241,18 +230,7 @@ namespace Autodesk.Revit.DB
                 throw new ArgumentException("The entity is not valid.", nameof(entity));
             }
             Guid guid = entity.Schema.GUID;
-            bool had = entities.TryGetValue(guid, out Entity previous);
-            Document.RecordChange(() =>
-            {
-                if (had)
-                {
-                    entities[guid] = previous;
-                }
-                else
-                {
-                    entities.Remove(guid);
-                }
-            });
+            Document.RecordEntryChange(entities, guid);
             entities[guid] = entity.Copy();
         }
 
@@ -265,12 +243,12 @@ namespace Autodesk.Revit.DB
             }
             Guid guid = schema.GUID;
             Document.EnsureModifiable();
-            if (!entities.TryGetValue(guid, out Entity previous))
+            if (!entities.ContainsKey(guid))
             {
                 return false;
             }
+            Document.RecordEntryChange(entities, guid);
             entities.Remove(guid);
-            Document.RecordChange(() => entities[guid] = previous);
             return true;
         }
 
@@ -291,12 +269,6 @@ namespace Autodesk.Revit.DB
         public Parameter AddParameter(BuiltInParameter parameterId, StorageType storageType, object value = null)
         {
             return AddParameter(new Parameter(this, new InternalDefinition(parameterId.ToString()), storageType, null, parameterId, false), value);
-        }
-
-        /// <summary>Stand-in only: adds a plain named parameter (found by LookupParameter) with an optional initial value.</summary>
-        public Parameter AddParameter(string name, StorageType storageType, object value = null)
-        {
-            return AddParameter(new Parameter(this, new InternalDefinition(name), storageType, null, null, false), value);
         }
 
         /// <summary>Stand-in only: gives the element a material with its area (ft²) and volume (ft³).</summary>
@@ -487,7 +459,7 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Stand-in only: creates a family with that name.</summary>
         public Family(Document document, string name)
-            : base(document, (Category)null, null, null, null, name)
+            : base(document, null, null, null, null, name)
         {
         }
 
@@ -498,7 +470,7 @@ namespace Autodesk.Revit.DB
             {
                 if (familyDocument is null)
                 {
-                    familyDocument = new Document(Name, Name + ".rfa", true, Document.Application);
+                    familyDocument = new Document(true, Document.Application);
                 }
                 return familyDocument;
             }
@@ -531,10 +503,10 @@ namespace Autodesk.Revit.DB
         private readonly FillPattern fillPattern;
 
         /// <summary>Stand-in only: creates a fill pattern element (documents already hold a solid one).</summary>
-        public FillPatternElement(Document document, string name, bool isSolidFill)
-            : base(document, (Category)null, null, null, null, name)
+        internal FillPatternElement(Document document, string name, bool isSolidFill)
+            : base(document, null, null, null, null, name)
         {
-            fillPattern = new FillPattern(name, isSolidFill);
+            fillPattern = new FillPattern(isSolidFill);
         }
 
         public FillPattern GetFillPattern()
@@ -545,13 +517,10 @@ namespace Autodesk.Revit.DB
 
     public class FillPattern
     {
-        internal FillPattern(string name, bool isSolidFill)
+        internal FillPattern(bool isSolidFill)
         {
-            Name = name;
             IsSolidFill = isSolidFill;
         }
-
-        public string Name { get; }
 
         public bool IsSolidFill { get; }
     }
@@ -560,28 +529,18 @@ namespace Autodesk.Revit.DB
     public class Category
     {
         /// <summary>
-        /// Stand-in only: a category with the usual kind: Model with subcategories for most;
+        /// A category with the usual kind: Model with subcategories for most;
         /// Model without subcategories for roof soffits, fascias and gutters; Annotation for levels,
-        /// lines, cameras, viewers, path of travel and views; Internal for project information and
-        /// materials.
+        /// lines, cameras, viewers, path of travel and views; Internal for project information.
         /// </summary>
-        public Category(BuiltInCategory builtInCategory)
-            : this(builtInCategory, DefaultCategoryType(builtInCategory), DefaultCanAddSubcategory(builtInCategory))
+        internal Category(BuiltInCategory builtInCategory)
         {
-        }
-
-        /// <summary>Stand-in only: a category with an explicit kind.</summary>
-        public Category(BuiltInCategory builtInCategory, CategoryType categoryType, bool canAddSubcategory)
-        {
-            Id = new ElementId(builtInCategory);
-            Name = builtInCategory.ToString().StartsWith("OST_") ? builtInCategory.ToString().Substring(4) : builtInCategory.ToString();
-            CategoryType = categoryType;
-            CanAddSubcategory = canAddSubcategory;
+            Id = new ElementId((int)builtInCategory);
+            CategoryType = DefaultCategoryType(builtInCategory);
+            CanAddSubcategory = DefaultCanAddSubcategory(builtInCategory);
         }
 
         public ElementId Id { get; }
-
-        public string Name { get; }
 
         public CategoryType CategoryType { get; }
 
@@ -600,7 +559,6 @@ namespace Autodesk.Revit.DB
                 case BuiltInCategory.OST_Views:
                     return CategoryType.Annotation;
                 case BuiltInCategory.OST_ProjectInformation:
-                case BuiltInCategory.OST_Materials:
                     return CategoryType.Internal;
                 default:
                     return CategoryType.Model;
@@ -623,11 +581,9 @@ namespace Autodesk.Revit.DB
 
     public enum CategoryType
     {
-        Invalid = 0,
         Model = 1,
         Annotation = 2,
         Internal = 3,
-        AnalyticalModel = 4,
     }
 
     /// <summary>
@@ -636,7 +592,6 @@ namespace Autodesk.Revit.DB
     /// </summary>
     public enum BuiltInCategory
     {
-        INVALID = -1,
         OST_HVAC_Zones = -2008107,
         OST_CurtainWallPanels = -2000170,
         OST_CurtainWallMullions = -2000171,
@@ -655,47 +610,15 @@ namespace Autodesk.Revit.DB
 
         // Stand-in only values (not Revit's numbers): categories for test models.
         OST_Walls = -2900001,
-        OST_Roofs = -2900002,
         OST_StructuralColumns = -2900003,
-        OST_StructuralFraming = -2900004,
-        OST_StructuralFoundation = -2900005,
-        OST_Doors = -2900006,
-        OST_Windows = -2900007,
-        OST_Stairs = -2900008,
-        OST_GenericModel = -2900009,
         OST_PipeCurves = -2900010,
-        OST_DuctCurves = -2900011,
-        OST_PipeFitting = -2900012,
-        OST_DuctFitting = -2900013,
-        OST_MechanicalEquipment = -2900014,
         OST_ProjectInformation = -2900015,
-        OST_Materials = -2900016,
         OST_Views = -2900017,
     }
 
     /// <summary>The set of elements passed to IExternalCommand.Execute.</summary>
-    public class ElementSet : IEnumerable
+    public class ElementSet
     {
-        private readonly List<Element> elements = new List<Element>();
-
-        public int Size => elements.Count;
-
-        public bool IsEmpty => elements.Count == 0;
-
-        public bool Insert(Element element)
-        {
-            if (elements.Contains(element))
-            {
-                return false;
-            }
-            elements.Add(element);
-            return true;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return elements.GetEnumerator();
-        }
     }
 
     public class MEPModel
@@ -711,19 +634,18 @@ namespace Autodesk.Revit.DB
     public class ConnectorManager
     {
         private readonly ConnectorSet connectors = new ConnectorSet();
+        private readonly Element owner;
 
         internal ConnectorManager(Element owner)
         {
-            Owner = owner;
+            this.owner = owner;
         }
-
-        public Element Owner { get; }
 
         public ConnectorSet Connectors => connectors;
 
         internal Connector Add()
         {
-            var connector = new Connector(this, connectors.Size);
+            var connector = new Connector(owner);
             connectors.Insert(connector);
             return connector;
         }
@@ -734,26 +656,12 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Connector> connectors = new List<Connector>();
 
-        public int Size => connectors.Count;
-
-        public bool IsEmpty => connectors.Count == 0;
-
-        public bool Contains(Connector connector)
-        {
-            return connectors.Contains(connector);
-        }
-
         internal void Insert(Connector connector)
         {
             if (!connectors.Contains(connector))
             {
                 connectors.Add(connector);
             }
-        }
-
-        internal void Erase(Connector connector)
-        {
-            connectors.Remove(connector);
         }
 
         public IEnumerator GetEnumerator()
@@ -774,21 +682,14 @@ namespace Autodesk.Revit.DB
     {
         private readonly ConnectorSet allRefs = new ConnectorSet();
 
-        internal Connector(ConnectorManager connectorManager, int id)
+        internal Connector(Element owner)
         {
-            ConnectorManager = connectorManager;
-            Id = id;
+            Owner = owner;
         }
 
-        public int Id { get; }
-
-        public ConnectorManager ConnectorManager { get; }
-
-        public Element Owner => ConnectorManager.Owner;
+        public Element Owner { get; }
 
         public ConnectorSet AllRefs => allRefs;
-
-        public bool IsConnected => allRefs.Size > 0;
 
         /// <summary>Joins this connector to another one (both list each other in AllRefs).</summary>
         public void ConnectTo(Connector connector)
@@ -799,21 +700,6 @@ namespace Autodesk.Revit.DB
             }
             allRefs.Insert(connector);
             connector.allRefs.Insert(this);
-        }
-
-        public void DisconnectFrom(Connector connector)
-        {
-            if (connector is null)
-            {
-                throw new ArgumentNullException(nameof(connector));
-            }
-            allRefs.Erase(connector);
-            connector.allRefs.Erase(this);
-        }
-
-        public bool IsConnectedTo(Connector connector)
-        {
-            return allRefs.Contains(connector);
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Revit's API (RevitAPI.dll): extensible storage. Schemas are registered
 // process-wide (a static registry, as in Revit); entities are copied in and out of elements; map
-// fields are returned as fresh Dictionary copies. Access levels are recorded, not enforced.
+// fields are returned as fresh Dictionary copies. Access levels are not enforced.
 
 using System;
 using System.Collections;
@@ -19,25 +19,10 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         internal Schema(SchemaBuilder builder)
         {
             GUID = builder.Guid;
-            SchemaName = builder.SchemaName;
-            VendorId = builder.VendorId;
-            ApplicationGUID = builder.ApplicationGuid;
-            ReadAccessLevel = builder.ReadAccessLevel;
-            WriteAccessLevel = builder.WriteAccessLevel;
             fields = builder.FieldBuilders.Select(x => new Field(this, x)).ToList();
         }
 
         public Guid GUID { get; }
-
-        public string SchemaName { get; }
-
-        public string VendorId { get; }
-
-        public Guid ApplicationGUID { get; }
-
-        public AccessLevel ReadAccessLevel { get; }
-
-        public AccessLevel WriteAccessLevel { get; }
 
         /// <summary>The registered schema with this GUID, or null.</summary>
         public static Schema Lookup(Guid guid)
@@ -45,14 +30,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             lock (registry)
             {
                 return registry.TryGetValue(guid, out Schema schema) ? schema : null;
-            }
-        }
-
-        public static IList<Schema> ListSchemas()
-        {
-            lock (registry)
-            {
-                return registry.Values.ToList();
             }
         }
 
@@ -91,10 +68,10 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             {
                 foreach (Element element in document.AllElements)
                 {
-                    if (element.entities.TryGetValue(guid, out Entity previous))
+                    if (element.entities.ContainsKey(guid))
                     {
+                        document.RecordEntryChange(element.entities, guid);
                         element.entities.Remove(guid);
-                        document.RecordChange(() => element.entities[guid] = previous);
                     }
                 }
             }
@@ -106,7 +83,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return fields.FirstOrDefault(x => x.FieldName == fieldName);
         }
 
-        public IList<Field> ListFields()
+        internal IList<Field> ListFields()
         {
             return fields.ToList();
         }
@@ -139,45 +116,30 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         internal Guid Guid { get; }
 
-        internal string SchemaName { get; private set; }
-
-        internal string VendorId { get; private set; }
-
-        internal Guid ApplicationGuid { get; private set; }
-
-        internal AccessLevel ReadAccessLevel { get; private set; } = AccessLevel.Public;
-
-        internal AccessLevel WriteAccessLevel { get; private set; } = AccessLevel.Public;
-
         internal List<FieldBuilder> FieldBuilders { get; } = new List<FieldBuilder>();
 
         public SchemaBuilder SetReadAccessLevel(AccessLevel readAccessLevel)
         {
-            ReadAccessLevel = readAccessLevel;
             return this;
         }
 
         public SchemaBuilder SetWriteAccessLevel(AccessLevel writeAccessLevel)
         {
-            WriteAccessLevel = writeAccessLevel;
             return this;
         }
 
         public SchemaBuilder SetApplicationGUID(Guid applicationGUID)
         {
-            ApplicationGuid = applicationGUID;
             return this;
         }
 
         public SchemaBuilder SetVendorId(string vendorId)
         {
-            VendorId = vendorId;
             return this;
         }
 
         public SchemaBuilder SetSchemaName(string schemaName)
         {
-            SchemaName = schemaName;
             return this;
         }
 
@@ -234,30 +196,24 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         internal Type ValueType { get; }
 
-        internal string Documentation { get; private set; }
-
         public FieldBuilder SetDocumentation(string documentation)
         {
-            Documentation = documentation;
             return this;
         }
     }
 
     public class Field
     {
-        private readonly Schema schema;
-
         internal Field(Schema schema, FieldBuilder builder)
         {
-            this.schema = schema;
+            Schema = schema;
             FieldName = builder.FieldName;
             ContainerType = builder.ContainerType;
             KeyType = builder.KeyType;
             ValueType = builder.ValueType;
-            Documentation = builder.Documentation;
         }
 
-        public string FieldName { get; }
+        internal string FieldName { get; }
 
         public ContainerType ContainerType { get; }
 
@@ -266,9 +222,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public Type ValueType { get; }
 
-        public string Documentation { get; }
-
-        public Schema Schema => schema;
+        internal Schema Schema { get; }
     }
 
     /// <summary>
@@ -280,7 +234,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
-        public Entity()
+        internal Entity()
         {
         }
 
@@ -289,7 +243,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             Schema = schema ?? throw new ArgumentNullException(nameof(schema));
         }
 
-        public Schema Schema { get; }
+        internal Schema Schema { get; }
 
         public bool IsValid()
         {
@@ -387,7 +341,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     {
         Public = 1,
         Vendor = 2,
-        Application = 3,
     }
 
     public enum ContainerType

@@ -15,17 +15,14 @@ namespace Autodesk.Revit.DB
         private readonly List<FamilyType> types = new List<FamilyType>();
         private readonly List<FamilyParameter> parameters = new List<FamilyParameter>();
 
-        internal FamilyManager(Document document)
+        internal FamilyManager()
         {
-            Document = document;
         }
-
-        internal Document Document { get; }
 
         public FamilyTypeSet Types => new FamilyTypeSet(types);
 
-        /// <summary>Getter as in Revit; the setter selects one of the family's types.</summary>
-        public FamilyType CurrentType { get; set; }
+        /// <summary>The type made last by NewType.</summary>
+        public FamilyType CurrentType { get; private set; }
 
         public IList<FamilyParameter> GetParameters()
         {
@@ -53,29 +50,9 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>Sets the value of the parameter for the current type.</summary>
-        public void Set(FamilyParameter familyParameter, string value)
-        {
-            CurrentTypeOrThrow().SetValue(familyParameter, value);
-        }
-
-        public void Set(FamilyParameter familyParameter, int value)
-        {
-            CurrentTypeOrThrow().SetValue(familyParameter, value);
-        }
-
         public void Set(FamilyParameter familyParameter, double value)
         {
-            CurrentTypeOrThrow().SetValue(familyParameter, value);
-        }
-
-        public void Set(FamilyParameter familyParameter, ElementId value)
-        {
-            CurrentTypeOrThrow().SetValue(familyParameter, value);
-        }
-
-        private FamilyType CurrentTypeOrThrow()
-        {
-            return CurrentType ?? throw new InvalidOperationException("The family has no current type.");
+            (CurrentType ?? throw new InvalidOperationException("The family has no current type.")).SetValue(familyParameter, value);
         }
     }
 
@@ -90,8 +67,6 @@ namespace Autodesk.Revit.DB
         }
 
         public int Size => types.Count;
-
-        public bool IsEmpty => types.Count == 0;
 
         public IEnumerator GetEnumerator()
         {
@@ -140,20 +115,9 @@ namespace Autodesk.Revit.DB
             return familyParameter.StorageType == StorageType.ElementId && values.TryGetValue(familyParameter, out object value) ? (ElementId)value : ElementId.InvalidElementId;
         }
 
-        internal void SetValue(FamilyParameter familyParameter, object value)
+        internal void SetValue(FamilyParameter familyParameter, double value)
         {
-            if (familyParameter is null)
-            {
-                throw new ArgumentNullException(nameof(familyParameter));
-            }
-            if (value is null)
-            {
-                values.Remove(familyParameter);
-            }
-            else
-            {
-                values[familyParameter] = value;
-            }
+            values[familyParameter ?? throw new ArgumentNullException(nameof(familyParameter))] = value;
         }
     }
 
@@ -187,12 +151,7 @@ namespace Autodesk.Revit.DB
             TypeId = typeId ?? string.Empty;
         }
 
-        public string TypeId { get; }
-
-        public bool Empty()
-        {
-            return TypeId.Length == 0;
-        }
+        internal string TypeId { get; }
 
         public bool Equals(ForgeTypeId other)
         {
@@ -212,16 +171,6 @@ namespace Autodesk.Revit.DB
         public override string ToString()
         {
             return TypeId;
-        }
-
-        public static bool operator ==(ForgeTypeId left, ForgeTypeId right)
-        {
-            return left is null ? right is null : left.Equals(right);
-        }
-
-        public static bool operator !=(ForgeTypeId left, ForgeTypeId right)
-        {
-            return !(left == right);
         }
 
         /// <summary>The name part of the id: "autodesk.unit.unit:squareMeters-1.0.1" gives "squareMeters".</summary>
@@ -247,7 +196,7 @@ namespace Autodesk.Revit.DB
 
     public static class UnitTypeId
     {
-        public static ForgeTypeId General => new ForgeTypeId("autodesk.unit.unit:general-1.0.1");
+        internal static ForgeTypeId General => new ForgeTypeId("autodesk.unit.unit:general-1.0.1");
 
         public static ForgeTypeId Meters => new ForgeTypeId("autodesk.unit.unit:meters-1.0.1");
 

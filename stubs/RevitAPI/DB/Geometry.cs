@@ -12,11 +12,6 @@ namespace Autodesk.Revit.DB
     /// <summary>A point or vector in feet.</summary>
     public class XYZ
     {
-        public XYZ()
-            : this(0, 0, 0)
-        {
-        }
-
         public XYZ(double x, double y, double z)
         {
             X = x;
@@ -30,9 +25,7 @@ namespace Autodesk.Revit.DB
 
         public double Z { get; }
 
-        public double this[int idx] => idx == 0 ? X : idx == 1 ? Y : idx == 2 ? Z : throw new ArgumentOutOfRangeException(nameof(idx));
-
-        public static XYZ Zero => new XYZ(0, 0, 0);
+        internal static XYZ Zero => new XYZ(0, 0, 0);
 
         public static XYZ BasisX => new XYZ(1, 0, 0);
 
@@ -40,65 +33,10 @@ namespace Autodesk.Revit.DB
 
         public static XYZ BasisZ => new XYZ(0, 0, 1);
 
-        public XYZ Add(XYZ source)
+        internal XYZ Normalize()
         {
-            return new XYZ(X + source.X, Y + source.Y, Z + source.Z);
-        }
-
-        public XYZ Subtract(XYZ source)
-        {
-            return new XYZ(X - source.X, Y - source.Y, Z - source.Z);
-        }
-
-        public XYZ Multiply(double value)
-        {
-            return new XYZ(X * value, Y * value, Z * value);
-        }
-
-        public XYZ Divide(double value)
-        {
-            return new XYZ(X / value, Y / value, Z / value);
-        }
-
-        public XYZ Negate()
-        {
-            return new XYZ(-X, -Y, -Z);
-        }
-
-        public double DotProduct(XYZ source)
-        {
-            return X * source.X + Y * source.Y + Z * source.Z;
-        }
-
-        public XYZ CrossProduct(XYZ source)
-        {
-            return new XYZ(Y * source.Z - Z * source.Y, Z * source.X - X * source.Z, X * source.Y - Y * source.X);
-        }
-
-        public double GetLength()
-        {
-            return Math.Sqrt(X * X + Y * Y + Z * Z);
-        }
-
-        public XYZ Normalize()
-        {
-            double length = GetLength();
-            return length == 0 ? new XYZ(0, 0, 0) : Divide(length);
-        }
-
-        public double DistanceTo(XYZ source)
-        {
-            return Subtract(source).GetLength();
-        }
-
-        public bool IsAlmostEqualTo(XYZ source)
-        {
-            return IsAlmostEqualTo(source, 1e-9);
-        }
-
-        public bool IsAlmostEqualTo(XYZ source, double tolerance)
-        {
-            return Math.Abs(X - source.X) <= tolerance && Math.Abs(Y - source.Y) <= tolerance && Math.Abs(Z - source.Z) <= tolerance;
+            double length = Math.Sqrt(X * X + Y * Y + Z * Z);
+            return length == 0 ? new XYZ(0, 0, 0) : new XYZ(X / length, Y / length, Z / length);
         }
 
         public override string ToString()
@@ -106,34 +44,9 @@ namespace Autodesk.Revit.DB
             return string.Format(CultureInfo.InvariantCulture, "({0:0.000000000}, {1:0.000000000}, {2:0.000000000})", X, Y, Z);
         }
 
-        public static XYZ operator +(XYZ left, XYZ right)
-        {
-            return left.Add(right);
-        }
-
-        public static XYZ operator -(XYZ left, XYZ right)
-        {
-            return left.Subtract(right);
-        }
-
-        public static XYZ operator -(XYZ source)
-        {
-            return source.Negate();
-        }
-
         public static XYZ operator *(XYZ left, double value)
         {
-            return left.Multiply(value);
-        }
-
-        public static XYZ operator *(double value, XYZ right)
-        {
-            return right.Multiply(value);
-        }
-
-        public static XYZ operator /(XYZ left, double value)
-        {
-            return left.Divide(value);
+            return new XYZ(left.X * value, left.Y * value, left.Z * value);
         }
     }
 
@@ -145,32 +58,14 @@ namespace Autodesk.Revit.DB
             Origin = origin;
         }
 
-        public static Transform Identity => new Transform(XYZ.Zero);
+        internal static Transform Identity => new Transform(XYZ.Zero);
 
         public static Transform CreateTranslation(XYZ vector)
         {
             return new Transform(vector ?? throw new ArgumentNullException(nameof(vector)));
         }
 
-        public XYZ Origin { get; }
-
-        public XYZ BasisX => XYZ.BasisX;
-
-        public XYZ BasisY => XYZ.BasisY;
-
-        public XYZ BasisZ => XYZ.BasisZ;
-
-        public bool IsIdentity => Origin.X == 0 && Origin.Y == 0 && Origin.Z == 0;
-
-        public XYZ OfPoint(XYZ point)
-        {
-            return point + Origin;
-        }
-
-        public XYZ OfVector(XYZ vector)
-        {
-            return vector;
-        }
+        internal XYZ Origin { get; }
     }
 
     /// <summary>An axis-aligned box (its Transform is the identity).</summary>
@@ -180,16 +75,13 @@ namespace Autodesk.Revit.DB
         {
             Min = XYZ.Zero;
             Max = XYZ.Zero;
-            Transform = Transform.Identity;
         }
 
         public XYZ Min { get; set; }
 
         public XYZ Max { get; set; }
 
-        public Transform Transform { get; set; }
-
-        public bool Enabled { get; set; } = true;
+        public Transform Transform { get; set; } = Transform.Identity;
     }
 
     public class Outline
@@ -200,28 +92,20 @@ namespace Autodesk.Revit.DB
             MaximumPoint = maximumPoint ?? throw new ArgumentNullException(nameof(maximumPoint));
         }
 
-        public XYZ MinimumPoint { get; set; }
+        internal XYZ MinimumPoint { get; }
 
-        public XYZ MaximumPoint { get; set; }
+        internal XYZ MaximumPoint { get; }
     }
 
     /// <summary>Options for Element.get_Geometry (ignored by the stand-in).</summary>
     public class Options
     {
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Undefined;
-
-        public bool ComputeReferences { get; set; }
-
-        public bool IncludeNonVisibleObjects { get; set; }
-
-        public View View { get; set; }
     }
 
     public enum ViewDetailLevel
     {
         Undefined = 0,
-        Coarse = 1,
-        Medium = 2,
         Fine = 3,
     }
 
@@ -256,16 +140,13 @@ namespace Autodesk.Revit.DB
     /// <summary>An instance of symbol geometry (not produced by the stand-in's elements).</summary>
     public class GeometryInstance : GeometryObject
     {
-        private readonly GeometryElement instanceGeometry;
-
-        internal GeometryInstance(GeometryElement instanceGeometry)
+        private GeometryInstance()
         {
-            this.instanceGeometry = instanceGeometry;
         }
 
         public GeometryElement GetInstanceGeometry()
         {
-            return instanceGeometry;
+            return null;
         }
     }
 
@@ -315,8 +196,6 @@ namespace Autodesk.Revit.DB
         }
 
         public int Size { get; }
-
-        public bool IsEmpty => Size == 0;
     }
 
     public class EdgeArray
@@ -327,8 +206,6 @@ namespace Autodesk.Revit.DB
         }
 
         public int Size { get; }
-
-        public bool IsEmpty => Size == 0;
     }
 
     public abstract class Curve : GeometryObject
@@ -337,7 +214,7 @@ namespace Autodesk.Revit.DB
         {
         }
 
-        public abstract XYZ GetEndPoint(int index);
+        internal abstract XYZ GetEndPoint(int index);
     }
 
     public class Line : Curve
@@ -356,12 +233,10 @@ namespace Autodesk.Revit.DB
             return new Line(endpoint1 ?? throw new ArgumentNullException(nameof(endpoint1)), endpoint2 ?? throw new ArgumentNullException(nameof(endpoint2)));
         }
 
-        public override XYZ GetEndPoint(int index)
+        internal override XYZ GetEndPoint(int index)
         {
             return index == 0 ? start : index == 1 ? end : throw new ArgumentOutOfRangeException(nameof(index));
         }
-
-        public double Length => start.DistanceTo(end);
     }
 
     public class CurveLoop : IEnumerable<Curve>
@@ -432,7 +307,7 @@ namespace Autodesk.Revit.DB
                     points.Add(curve.GetEndPoint(1));
                 }
             }
-            points.AddRange(points.Select(x => x + offset).ToList());
+            points.AddRange(points.Select(x => new XYZ(x.X + offset.X, x.Y + offset.Y, x.Z + offset.Z)).ToList());
             return new Solid(new[] { Box.Bounds(points.Select(x => Box.FromPoints(x, x))) });
         }
     }
@@ -441,8 +316,7 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>
         /// Intersect is exact on the boxes. Union of solids that stay apart keeps both sets of boxes;
-        /// of solids that touch or overlap it is approximated by the box around both. Difference is
-        /// exact (the first solid's boxes cut into boxes).
+        /// of solids that touch or overlap it is approximated by the box around both.
         /// </summary>
         public static Solid ExecuteBooleanOperation(Solid solid0, Solid solid1, BooleanOperationsType booleanType)
         {
@@ -465,13 +339,6 @@ namespace Autodesk.Revit.DB
                         return new Solid(solid0.Boxes.Concat(solid1.Boxes));
                     }
                     return new Solid(new[] { Box.Bounds(solid0.Boxes.Concat(solid1.Boxes)) });
-                case BooleanOperationsType.Difference:
-                    IEnumerable<Box> pieces = solid0.Boxes;
-                    foreach (Box cutter in solid1.Boxes)
-                    {
-                        pieces = pieces.SelectMany(x => Box.Subtract(x, cutter)).ToList();
-                    }
-                    return new Solid(pieces);
                 default:
                     throw new ArgumentOutOfRangeException(nameof(booleanType));
             }
@@ -481,7 +348,6 @@ namespace Autodesk.Revit.DB
     public enum BooleanOperationsType
     {
         Union = 0,
-        Difference = 1,
         Intersect = 2,
     }
 
@@ -576,36 +442,6 @@ namespace Autodesk.Revit.DB
             return new Box(
                 Enumerable.Range(0, 3).Select(i => Math.Max(a.MinValues[i], b.MinValues[i])).ToArray(),
                 Enumerable.Range(0, 3).Select(i => Math.Min(a.MaxValues[i], b.MaxValues[i])).ToArray());
-        }
-
-        /// <summary>The parts of <paramref name="a"/> outside <paramref name="b"/>, as disjoint boxes.</summary>
-        internal static IEnumerable<Box> Subtract(Box a, Box b)
-        {
-            if (!Overlaps(a, b))
-            {
-                return new[] { a };
-            }
-            var pieces = new List<Box>();
-            double[] min = (double[])a.MinValues.Clone();
-            double[] max = (double[])a.MaxValues.Clone();
-            for (int axis = 0; axis < 3; axis++)
-            {
-                if (b.MinValues[axis] > min[axis])
-                {
-                    double[] pieceMax = (double[])max.Clone();
-                    pieceMax[axis] = b.MinValues[axis];
-                    pieces.Add(new Box((double[])min.Clone(), pieceMax));
-                    min[axis] = b.MinValues[axis];
-                }
-                if (b.MaxValues[axis] < max[axis])
-                {
-                    double[] pieceMin = (double[])min.Clone();
-                    pieceMin[axis] = b.MaxValues[axis];
-                    pieces.Add(new Box(pieceMin, (double[])max.Clone()));
-                    max[axis] = b.MaxValues[axis];
-                }
-            }
-            return pieces;
         }
     }
 }

@@ -2,7 +2,6 @@
 // parameter bindings. Members marked "stand-in only" do not exist in Revit.
 
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -27,15 +26,13 @@ namespace Autodesk.Revit.DB
             IsReadOnly = isReadOnly;
         }
 
-        public Definition Definition { get; }
+        internal Definition Definition { get; }
 
         public StorageType StorageType { get; }
 
-        public bool IsReadOnly { get; }
+        internal bool IsReadOnly { get; }
 
-        public bool IsShared => Guid.HasValue;
-
-        public Element Element { get; }
+        internal Element Element { get; }
 
         public bool HasValue { get; private set; }
 
@@ -98,19 +95,9 @@ namespace Autodesk.Revit.DB
             return SetValue(StorageType.String, value);
         }
 
-        public bool Set(int value)
-        {
-            return SetValue(StorageType.Integer, value);
-        }
-
         public bool Set(double value)
         {
             return SetValue(StorageType.Double, value);
-        }
-
-        public bool Set(ElementId value)
-        {
-            return SetValue(StorageType.ElementId, value);
         }
 
         public void Dispose()
@@ -195,7 +182,6 @@ namespace Autodesk.Revit.DB
     /// <summary>The built-in parameters the add-in names (values are the stand-in's own).</summary>
     public enum BuiltInParameter
     {
-        INVALID = -1,
         CURVE_ELEM_LENGTH = -1001001,
         EDITED_BY = -1001002,
         ELEM_FAMILY_AND_TYPE_PARAM = -1001003,
@@ -256,20 +242,14 @@ namespace Autodesk.Revit.DB
     {
         private readonly InternalDefinition definition;
 
-        internal SharedParameterElement(Document document, Guid guid, string name, StorageType storageType)
-            : base(document, (Category)null, null, null, null, name)
+        internal SharedParameterElement(Document document, Guid guid, string name)
+            : base(document, null, null, null, null, name)
         {
             Guid = guid;
-            StorageType = storageType;
             definition = new InternalDefinition(name);
         }
 
-        /// <summary>The shared parameter's GUID (Revit's GuidValue).</summary>
-        public Guid GuidValue => Guid;
-
         internal Guid Guid { get; }
-
-        internal StorageType StorageType { get; }
 
         /// <summary>Returns the shared parameter of that GUID in the document, or null.</summary>
         public static SharedParameterElement Lookup(Document document, Guid guid)
@@ -313,13 +293,6 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public int Size => bindings.Count;
-
-        public bool Contains(Definition key)
-        {
-            return key is not null && bindings.ContainsKey(key);
-        }
-
         internal void Insert(Definition key, Binding binding)
         {
             bindings[key] = binding;
@@ -361,21 +334,10 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>A set of categories (the stand-in's bindings hold an empty one: "all categories").</summary>
-    public class CategorySet : IEnumerable
+    public class CategorySet
     {
-        private readonly List<Category> categories = new List<Category>();
-
         internal CategorySet()
         {
-        }
-
-        public int Size => categories.Count;
-
-        public bool IsEmpty => categories.Count == 0;
-
-        public IEnumerator GetEnumerator()
-        {
-            return categories.GetEnumerator();
         }
     }
 }

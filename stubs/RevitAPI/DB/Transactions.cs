@@ -26,10 +26,7 @@ namespace Autodesk.Revit.DB
         public Transaction(Document document, string name)
         {
             this.document = document ?? throw new ArgumentNullException(nameof(document));
-            Name = name;
         }
-
-        public string Name { get; private set; }
 
         public TransactionStatus Start()
         {
@@ -49,7 +46,6 @@ namespace Autodesk.Revit.DB
 
         public TransactionStatus Start(string transactionName)
         {
-            Name = transactionName;
             return Start();
         }
 
@@ -88,21 +84,6 @@ namespace Autodesk.Revit.DB
             return status;
         }
 
-        public TransactionStatus GetStatus()
-        {
-            return status;
-        }
-
-        public bool HasStarted()
-        {
-            return status != TransactionStatus.Uninitialized;
-        }
-
-        public bool HasEnded()
-        {
-            return status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
-        }
-
         public void Dispose()
         {
             if (status == TransactionStatus.Started)
@@ -114,7 +95,7 @@ namespace Autodesk.Revit.DB
 
     /// <summary>
     /// A sub-transaction inside an open Transaction. Commit hands its changes to the enclosing
-    /// (sub-)transaction; RollBack (or Dispose while started) undoes only its own changes.
+    /// (sub-)transaction; Dispose while started undoes only its own changes.
     /// </summary>
     public class SubTransaction : IDisposable
     {
@@ -151,35 +132,14 @@ namespace Autodesk.Revit.DB
             return status;
         }
 
-        public TransactionStatus RollBack()
-        {
-            EnsureInnermost();
-            document.UndoTo(mark);
-            document.OpenSubTransactions.Remove(this);
-            status = TransactionStatus.RolledBack;
-            return status;
-        }
-
-        public TransactionStatus GetStatus()
-        {
-            return status;
-        }
-
-        public bool HasStarted()
-        {
-            return status != TransactionStatus.Uninitialized;
-        }
-
-        public bool HasEnded()
-        {
-            return status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
-        }
-
         public void Dispose()
         {
             if (status == TransactionStatus.Started)
             {
-                RollBack();
+                EnsureInnermost();
+                document.UndoTo(mark);
+                document.OpenSubTransactions.Remove(this);
+                status = TransactionStatus.RolledBack;
             }
         }
 

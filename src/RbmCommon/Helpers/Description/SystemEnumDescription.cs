@@ -15,11 +15,6 @@ namespace RbmCommon.Helpers.Description
         /// </summary>
         public static string GetSystemEnumDescription(Enum value)
         {
-            if (value == null)
-            {
-                throw new ArgumentNullException(nameof(value));
-            }
-
             string name = value.ToString();
             FieldInfo field = value.GetType().GetField(name, BindingFlags.Public | BindingFlags.Static);
             DescriptionAttribute description = field?.GetCustomAttribute<DescriptionAttribute>();

@@ -17,11 +17,8 @@ namespace RbmCommon.UI.Dialogs
         public static void Show(Window owner, string text, string caption, MessageBoxImage icon)
         {
             MessageWindow messageWindow = new MessageWindow(text, caption, icon, false);
-            if (owner != null)
-            {
-                messageWindow.Owner = owner;
-                messageWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            }
+            messageWindow.Owner = owner;
+            messageWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             messageWindow.ShowDialog();
         }
 
@@ -45,21 +42,15 @@ namespace RbmCommon.UI.Dialogs
 
         private static void SetOwner(Window window, IntPtr ownerHandle)
         {
-            if (ownerHandle != IntPtr.Zero)
-            {
-                new WindowInteropHelper(window).Owner = ownerHandle;
-                window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            }
+            new WindowInteropHelper(window).Owner = ownerHandle;
+            window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
         }
 
         private sealed class MessageWindow : Window
         {
-            private readonly bool isQuestion;
-
             internal MessageWindow(string text, string caption, MessageBoxImage icon, bool isQuestion)
             {
-                this.isQuestion = isQuestion;
-                Title = caption ?? string.Empty;
+                Title = caption;
                 SizeToContent = SizeToContent.WidthAndHeight;
                 ResizeMode = ResizeMode.NoResize;
                 ShowInTaskbar = false;
@@ -71,18 +62,14 @@ namespace RbmCommon.UI.Dialogs
                 grid.RowDefinitions.Add(new RowDefinition());
                 grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
-                ImageSource iconImage = GetIconImage(icon);
-                if (iconImage != null)
+                grid.Children.Add(new Image
                 {
-                    grid.Children.Add(new Image
-                    {
-                        Source = iconImage,
-                        Width = 32,
-                        Height = 32,
-                        Margin = new Thickness(0, 0, 12, 0),
-                        VerticalAlignment = VerticalAlignment.Top
-                    });
-                }
+                    Source = GetIconImage(icon),
+                    Width = 32,
+                    Height = 32,
+                    Margin = new Thickness(0, 0, 12, 0),
+                    VerticalAlignment = VerticalAlignment.Top
+                });
 
                 ScrollViewer textViewer = new ScrollViewer
                 {
@@ -140,7 +127,7 @@ namespace RbmCommon.UI.Dialogs
                 if (e.Key == Key.Escape)
                 {
                     e.Handled = true;
-                    CloseWith(!isQuestion);
+                    CloseWith(false);
                 }
             }
 
@@ -161,14 +148,9 @@ namespace RbmCommon.UI.Dialogs
                     case MessageBoxImage.Warning:
                         systemIcon = System.Drawing.SystemIcons.Warning;
                         break;
-                    case MessageBoxImage.Question:
-                        systemIcon = System.Drawing.SystemIcons.Question;
-                        break;
-                    case MessageBoxImage.Information:
+                    default:
                         systemIcon = System.Drawing.SystemIcons.Information;
                         break;
-                    default:
-                        return null;
                 }
                 return Imaging.CreateBitmapSourceFromHIcon(systemIcon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             }

@@ -10,14 +10,12 @@ namespace RbmCommon.UI.Dialogs
     public partial class LogInDialog : Window, IDisposable
     {
         private readonly LogInDialogViewModel viewModel;
-        private bool isClosed;
 
         public LogInDialog(LogInDialogViewModel viewModel)
         {
             this.viewModel = viewModel;
             DataContext = viewModel;
             InitializeComponent();
-            Closed += (sender, e) => isClosed = true;
         }
 
         private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
@@ -26,16 +24,12 @@ namespace RbmCommon.UI.Dialogs
         }
 
         /// <summary>
-        /// Forgets the typed password and closes the window if it is still open.
+        /// Forgets the typed password.
         /// </summary>
         public void Dispose()
         {
             passwordBox.Clear();
             viewModel.Password = null;
-            if (!isClosed)
-            {
-                Close();
-            }
         }
     }
 }

@@ -43,20 +43,14 @@ namespace RbmCommon.UI.Dialogs
 
         private void PlaceOverRevit()
         {
-            if (RevitRectangle == null || RevitRectangle.Length < 4)
+            if (RevitRectangle == null)
             {
                 return;
             }
 
-            Point topLeft = new Point(RevitRectangle[0], RevitRectangle[1]);
-            Point bottomRight = new Point(RevitRectangle[2], RevitRectangle[3]);
-            PresentationSource source = PresentationSource.FromVisual(this);
-            if (source?.CompositionTarget != null)
-            {
-                Matrix fromDevice = source.CompositionTarget.TransformFromDevice;
-                topLeft = fromDevice.Transform(topLeft);
-                bottomRight = fromDevice.Transform(bottomRight);
-            }
+            Matrix fromDevice = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice;
+            Point topLeft = fromDevice.Transform(new Point(RevitRectangle[0], RevitRectangle[1]));
+            Point bottomRight = fromDevice.Transform(new Point(RevitRectangle[2], RevitRectangle[3]));
 
             Left = (topLeft.X + bottomRight.X - ActualWidth) / 2;
             Top = (topLeft.Y + bottomRight.Y - ActualHeight) / 2;
@@ -72,20 +66,17 @@ namespace RbmCommon.UI.Dialogs
                 return;
             }
 
-            progressTextBlock.Text = data.ProgressText ?? string.Empty;
+            progressTextBlock.Text = data.ProgressText;
             progressBar.IsIndeterminate = data.IsIndeterminate;
-            progressBar.Maximum = Math.Max(data.ProgressMax, 1);
-            progressBar.Value = Math.Min(Math.Max(data.ProgressStep, 0), progressBar.Maximum);
+            progressBar.Maximum = data.ProgressMax;
+            progressBar.Value = data.ProgressStep;
             cancelButton.IsEnabled = data.IsCancelEnabled;
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
-            if (data.IsCancelEnabled)
-            {
-                data.CancelRequested = true;
-                cancelButton.IsEnabled = false;
-            }
+            data.CancelRequested = true;
+            cancelButton.IsEnabled = false;
         }
 
         /// <summary>
