@@ -156,6 +156,19 @@ namespace ReversibleBIMModule.Tests
             }
         }
 
+        [Fact]
+        public void GridsWhoseIndexTheViewModelsReadKeepTheirOrderAndOpenWithNoRowSelected()
+        {
+            // The sequence commands read SelectedIndex as a position in ElementsInSequence; a sorted grid would shift it.
+            var sequenceGrid = XDocument.Load(Path.Combine(SourceFolder(), "../../src/UI/Dialogs/AssemblySequenceDialog.xaml"))
+                .Descendants().Single(x => (string)x.Attribute(XName.Get("Name", "http://schemas.microsoft.com/winfx/2006/xaml")) == "sequenceElementsDataGrid");
+            Assert.Equal("False", (string)sequenceGrid.Attribute("CanUserSortColumns"));
+            // The view model's index starts at 0; only the grid may set it, or the first row opens selected.
+            var connectionGrid = XDocument.Load(Path.Combine(SourceFolder(), "../../src/UI/Dialogs/ViewRBModuleDataDialog.xaml"))
+                .Descendants().Single(x => x.Name.LocalName == "DataGrid");
+            Assert.Contains("Mode=OneWayToSource", (string)connectionGrid.Attribute("SelectedIndex"));
+        }
+
         private static string SourceFolder([CallerFilePath] string path = "")
         {
             return Path.GetDirectoryName(path);
