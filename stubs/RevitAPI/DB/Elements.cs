@@ -75,7 +75,6 @@ namespace Autodesk.Revit.DB
     {
         internal List<Parameter> parameters = new List<Parameter>();
         internal Dictionary<Guid, Entity> entities = new Dictionary<Guid, Entity>();
-        internal List<(ElementId Id, double Area, double Volume)> materials = new List<(ElementId, double, double)>();
         internal XYZ boxMin;
         internal XYZ boxMax;
         private readonly string name;
@@ -176,19 +175,22 @@ namespace Autodesk.Revit.DB
             return new GeometryElement(new List<GeometryObject> { Solid.FromBox(boxMin, boxMax) });
         }
 
+        /// <summary>The stand-in's elements have no materials: an empty list.</summary>
         public ICollection<ElementId> GetMaterialIds(bool returnPaintMaterials)
         {
-            return returnPaintMaterials ? new List<ElementId>() : materials.Select(x => x.Id).ToList();
+            return new List<ElementId>();
         }
 
+        /// <summary>0: the stand-in's elements have no materials.</summary>
         public double GetMaterialArea(ElementId materialId, bool usePaintMaterial)
         {
-            return usePaintMaterial ? 0 : materials.Where(x => x.Id == materialId).Select(x => x.Area).FirstOrDefault();
+            return 0;
         }
 
+        /// <summary>0: the stand-in's elements have no materials.</summary>
         public double GetMaterialVolume(ElementId materialId)
         {
-            return materials.Where(x => x.Id == materialId).Select(x => x.Volume).FirstOrDefault();
+            return 0;
         }
 
         /// <summary>
@@ -271,12 +273,6 @@ namespace Autodesk.Revit.DB
             return AddParameter(new Parameter(this, new InternalDefinition(parameterId.ToString()), storageType, null, parameterId, false), value);
         }
 
-        /// <summary>Stand-in only: gives the element a material with its area (ft²) and volume (ft³).</summary>
-        public void AddMaterial(ElementId materialId, double area, double volume)
-        {
-            materials.Add((materialId, area, volume));
-        }
-
         private Parameter AddParameter(Parameter parameter, object value)
         {
             parameter.Initialize(value);
@@ -315,7 +311,6 @@ namespace Autodesk.Revit.DB
             var copy = (Element)MemberwiseClone();
             copy.Id = new ElementId(newId);
             copy.entities = entities.ToDictionary(x => x.Key, x => x.Value.Copy());
-            copy.materials = materials.ToList();
             copy.parameters = parameters.Select(x => x.CopyFor(copy)).ToList();
             copy.OnCopied(this);
             return copy;
@@ -397,7 +392,7 @@ namespace Autodesk.Revit.DB
         public override string FamilyName => Family.Name;
     }
 
-    /// <summary>An instance of a family type, optionally hosted and optionally with MEP connectors.</summary>
+    /// <summary>An instance of a family type, optionally hosted.</summary>
     public class FamilyInstance : Element
     {
         /// <summary>Stand-in only: creates an instance with a category, type, level, box and host.</summary>
@@ -409,23 +404,8 @@ namespace Autodesk.Revit.DB
 
         public Element Host { get; }
 
-        /// <summary>Null unless the instance has connectors (see AddConnector).</summary>
-        public MEPModel MEPModel { get; private set; }
-
-        /// <summary>Stand-in only: adds a connector (creating the MEPModel on first use).</summary>
-        public Connector AddConnector()
-        {
-            if (MEPModel is null)
-            {
-                MEPModel = new MEPModel(new ConnectorManager(this));
-            }
-            return MEPModel.ConnectorManager.Add();
-        }
-
-        internal override void OnCopied(Element source)
-        {
-            MEPModel = null;
-        }
+        /// <summary>Always null: the stand-in's family instances have no connectors.</summary>
+        public MEPModel MEPModel => null;
     }
 
     /// <summary>A pipe, duct, cable tray or conduit: always has a connector manager.</summary>
@@ -621,14 +601,10 @@ namespace Autodesk.Revit.DB
     {
     }
 
+    /// <summary>Never made by the stand-in (see FamilyInstance.MEPModel).</summary>
     public class MEPModel
     {
-        internal MEPModel(ConnectorManager connectorManager)
-        {
-            ConnectorManager = connectorManager;
-        }
-
-        public ConnectorManager ConnectorManager { get; }
+        public ConnectorManager ConnectorManager => null;
     }
 
     public class ConnectorManager

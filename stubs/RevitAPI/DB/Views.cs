@@ -59,40 +59,25 @@ namespace Autodesk.Revit.DB
 
     public class View3D : View
     {
-        private BoundingBoxXYZ sectionBox;
-
         /// <summary>Stand-in only: creates a 3D view.</summary>
         public View3D(Document document, string name)
             : base(document, ViewType.ThreeD, name)
         {
         }
 
-        public bool IsSectionBoxActive => sectionBox is not null;
-
-        /// <summary>Keeps a copy of the box; needs an open transaction.</summary>
+        /// <summary>Needs an open transaction; the stand-in draws no view, so the box is not kept.</summary>
         public void SetSectionBox(BoundingBoxXYZ boundingBoxXYZ)
         {
             if (boundingBoxXYZ is null)
             {
                 throw new ArgumentNullException(nameof(boundingBoxXYZ));
             }
-            BoundingBoxXYZ previous = sectionBox;
-            Document.RecordChange(() => sectionBox = previous);
-            sectionBox = new BoundingBoxXYZ { Min = boundingBoxXYZ.Min, Max = boundingBoxXYZ.Max, Transform = boundingBoxXYZ.Transform };
-        }
-
-        /// <summary>The section box set last; null when none was set.</summary>
-        public BoundingBoxXYZ GetSectionBox()
-        {
-            return sectionBox is null ? null : new BoundingBoxXYZ { Min = sectionBox.Min, Max = sectionBox.Max, Transform = sectionBox.Transform };
+            Document.EnsureModifiable();
         }
     }
 
     public enum ViewType
     {
-        Undefined = 0,
-        FloorPlan = 1,
-        Section = 2,
         ThreeD = 3,
     }
 
@@ -180,8 +165,6 @@ namespace Autodesk.Revit.DB
         public byte Green { get; }
 
         public byte Blue { get; }
-
-        public bool IsValid => true;
 
         public override string ToString()
         {

@@ -1,5 +1,5 @@
 // Stand-in for Revit's API (RevitAPIUI.dll): the controlled application at start-up, the ribbon
-// (tabs, panels, buttons) and dockable panes. They keep what they are given so tests can read it
+// (tabs, panels, buttons) and dockable panes. They keep only what the add-in's own calls read
 // back. Members marked "stand-in only" do not exist in Revit.
 
 using System;
@@ -13,17 +13,12 @@ namespace Autodesk.Revit.UI
     /// <summary>
     /// The application as given to IExternalApplication.OnStartup/OnShutdown: ribbon tabs and
     /// panels, dockable panes and the ViewActivated / DockableFrameVisibilityChanged events.
+    /// The stand-in's instance keeps its own panes; nothing in it raises ViewActivated.
     /// </summary>
     public class UIControlledApplication
     {
         private readonly Dictionary<string, List<RibbonPanel>> tabs = new Dictionary<string, List<RibbonPanel>>();
-        private readonly UiSession session;
-
-        /// <summary>Stand-in only: the start-up view of a UI application; panes and events are shared with it.</summary>
-        public UIControlledApplication(UIApplication uiApplication)
-        {
-            session = uiApplication?.Session ?? throw new ArgumentNullException(nameof(uiApplication));
-        }
+        private readonly UiSession session = new UiSession();
 
         public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged
         {
@@ -67,16 +62,6 @@ namespace Autodesk.Revit.UI
             return panel;
         }
 
-        /// <summary>The panels of a tab.</summary>
-        public List<RibbonPanel> GetRibbonPanels(string tabName)
-        {
-            if (tabName is null || !tabs.TryGetValue(tabName, out List<RibbonPanel> panels))
-            {
-                throw new ArgumentException("No tab named " + tabName + ".");
-            }
-            return panels.ToList();
-        }
-
         /// <summary>
         /// Registers a pane: calls provider.SetupDockablePane at once; the pane is shown when the
         /// provider set VisibleByDefault.
@@ -93,23 +78,13 @@ namespace Autodesk.Revit.UI
             }
             var data = new DockablePaneProviderData();
             provider.SetupDockablePane(data);
-            session.AddPane(new DockablePane(session, id, title, data, data.VisibleByDefault));
+            session.AddPane(new DockablePane(session, id, title, data.VisibleByDefault));
         }
 
         /// <summary>The registered pane; throws when no pane has that id.</summary>
         public DockablePane GetDockablePane(DockablePaneId id)
         {
             return session.GetPane(id);
-        }
-
-        /// <summary>
-        /// Stand-in only: raises ViewActivated for the document's active view (by default the active
-        /// document of the UI application), with the UIApplication as the sender.
-        /// </summary>
-        public void RaiseViewActivated(Autodesk.Revit.DB.Document document = null)
-        {
-            document = document ?? session.Application.ActiveUIDocument?.Document;
-            session.ViewActivated?.Invoke(session.Application, new ViewActivatedEventArgs(document, document?.ActiveView));
         }
     }
 
@@ -158,17 +133,10 @@ namespace Autodesk.Revit.UI
         {
             SeparatorCount++;
         }
-
-        public IList<RibbonItem> GetItems()
-        {
-            return items.ToList();
-        }
     }
 
     public abstract class RibbonItemData
     {
-        private ContextualHelp contextualHelp;
-
         internal RibbonItemData(string name)
         {
             Name = name;
@@ -180,14 +148,9 @@ namespace Autodesk.Revit.UI
 
         public string LongDescription { get; set; }
 
+        /// <summary>The stand-in shows no help, so the help is not kept.</summary>
         public void SetContextualHelp(ContextualHelp contextualHelp)
         {
-            this.contextualHelp = contextualHelp;
-        }
-
-        public ContextualHelp GetContextualHelp()
-        {
-            return contextualHelp;
         }
     }
 
@@ -216,10 +179,6 @@ namespace Autodesk.Revit.UI
             get => (ImageSource)largeImage;
             set => largeImage = value;
         }
-
-        internal object ImageValue => image;
-
-        internal object LargeImageValue => largeImage;
     }
 
     public class PushButtonData : ButtonData
@@ -247,21 +206,12 @@ namespace Autodesk.Revit.UI
     /// <summary>An item on the ribbon, keeping the data it was made from.</summary>
     public abstract class RibbonItem
     {
-        private readonly ContextualHelp contextualHelp;
-
-        // WPF values are kept in object fields so that the class loads where WPF is missing (Mono).
-        private object image;
-        private object largeImage;
-
         internal RibbonItem(ButtonData data)
         {
             Name = data.Name;
             ItemText = data.Text;
             ToolTip = data.ToolTip;
             LongDescription = data.LongDescription;
-            image = data.ImageValue;
-            largeImage = data.LargeImageValue;
-            contextualHelp = data.GetContextualHelp();
         }
 
         public string Name { get; }
@@ -271,23 +221,6 @@ namespace Autodesk.Revit.UI
         public string ToolTip { get; set; }
 
         public string LongDescription { get; set; }
-
-        public ImageSource Image
-        {
-            get => (ImageSource)image;
-            set => image = value;
-        }
-
-        public ImageSource LargeImage
-        {
-            get => (ImageSource)largeImage;
-            set => largeImage = value;
-        }
-
-        public ContextualHelp GetContextualHelp()
-        {
-            return contextualHelp;
-        }
     }
 
     public class PushButton : RibbonItem
@@ -306,8 +239,6 @@ namespace Autodesk.Revit.UI
 
     public class PulldownButton : RibbonItem
     {
-        private readonly List<PushButton> buttons = new List<PushButton>();
-
         internal PulldownButton(PulldownButtonData data)
             : base(data)
         {
@@ -319,14 +250,7 @@ namespace Autodesk.Revit.UI
             {
                 throw new ArgumentNullException(nameof(buttonData));
             }
-            var button = new PushButton(buttonData);
-            buttons.Add(button);
-            return button;
-        }
-
-        public IList<PushButton> GetItems()
-        {
-            return buttons.ToList();
+            return new PushButton(buttonData);
         }
     }
 
@@ -346,8 +270,6 @@ namespace Autodesk.Revit.UI
     public enum ContextualHelpType
     {
         Url = 1,
-        ChmFile = 2,
-        ContextId = 3,
     }
 
     public interface IDockablePaneProvider
@@ -395,15 +317,13 @@ namespace Autodesk.Revit.UI
     public class DockablePane
     {
         private readonly UiSession session;
-        private readonly DockablePaneProviderData providerData;
         private bool shown;
 
-        internal DockablePane(UiSession session, DockablePaneId id, string title, DockablePaneProviderData providerData, bool shown)
+        internal DockablePane(UiSession session, DockablePaneId id, string title, bool shown)
         {
             this.session = session;
             Id = id;
             Title = title;
-            this.providerData = providerData;
             this.shown = shown;
         }
 
@@ -411,9 +331,6 @@ namespace Autodesk.Revit.UI
 
         /// <summary>Stand-in only: the title given at registration.</summary>
         public string Title { get; }
-
-        /// <summary>Stand-in only: what the provider set up at registration.</summary>
-        public DockablePaneProviderData ProviderData => providerData;
 
         public void Show()
         {
@@ -468,12 +385,7 @@ namespace Autodesk.Revit.UI
 
     public enum DockPosition
     {
-        Top = 0,
-        Left = 1,
-        Right = 2,
-        Bottom = 3,
         Tabbed = 4,
-        Floating = 5,
     }
 
     public class DockablePanes
@@ -497,7 +409,6 @@ namespace Autodesk.Revit.UI
 
     public enum EditorInteractionType
     {
-        KeepAlive = 0,
         Dismiss = 1,
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Revit's API (RevitAPIUI.dll): the UI application, documents, commands, external
 // events, selection and the UI events. Members marked "stand-in only" do not exist in Revit; they
-// let tests build a session and raise what Revit would raise.
+// let tests build a session.
 
 using System;
 using System.Collections.Generic;
@@ -12,9 +12,7 @@ namespace Autodesk.Revit.UI
 {
     public enum Result
     {
-        Failed = -1,
         Succeeded = 0,
-        Cancelled = 1,
     }
 
     public interface IExternalCommand
@@ -39,12 +37,6 @@ namespace Autodesk.Revit.UI
     /// <summary>What Revit passes to IExternalCommand.Execute.</summary>
     public class ExternalCommandData
     {
-        /// <summary>Stand-in only: command data for a UI application.</summary>
-        public ExternalCommandData(UIApplication application)
-        {
-            Application = application ?? throw new ArgumentNullException(nameof(application));
-        }
-
         public UIApplication Application { get; }
     }
 
@@ -78,22 +70,6 @@ namespace Autodesk.Revit.UI
         public DockablePane GetDockablePane(DockablePaneId id)
         {
             return Session.GetPane(id);
-        }
-
-        /// <summary>Stand-in only: raises Idling once, with this UIApplication as the sender.</summary>
-        public void RaiseIdling()
-        {
-            Idling?.Invoke(this, new IdlingEventArgs());
-        }
-
-        /// <summary>
-        /// Stand-in only: runs the handlers of the external events raised so far (in the order they
-        /// were raised) with this UIApplication, as Revit does when it is next idle. Events raised
-        /// while they run wait for the next call. Returns how many ran.
-        /// </summary>
-        public int ExecutePendingExternalEvents()
-        {
-            return ExternalEvent.ExecutePending(this);
         }
     }
 
@@ -152,40 +128,28 @@ namespace Autodesk.Revit.UI
     {
         Accepted = 0,
         Pending = 1,
-        Denied = 2,
-        TimedOut = 3,
     }
 
     /// <summary>
-    /// An external event. Raise queues it (process-wide, once until it runs: raising it again while
-    /// queued gives Pending); UIApplication.ExecutePendingExternalEvents runs the queued handlers with
-    /// that UIApplication. Dispose drops a queued request; the event stays usable.
+    /// An external event. Raise queues it (process-wide, once: raising it again while queued gives
+    /// Pending). The stand-in is never idle as Revit is, so queued handlers do not run here.
+    /// Dispose drops a queued request; the event stays usable.
     /// </summary>
     public class ExternalEvent : IDisposable
     {
         private static readonly List<ExternalEvent> queue = new List<ExternalEvent>();
 
-        private readonly IExternalEventHandler handler;
-
-        private ExternalEvent(IExternalEventHandler handler)
+        private ExternalEvent()
         {
-            this.handler = handler;
         }
 
         public static ExternalEvent Create(IExternalEventHandler handler)
         {
-            return new ExternalEvent(handler ?? throw new ArgumentNullException(nameof(handler)));
-        }
-
-        public bool IsPending
-        {
-            get
+            if (handler is null)
             {
-                lock (queue)
-                {
-                    return queue.Contains(this);
-                }
+                throw new ArgumentNullException(nameof(handler));
             }
+            return new ExternalEvent();
         }
 
         public ExternalEventRequest Raise()
@@ -207,21 +171,6 @@ namespace Autodesk.Revit.UI
             {
                 queue.Remove(this);
             }
-        }
-
-        internal static int ExecutePending(UIApplication application)
-        {
-            List<ExternalEvent> toRun;
-            lock (queue)
-            {
-                toRun = queue.ToList();
-                queue.Clear();
-            }
-            foreach (ExternalEvent externalEvent in toRun)
-            {
-                externalEvent.handler.Execute(application);
-            }
-            return toRun.Count;
         }
     }
 }
@@ -260,19 +209,10 @@ namespace Autodesk.Revit.UI.Events
 {
     public class IdlingEventArgs : EventArgs
     {
-        internal IdlingEventArgs()
-        {
-        }
     }
 
     public class ViewActivatedEventArgs : EventArgs
     {
-        internal ViewActivatedEventArgs(Document document, View currentActiveView)
-        {
-            Document = document;
-            CurrentActiveView = currentActiveView;
-        }
-
         public Document Document { get; }
 
         public View CurrentActiveView { get; }
