@@ -42,7 +42,7 @@ namespace Autodesk.Revit.UI
 
     /// <summary>
     /// The running Revit session seen from the UI. Stand-in: made over an active UIDocument (or
-    /// null); its dockable panes are shared with the UIControlledApplication made from it.
+    /// null); no pane is registered in it (a UIControlledApplication keeps its own).
     /// </summary>
     public class UIApplication
     {
@@ -50,7 +50,7 @@ namespace Autodesk.Revit.UI
         public UIApplication(UIDocument activeUIDocument)
         {
             ActiveUIDocument = activeUIDocument;
-            Session = new UiSession { Application = this };
+            Session = new UiSession();
         }
 
         /// <summary>Getter as in Revit (null when no document is open); the setter is stand-in only.</summary>
@@ -78,8 +78,6 @@ namespace Autodesk.Revit.UI
     {
         private readonly Dictionary<DockablePaneId, DockablePane> panes = new Dictionary<DockablePaneId, DockablePane>();
 
-        internal UIApplication Application { get; set; }
-
         internal EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged { get; set; }
 
         internal EventHandler<ViewActivatedEventArgs> ViewActivated { get; set; }
@@ -104,7 +102,7 @@ namespace Autodesk.Revit.UI
 
         internal void OnVisibilityChanged(DockablePane pane)
         {
-            DockableFrameVisibilityChanged?.Invoke(Application, new DockableFrameVisibilityChangedEventArgs(pane.Id, pane.IsShown()));
+            DockableFrameVisibilityChanged?.Invoke(null, new DockableFrameVisibilityChangedEventArgs(pane.Id, pane.IsShown()));
         }
     }
 
