@@ -75,31 +75,32 @@ namespace ReversibleBIMModule.Commands
             // This short pause gives the progress window time to appear before the blocking work
             // starts.
             Thread.Sleep(300);
-            // progressFormData is shared with the form thread, so progress and cancellation are
-            // passed through it.
-            ModelExport modelExport = CommonRevitAPIMethods.GetModelReportElements(revitModelData,
-                                                                                   new ElementExStorage(),
-                                                                                   new AssemblyExStorage(),
-                                                                                   ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData),
-                                                                                   ref progressFormData);
-
-            // Null elements here mean the collection was cancelled or did not complete; either way
-            // CancelRequested is already set, so the progress form closes.
-            if (modelExport.Elements is null)
-            {
-                return Result.Succeeded;
-            }
-
-            // Report generation cannot report progress, so the bar switches to indeterminate mode.
-            progressFormData.ResetSteps();
-            progressFormData.IsIndeterminate = true;
-            progressFormData.ProgressText = "Generating reports... This operation can't be canceled!";
-            Thread.Sleep(300);
-
-            var sw = new Stopwatch();
-
+            // The finally block closes the progress window however collection and export end.
             try
             {
+                // progressFormData is shared with the form thread, so progress and cancellation are
+                // passed through it.
+                ModelExport modelExport = CommonRevitAPIMethods.GetModelReportElements(revitModelData,
+                                                                                       new ElementExStorage(),
+                                                                                       new AssemblyExStorage(),
+                                                                                       ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData),
+                                                                                       ref progressFormData);
+
+                // Null elements here mean the collection was cancelled or did not complete; the
+                // finally block then closes the progress form.
+                if (modelExport.Elements is null)
+                {
+                    return Result.Succeeded;
+                }
+
+                // Report generation cannot report progress, so the bar switches to indeterminate mode.
+                progressFormData.ResetSteps();
+                progressFormData.IsIndeterminate = true;
+                progressFormData.ProgressText = "Generating reports... This operation can't be canceled!";
+                Thread.Sleep(300);
+
+                var sw = new Stopwatch();
+
                 string templafePath = applicationCommand.TemplatesPath;
 
                 sw.Start();

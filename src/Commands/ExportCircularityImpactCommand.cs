@@ -83,26 +83,27 @@ namespace ReversibleBIMModule.Commands
             // updates.
             Thread.Sleep(300);
 
-            // Collection reports progress through progressFormData and can be cancelled from the
-            // progress form.
-            var modelReport = CommonRevitAPIMethods.GetModelReportElements(revitModelData, new Helpers.ExtensibleStorage.ElementExStorage(), new Helpers.ExtensibleStorage.AssemblyExStorage(), ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData), ref progressFormData);
-
-            // Cancel export if user cancel element collection or no elements are found
-            if (modelReport.Elements == null)
-                return Result.Succeeded;
-
-            // Switches the bar to indeterminate, since the export gives no step count.
-            progressFormData.ResetSteps();
-            progressFormData.IsIndeterminate = true;
-            progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
-            Thread.Sleep(300);
-
-            // Debug information
-            var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
-
-            // Execute the command
+            // The finally block closes the progress window however collection and export end.
             try
             {
+                // Collection reports progress through progressFormData and can be cancelled from the
+                // progress form.
+                var modelReport = CommonRevitAPIMethods.GetModelReportElements(revitModelData, new Helpers.ExtensibleStorage.ElementExStorage(), new Helpers.ExtensibleStorage.AssemblyExStorage(), ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData), ref progressFormData);
+
+                // Cancel export if user cancel element collection or no elements are found
+                if (modelReport.Elements == null)
+                    return Result.Succeeded;
+
+                // Switches the bar to indeterminate, since the export gives no step count.
+                progressFormData.ResetSteps();
+                progressFormData.IsIndeterminate = true;
+                progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
+                Thread.Sleep(300);
+
+                // Debug information
+                var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
+
+                // Execute the command
                 csvWriteStopwatch.Start();
                 // The stopwatch times only this export call.
                 ExportExcelReport.ExportCircularityImpact(saveFileDialog.FileName, modelReport);

@@ -77,34 +77,35 @@ namespace ReversibleBIMModule.Commands
             // Lets the progress window appear before element collection begins.
             Thread.Sleep(300);
 
-            // The progress data is passed by ref, so collection can update it and see a cancel
-            // request.
-            var modelReport = CommonRevitAPIMethods.GetModelReportElements(revitModelData, new ElementExStorage(), new AssemblyExStorage(), ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData), ref progressFormData);
-
-            // Cancel export if user cancel element collection or no elements are found
-            if (modelReport.Elements == null)
-                return Result.Succeeded;
-
-            // Resets the step count and switches to an indeterminate bar for the uncancellable
-            // export.
-            progressFormData.ResetSteps();
-            progressFormData.IsIndeterminate = true;
-            progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
-            Thread.Sleep(300);
-
-            // Fix connection enum
-            modelReport.Elements.ForEach(x => {
-                // Casts each raw connection value to ConnectionSubType, keeping the same keys, so
-                // the export can read them as enum values. This must run before the export.
-                x.ElementConnectionsAsEnum = x.ElementConnections.ToDictionary(k => k.Key, v => (ConnectionSubType)v.Value);
-            });
-
-            // Debug information
-            var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
-
-            // Execute the command
+            // The finally block closes the progress window however collection and export end.
             try
             {
+                // The progress data is passed by ref, so collection can update it and see a cancel
+                // request.
+                var modelReport = CommonRevitAPIMethods.GetModelReportElements(revitModelData, new ElementExStorage(), new AssemblyExStorage(), ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData), ref progressFormData);
+
+                // Cancel export if user cancel element collection or no elements are found
+                if (modelReport.Elements == null)
+                    return Result.Succeeded;
+
+                // Resets the step count and switches to an indeterminate bar for the uncancellable
+                // export.
+                progressFormData.ResetSteps();
+                progressFormData.IsIndeterminate = true;
+                progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
+                Thread.Sleep(300);
+
+                // Fix connection enum
+                modelReport.Elements.ForEach(x => {
+                    // Casts each raw connection value to ConnectionSubType, keeping the same keys, so
+                    // the export can read them as enum values. This must run before the export.
+                    x.ElementConnectionsAsEnum = x.ElementConnections.ToDictionary(k => k.Key, v => (ConnectionSubType)v.Value);
+                });
+
+                // Debug information
+                var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
+
+                // Execute the command
                 csvWriteStopwatch.Start();
                 // This export takes the template path as well as the target file.
                 ExportExcelReport.ExportConnectionsPerElement(applicationCommand.TemplatesPath, saveFileDialog.FileName, modelReport);

@@ -77,40 +77,41 @@ namespace ReversibleBIMModule.Commands
             progressFormThread.Start(new object[] { progressFormData, new DataRectangle(revitModelData.UiApplication.MainWindowExtents) });
             Thread.Sleep(300);
 
-            var modelReport = CommonRevitAPIMethods.GetModelReportElements(revitModelData, new ElementExStorage(), new AssemblyExStorage(), ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData), ref progressFormData);
-
-            // Cancel export if user cancel element collection or no elements are found
-            if (modelReport.Elements == null)
-            {
-                // Closes the progress window when collection was cancelled or found nothing.
-                progressFormData.CancelRequested = true;
-                return Result.Succeeded;
-            }
-
-            // Keeps an element only if it has a hazardous material or at least one connection
-            // value of 250 or above. For example, connection values 10 and 260 keep the element,
-            // while 10 and 40 with no hazardous material drop it.
-            modelReport.Elements.RemoveAll(x => !x.HasHazardousMaterial && !x.ElementConnections.Values.Any(y => y >= 250));
-
-            // If no elements has hazardous materials, cancel export
-            if (modelReport.Elements.Count == 0)
-            {
-                // When nothing is left after filtering, the progress window is closed and no file
-                // is written.
-                progressFormData.CancelRequested = true;
-                return Result.Succeeded;
-            }
-
-            progressFormData.ResetSteps();
-            progressFormData.IsIndeterminate = true;
-            progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
-
-            // Debug information
-            var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
-
-            // Execute the command
+            // The finally block closes the progress window however collection and export end.
             try
             {
+                var modelReport = CommonRevitAPIMethods.GetModelReportElements(revitModelData, new ElementExStorage(), new AssemblyExStorage(), ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData), ref progressFormData);
+
+                // Cancel export if user cancel element collection or no elements are found
+                if (modelReport.Elements == null)
+                {
+                    // Closes the progress window when collection was cancelled or found nothing.
+                    progressFormData.CancelRequested = true;
+                    return Result.Succeeded;
+                }
+
+                // Keeps an element only if it has a hazardous material or at least one connection
+                // value of 250 or above. For example, connection values 10 and 260 keep the element,
+                // while 10 and 40 with no hazardous material drop it.
+                modelReport.Elements.RemoveAll(x => !x.HasHazardousMaterial && !x.ElementConnections.Values.Any(y => y >= 250));
+
+                // If no elements has hazardous materials, cancel export
+                if (modelReport.Elements.Count == 0)
+                {
+                    // When nothing is left after filtering, the progress window is closed and no file
+                    // is written.
+                    progressFormData.CancelRequested = true;
+                    return Result.Succeeded;
+                }
+
+                progressFormData.ResetSteps();
+                progressFormData.IsIndeterminate = true;
+                progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
+
+                // Debug information
+                var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
+
+                // Execute the command
                 csvWriteStopwatch.Start();
                 // The filtered list is written through the template.
                 ExportExcelReport.ExportHazardousElementsPerFunction(applicationCommand.TemplatesPath, saveFileDialog.FileName, modelReport);

@@ -75,24 +75,25 @@ namespace ReversibleBIMModule.Commands
             // Gives the progress window time to open before collection starts.
             Thread.Sleep(300);
 
-            // Collection reports progress and can be cancelled through progressFormData.
-            var modelReport = CommonRevitAPIMethods.GetModelReportElements(revitModelData, new ElementExStorage(), new AssemblyExStorage(), ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData), ref progressFormData);
-
-            // Cancel export if user cancel element collection or no elements are found
-            if (modelReport.Elements == null)
-                return Result.Succeeded;
-
-            // The export gives no steps, so the bar is set to indeterminate.
-            progressFormData.ResetSteps();
-            progressFormData.IsIndeterminate = true;
-            progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
-
-            // Debug information
-            var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
-
-            // Execute the command
+            // The finally block closes the progress window however collection and export end.
             try
             {
+                // Collection reports progress and can be cancelled through progressFormData.
+                var modelReport = CommonRevitAPIMethods.GetModelReportElements(revitModelData, new ElementExStorage(), new AssemblyExStorage(), ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData), ref progressFormData);
+
+                // Cancel export if user cancel element collection or no elements are found
+                if (modelReport.Elements == null)
+                    return Result.Succeeded;
+
+                // The export gives no steps, so the bar is set to indeterminate.
+                progressFormData.ResetSteps();
+                progressFormData.IsIndeterminate = true;
+                progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
+
+                // Debug information
+                var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
+
+                // Execute the command
                 csvWriteStopwatch.Start();
                 // This export takes no template path.
                 ExportExcelReport.ExportElementsPerFunction(saveFileDialog.FileName, modelReport);

@@ -75,25 +75,26 @@ namespace ReversibleBIMModule.Commands
             // Lets the progress window appear before collection starts.
             Thread.Sleep(300);
 
-            // A null Elements result means collection was cancelled or found no elements.
-            var modelReport = CommonRevitAPIMethods.GetModelReportElements(revitModelData, new ElementExStorage(), new AssemblyExStorage(), ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData), ref progressFormData);
-
-            // Cancel export if user cancel element collection or no elements are found
-            if (modelReport.Elements == null)
-                return Result.Succeeded;
-
-            // Switches to an indeterminate bar, because the export step cannot be cancelled.
-            progressFormData.ResetSteps();
-            progressFormData.IsIndeterminate = true;
-            progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
-            Thread.Sleep(300);
-
-            // Debug information
-            var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
-
-            // Execute the command
+            // The finally block closes the progress window however collection and export end.
             try
             {
+                // A null Elements result means collection was cancelled or found no elements.
+                var modelReport = CommonRevitAPIMethods.GetModelReportElements(revitModelData, new ElementExStorage(), new AssemblyExStorage(), ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData), ref progressFormData);
+
+                // Cancel export if user cancel element collection or no elements are found
+                if (modelReport.Elements == null)
+                    return Result.Succeeded;
+
+                // Switches to an indeterminate bar, because the export step cannot be cancelled.
+                progressFormData.ResetSteps();
+                progressFormData.IsIndeterminate = true;
+                progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
+                Thread.Sleep(300);
+
+                // Debug information
+                var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
+
+                // Execute the command
                 csvWriteStopwatch.Start();
                 // Takes the template path as well as the output file.
                 ExportExcelReport.ExportElementsPerFunctionUnformatted(applicationCommand.TemplatesPath, saveFileDialog.FileName, modelReport);

@@ -75,25 +75,26 @@ namespace ReversibleBIMModule.Commands
             // Lets the progress window open before collection starts.
             Thread.Sleep(300);
 
-            // Cancel and progress go through progressFormData, which is passed by ref.
-            var modelReport = CommonRevitAPIMethods.GetModelReportElements(revitModelData, new ElementExStorage(), new AssemblyExStorage(), ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData), ref progressFormData);
-
-            // Cancel export if user cancel element collection or no elements are found
-            if (modelReport.Elements == null)
-                return Result.Succeeded;
-
-            // The export gives no steps, so the bar is set to indeterminate.
-            progressFormData.ResetSteps();
-            progressFormData.IsIndeterminate = true;
-            progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
-            Thread.Sleep(300);
-
-            // Debug information
-            var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
-
-            // Execute the command
+            // The finally block closes the progress window however collection and export end.
             try
             {
+                // Cancel and progress go through progressFormData, which is passed by ref.
+                var modelReport = CommonRevitAPIMethods.GetModelReportElements(revitModelData, new ElementExStorage(), new AssemblyExStorage(), ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData), ref progressFormData);
+
+                // Cancel export if user cancel element collection or no elements are found
+                if (modelReport.Elements == null)
+                    return Result.Succeeded;
+
+                // The export gives no steps, so the bar is set to indeterminate.
+                progressFormData.ResetSteps();
+                progressFormData.IsIndeterminate = true;
+                progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
+                Thread.Sleep(300);
+
+                // Debug information
+                var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
+
+                // Execute the command
                 csvWriteStopwatch.Start();
                 // This export takes no template path.
                 ExportExcelReport.ExportMaterialsPerLevel(saveFileDialog.FileName, modelReport);

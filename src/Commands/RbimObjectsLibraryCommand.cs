@@ -135,11 +135,12 @@ namespace ReversibleBIMModule.Commands
                 int typeId = familyType.Value.First().Value.First().TypeId;
 
                 Family family = TypeCatalogHelper.GetFamilySymbol(revitModelData, typeId).Family;
-                // EditFamily opens a separate family document; the family manager below opens the
-                // family again through another call.
+                // EditFamily opens a separate family document, which the family manager below is
+                // read from; it is closed unsaved once the parameters are read.
                 Document familyDoc = TypeCatalogHelper.GetFamilyDocument(revitModelData, family);
 
                 Dictionary<string, Dictionary<string, TypeCatalogParameter>> typeCatalogParameters = TypeCatalogHelper.GetTypeCatalogParametersPerFamilyType(revitModelData, familyDoc, family);
+                familyDoc.Close(false);
 
                 // The header comes from the first type's parameter set, assuming every type in the
                 // family shares the same columns.
@@ -194,8 +195,8 @@ namespace ReversibleBIMModule.Commands
                 string value = propertyValueSelector[typeCatalogParameter.TypeCatalogColumnName](elementReportData);
 
                 // Values with a comma are wrapped in quotes so they stay a single column, e.g. 1,5
-                // becomes "1,5".
-                if (value.Contains(","))
+                // becomes "1,5"; a value already quoted stays as it is.
+                if (value.Contains(",") && !value.StartsWith("\""))
                 {
                     return "\"" + value + "\"";
                 }
@@ -267,7 +268,7 @@ namespace ReversibleBIMModule.Commands
         public static Dictionary<string, Dictionary<string, TypeCatalogParameter>> GetTypeCatalogParametersPerFamilyType(RevitModelData revitModelData, Document familyDocument, Family family)
         {
             Dictionary<string, Dictionary<string, TypeCatalogParameter>> typesAndTheirParameters = new Dictionary<string, Dictionary<string, TypeCatalogParameter>>();
-            FamilyManager familyManager = GetFamilyManager(revitModelData, family);
+            FamilyManager familyManager = familyDocument.FamilyManager;
             Units familyUnits = familyDocument.GetUnits();
             
             List<FamilyType> familyTypes = new List<FamilyType>();

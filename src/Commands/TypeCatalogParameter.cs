@@ -19,7 +19,7 @@ namespace ReversibleBIMModule.Commands
 
         public string TypeCatalogColumnName { get; set; }
 
-        public string TypeCatalogParameterValue { get; set; }
+        public string TypeCatalogParameterValue { get; set; } = string.Empty;
 
         public string TypeCatalogParameterSafeValue
         {
@@ -42,6 +42,13 @@ namespace ReversibleBIMModule.Commands
         #region Methods
         void CreateTypeCatalogName(Units documentUnits, FamilyParameter familyParameter)
         {
+            // Text, integer and yes/no parameters have no unit, so, like plain numbers, they get the
+            // OTHER marker.
+            if (!UnitUtils.IsMeasurableSpec(familyParameter.Definition.GetSpecTypeId()))
+            {
+                TypeCatalogColumnName = Name + "##OTHER##";
+                return;
+            }
             // create a typecatalog compatible column header using the parameter's spec and the document's display unit
             var unitFormat = documentUnits.GetFormatOptions(familyParameter.Definition.GetSpecTypeId());
             var parameterTypeCat = UnitUtils.GetTypeCatalogStringForSpec(familyParameter.Definition.GetSpecTypeId());
@@ -90,7 +97,8 @@ namespace ReversibleBIMModule.Commands
                     }
                     break;
                 case StorageType.String:
-                    TypeCatalogParameterValue = familyType.AsString(familyParameter);
+                    // A type without a value gets an empty cell.
+                    TypeCatalogParameterValue = familyType.AsString(familyParameter) ?? string.Empty;
                     break;
                 case StorageType.ElementId:
                     // This default stays when the id is invalid or no element is found.

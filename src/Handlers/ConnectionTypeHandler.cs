@@ -207,7 +207,11 @@ namespace ReversibleBIMModule.Handlers
             {
                 using (Element element = revitModelData.RvtDocument.GetElement(new ElementId(elemBasicInfo.ElementId)))
                 {
-                    Dictionary<int, int> rmElemIdConnTypePairs = storage.GetAllConnectionsOnElement(element);
+                    // Connections to deleted elements are left out; the pruning above ran only when
+                    // the source had such connections.
+                    Dictionary<int, int> rmElemIdConnTypePairs = storage.GetAllConnectionsOnElement(element)
+                        .Where(x => revitModelData.RvtDocument.GetElement(new ElementId(x.Key)) != null)
+                        .ToDictionary(x => x.Key, x => x.Value);
                     // A target with fewer connections than the selected rows can't take all of
                     // them and is skipped.
                     if (viewModel.SelectedRows.Count > rmElemIdConnTypePairs.Count)
@@ -225,8 +229,8 @@ namespace ReversibleBIMModule.Handlers
                             {
                                 if (rmElement == null)
                                 {
-                                    // A connected id that no longer resolves to an element stops
-                                    // the whole search with an exception.
+                                    // Not reached: connections to deleted elements were left out
+                                    // above.
                                     throw new System.Collections.Generic.KeyNotFoundException();
                                 }
                                 rmElementFamilyTypes.Add(rmElement.Id.IntegerValue, CommonRevitAPIMethods.GetFamilyTypeName(rmElement));

@@ -21,6 +21,11 @@ namespace ReversibleBIMModule.Handlers
         {
             // Only the first selected id is used, so at least one element must be selected.
             var selectedElements = CommonRevitAPIMethods.GetSelectedElementIds(revitModelData);
+            if (selectedElements.Count == 0)
+            {
+                MessageHelper.ShowInformation(revitModelData.RevitWindowHandle, "Select an element first!");
+                return Autodesk.Revit.UI.Result.Succeeded;
+            }
             PartIdDialogViewModel viewModel = new PartIdDialogViewModel(
                 CommonRevitAPIMethods.GetElementInfo(
                     revitModelData,

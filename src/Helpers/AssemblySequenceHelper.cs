@@ -237,8 +237,8 @@ namespace ReversibleBIMModule.Helpers
       _ = transaction.Start();
       var ordered = orderedElements.ToArray();
 
-      // handle first element:
-      UpdateAssemblyExStorageAndParameterValue(revitModelData, sequenceStorage, ordered[0].Key, ordered[0].Value.SequenceNumber, -1, ordered[1].Key, ordered[0].Value.InGroup, ordered[0].Value.InGroup ? ordered[0].Value.SequenceNumber : -1);
+      // handle first element (a single element is both first and last, so it gets -1 for both links):
+      UpdateAssemblyExStorageAndParameterValue(revitModelData, sequenceStorage, ordered[0].Key, ordered[0].Value.SequenceNumber, -1, ordered.Length > 1 ? ordered[1].Key : -1, ordered[0].Value.InGroup, ordered[0].Value.InGroup ? ordered[0].Value.SequenceNumber : -1);
 
       for (int count = 1; count < ordered.Length - 1; ++count)
       {
@@ -253,7 +253,7 @@ namespace ReversibleBIMModule.Helpers
 
       int lastIndex = ordered.Length - 1;
       // handle last element:
-      UpdateAssemblyExStorageAndParameterValue(revitModelData, sequenceStorage, ordered[lastIndex].Key, ordered[lastIndex].Value.SequenceNumber, ordered[lastIndex - 1].Key, -1, ordered[lastIndex].Value.InGroup, ordered[lastIndex].Value.InGroup ? ordered[lastIndex].Value.SequenceNumber : -1);
+      UpdateAssemblyExStorageAndParameterValue(revitModelData, sequenceStorage, ordered[lastIndex].Key, ordered[lastIndex].Value.SequenceNumber, lastIndex > 0 ? ordered[lastIndex - 1].Key : -1, -1, ordered[lastIndex].Value.InGroup, ordered[lastIndex].Value.InGroup ? ordered[lastIndex].Value.SequenceNumber : -1);
       // Project storage records the first and last element ids and the count so the sequence can
       // be found without scanning the model.
       projectStorage.CreateOrOverwriteExtensibileStorage(revitModelData.UniqueElement, ordered[0].Key, ordered[ordered.Length - 1].Key, ordered.Length);
@@ -353,9 +353,10 @@ namespace ReversibleBIMModule.Helpers
       var currentStorage = sequenceStorage.GetOrCreateExtensibileStorageOnElement(elementToStartFrom);
       int currentSequence = GetAssemblySequenceNumber(elementToStartFrom);
       int offset = 1;
-      // Inside a group the next element may share this number, in which case nothing needs
-      // renumbering. Example: current 4, next 6 gives offset 1, so next becomes 5.
-      if (currentStorage.InGroup)
+      // The next element may share this number or the removed one's (a group), or follow on
+      // directly, in which case nothing needs renumbering. Example: current 4, next 6 gives
+      // offset 1, so next becomes 5.
+      if (currentStorage.Next != -1)
       {
         using (var element = revitModelData.RvtDocument.GetElement(new ElementId(currentStorage.Next)))
         {

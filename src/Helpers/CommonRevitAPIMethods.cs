@@ -610,6 +610,8 @@ namespace ReversibleBIMModule.Helpers
         /// </summary>
         internal static RbmCommon.Models.ModelExport GetModelReportElements(RevitModelData revitModelData, IReversibileModuleStorage<ReversibileModuleExStorage> storage, IAssemblyStorage<AssemblySequenceExStorage> assemblyStorage, List<ElementId> elementIds, ref ProgressFormData progressDialogVM, IComparer<RbmCommon.Models.ElementReportData> comparer = null)
         {
+            // Without a progress window the run reports to data that nothing shows.
+            progressDialogVM ??= new ProgressFormData();
             RbmCommon.Models.ModelExport modelExport = new RbmCommon.Models.ModelExport();
             modelExport.Elements = new List<RbmCommon.Models.ElementReportData>(elementIds.Count);
             Dictionary<int, string> intermediaryTypeLookup = GetIntermediaryTypes(revitModelData);
@@ -691,6 +693,8 @@ namespace ReversibleBIMModule.Helpers
         /// </summary>
         internal static RbmCommon.Models.ModelExport GetExportElements(RevitModelData revitModelData, IReversibileModuleStorage<ReversibileModuleExStorage> storage, IAssemblyStorage<AssemblySequenceExStorage> assemblyStorage, List<ElementId> elementIds, ref ProgressFormData progressDialogVM)
         {
+            // Without a progress window the run reports to data that nothing shows.
+            progressDialogVM ??= new ProgressFormData();
 
             RbmCommon.Models.ModelExport modelExport = new RbmCommon.Models.ModelExport();
             modelExport.ExportElements = new List<RbmCommon.Models.ExportElement>(elementIds.Count);
@@ -1012,6 +1016,10 @@ namespace ReversibleBIMModule.Helpers
         /// </summary>
         internal static List<ElementId> FilterElementsBySchemaGuid(RevitModelData revitModelData, List<ElementId> elementIds, Guid schemaGuid)
         {
+            // A collector over no ids throws, and there is nothing to filter.
+            if (elementIds.Count == 0)
+                return new List<ElementId>();
+
             FilteredElementCollector collector = new FilteredElementCollector(revitModelData.RvtDocument, elementIds)
                 .WherePasses(new ExtensibleStorageFilter(schemaGuid));
 
@@ -1316,13 +1324,12 @@ namespace ReversibleBIMModule.Helpers
 
             List<ElementId> difference;
 
-            // The larger of the two id sets is searched for ids missing from the smaller one, and
-            // those ids become the selection. When the counts are equal, the set read second is
-            // the one searched.
+            // Each id set is searched for ids missing from the other one, and those ids become the
+            // selection; the larger set's are listed first.
             if (connectedElementIds.Count > elementInAssemblyIds.Count)
-                difference = connectedElementIds.Except(elementInAssemblyIds, new IdComparer()).ToList();
+                difference = connectedElementIds.Except(elementInAssemblyIds, new IdComparer()).Concat(elementInAssemblyIds.Except(connectedElementIds, new IdComparer())).ToList();
             else
-                difference = elementInAssemblyIds.Except(connectedElementIds, new IdComparer()).ToList();
+                difference = elementInAssemblyIds.Except(connectedElementIds, new IdComparer()).Concat(connectedElementIds.Except(elementInAssemblyIds, new IdComparer())).ToList();
 
             SelectElements(revitModelData, difference);
         }

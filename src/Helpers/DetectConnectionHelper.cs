@@ -354,7 +354,8 @@ namespace ReversibleBIMModule.Helpers
         internal static void CleanElementFromDeletedElements(RevitModelData revitModelData, Element element)
         {
             ReversibileModuleExStorage exStorage = new ReversibileModuleExStorage(element, true);
-            if (!exStorage.IsValid) return;
+            // Without connections there is nothing to clean.
+            if (!exStorage.IsValid || exStorage.ElementConnectionTypeMap.Count == 0) return;
             // Keeps only connected ids that still exist and still carry the schema.
             var elementsInModelWithSchemaGuids = new FilteredElementCollector(element.Document, exStorage.ElementConnectionTypeMap.Keys.Select(x => new ElementId(x)).ToList())
                 .WherePasses(new Autodesk.Revit.DB.ExtensibleStorage.ExtensibleStorageFilter(ReversibileModuleExStorage.ExDataGuid)).ToElementIds();

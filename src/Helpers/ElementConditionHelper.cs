@@ -18,6 +18,17 @@ namespace ReversibleBIMModule.Helpers
                 trans.Start();
                 foreach (Element element in elements)
                 {
+                    // An element lacking the parameter rolls back every write made so far in this
+                    // call, selects that element in the view and returns false.
+                    if (element.get_Parameter(GlobalSettings.RbimElementConditionParameterGuid) == null)
+                    {
+                        CommonRevitAPIMethods.SelectElements(revitModelData, new List<ElementId>() { element.Id });
+                        MessageHelper.ShowWarning(revitModelData.RevitWindowHandle, "Missing parameter!\nPlease, define parameter \n" +
+                            "\"RBIM Element Condition\" first!\nElement without parameter is selected!");
+
+                        trans.RollBack();
+                        return false;
+                    }
                     element.get_Parameter(GlobalSettings.RbimElementConditionParameterGuid).Set(condition);
                 }
                 // Returns true only when the commit reports Committed.

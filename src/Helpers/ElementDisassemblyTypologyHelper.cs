@@ -53,9 +53,19 @@ namespace ReversibleBIMModule.Helpers
                 }
                 else
                 {
-                    // Overwrites every element's value whether or not it already has one.
+                    // Overwrites every element's value whether or not it already has one; an element
+                    // lacking the parameter rolls back as above.
                     foreach (Element element in elements)
                     {
+                        if (element.get_Parameter(GlobalSettings.RbimDisassemblyTypologyParameterGuid) == null)
+                        {
+                            CommonRevitAPIMethods.SelectElements(revitModelData, new List<ElementId>() { element.Id });
+                            MessageHelper.ShowWarning(revitModelData.RevitWindowHandle, "Missing parameter!\nPlease, define prameter \n" +
+                                "\"RBIM Disassembly Typology\" first!\nElement without parameter is selected!");
+
+                            trans.RollBack();
+                            return false;
+                        }
                         element.get_Parameter(GlobalSettings.RbimDisassemblyTypologyParameterGuid).Set(disassemblyTopology);
                     }
                 }

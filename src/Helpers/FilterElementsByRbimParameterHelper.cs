@@ -26,6 +26,10 @@ namespace ReversibleBIMModule.Helpers
             // The final true makes the string comparison case sensitive.
             ElementParameterFilter elementParameterFilter = new ElementParameterFilter(ParameterFilterRuleFactory.CreateEqualsRule(sharedParameter.Id, prameterValue, true));
 
+            // A collector over no ids throws, and there is nothing to filter.
+            if (elementIds.Count == 0)
+                return new List<ElementId>();
+
             // Only the given ids are searched, not the whole document.
             return new FilteredElementCollector(revitModelData.RvtDocument, elementIds).WherePasses(elementParameterFilter).ToElementIds();
         }

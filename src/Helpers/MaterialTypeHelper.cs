@@ -32,8 +32,7 @@ namespace ReversibleBIMModule.Helpers
         }
 
         /// <summary>
-        /// All types change in one transaction. get_Parameter returns null on a type without the
-        /// material parameter, and Set then throws.
+        /// All types change in one transaction. A type without the material parameter is skipped.
         /// </summary>
         internal static void SetMaterials(RevitModelData revitModelData, string material, ICollection<Element> types)
         {
@@ -45,7 +44,7 @@ namespace ReversibleBIMModule.Helpers
                     using (var subTransaction = new SubTransaction(revitModelData.RvtDocument))
                     {
                         subTransaction.Start();
-                        type.get_Parameter(RbmCommon.GlobalSettings.RbimMaterialParameterGuid).Set(material);
+                        type.get_Parameter(RbmCommon.GlobalSettings.RbimMaterialParameterGuid)?.Set(material);
                         subTransaction.Commit();
                     }
                 }

@@ -464,7 +464,7 @@ namespace ReversibleBIMModule.Helpers
                 connectionSum += ConnectionSubtypeRPIndicatorStats.GetConnectionScore(connection.Value) * impactFactor;
 
             }
-            reusePotentialElement.ReusePotentialIndicator.HasD3D4Connection = hasNoSpecialModerateRisk || hasNoSpecialHighRisk;
+            reusePotentialElement.ReusePotentialIndicator.HasD3D4Connection = !hasNoSpecialModerateRisk || !hasNoSpecialHighRisk;
             if (!hasNoAdditionalConnections)
             {
                 // 0.7 applies only when every connection is 201 or 251 and at least one is 251.
@@ -530,7 +530,7 @@ namespace ReversibleBIMModule.Helpers
 
         /// <summary>
         /// Scores the highest connection subtype value of the element, so its worst connection
-        /// decides R5.
+        /// decides R5. A hazardous connection counts as its non-hazardous equivalent.
         /// </summary>
         private void CalculateIndicatorRP5(ref ReusePotentialElement reusePotentialElement)
         {
@@ -540,7 +540,7 @@ namespace ReversibleBIMModule.Helpers
             {
                 // Max throws on an empty collection. The element is then selected in the model and
                 // reported before the exception is rethrown.
-                maxConnectionInElement = reusePotentialElement.ElementConnections.Values.Max();
+                maxConnectionInElement = reusePotentialElement.ElementConnections.Values.Max(x => (int)ConnectionSubTypeMapper.GetEquivalentNonHazardousConnection((ConnectionSubType)x));
             }
             catch (Exception)
             {

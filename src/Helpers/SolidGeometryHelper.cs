@@ -127,6 +127,7 @@ namespace ReversibleBIMModule.Helpers
                     if (elementData.Value.IsMep) continue;
 
                     var connectedElementsToAdd = new HashSet<ElementId>();
+                    bool hasCandidates = elementData.Value.ConnectedToElements.Count > 0;
                     foreach (var solid in elementData.Value.ComputedSolids)
                     {
                         if (progressDialogVM.CancelRequested)
@@ -155,13 +156,13 @@ namespace ReversibleBIMModule.Helpers
                         {
                             // Each candidate found is taken out of the pending set, so once every
                             // candidate is matched the loop over the remaining solids can stop
-                            // early.
+                            // early. A whole-document search goes through every solid.
                             elementData.Value.ConnectedToElements.Remove(elementId);                           
                             if (!connectedElementsToAdd.Contains(elementId))
                                 connectedElementsToAdd.Add(elementId);
                         }
 
-                        if (elementData.Value.ConnectedToElements.Count == 0) break;
+                        if (hasCandidates && elementData.Value.ConnectedToElements.Count == 0) break;
                     }
                     // Candidates that no solid intersected are dropped here, because only the ids
                     // collected while scanning the solids are kept.

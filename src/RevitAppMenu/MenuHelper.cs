@@ -130,8 +130,9 @@ namespace ReversibleBIMModule.RevitAppMenu
                     {
                         BitmapImage imageSource = new BitmapImage();
                         imageSource.BeginInit();
-                        // The stream is disposed when the using block ends, so EndInit must finish
-                        // decoding before that happens.
+                        // The stream is disposed when the using block ends, so the image is decoded
+                        // in EndInit (OnLoad) before that happens.
+                        imageSource.CacheOption = BitmapCacheOption.OnLoad;
                         imageSource.StreamSource = imageStream;
                         imageSource.EndInit();
                         return imageSource;

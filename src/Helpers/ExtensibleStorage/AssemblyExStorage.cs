@@ -28,7 +28,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
          
         public List<ElementId> GetElementsWithSchema(RevitModelData revitModelData, Schema otherSchema = null)
         {
-            return AssemblySequenceExStorage.GetElementsWithSchema(revitModelData.RvtDocument);
+            return AssemblySequenceExStorage.GetElementsWithSchema(revitModelData.RvtDocument, otherSchema);
         }
 
         public AssemblySequenceExStorage GetOrCreateExtensibileStorageOnElement(Element element, bool isReadonly)

@@ -85,7 +85,8 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
                 return false;
             }
 
-            return existing.ElementConnectionTypeMap.ContainsKey(element2.Id.IntegerValue);
+            // A removed connection no longer connects the two elements.
+            return existing.ElementConnectionTypeMap.TryGetValue(element2.Id.IntegerValue, out int connectionType) && connectionType != (int)ConnectionSubType.Removed;
         }
 
         public bool RemoveConnectionBetweenElements(Element elementA, Element elementB)
@@ -115,7 +116,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
 
         public List<ElementId> GetElementsWithSchema(RevitModelData revitModelData, Schema otherSchema = null)
         {
-            return ReversibileModuleExStorage.GetElementsWithSchema(revitModelData.RvtDocument);
+            return ReversibileModuleExStorage.GetElementsWithSchema(revitModelData.RvtDocument, otherSchema);
         }
         #endregion
 

@@ -69,6 +69,11 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
         /// <param name="schemaguid">GUID of the schema to erase</param>
         internal static void EraseSchemaAndEntities(Document document, Guid schemaguid)
         {
+            // Lookup returns null when the schema is not in memory, and then there is nothing to
+            // erase.
+            if (Schema.Lookup(schemaguid) == null)
+                return;
+
             // Erases in a single transaction, without a second pass over elements.
             using (Transaction created = new Transaction(document))
             {

@@ -28,7 +28,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
          
         public List<ElementId> GetElementsWithSchema(RevitModelData revitModelData, Schema otherSchema = null)
         {
-            return ProjectExStorage.GetElementsWithSchema(revitModelData.RvtDocument);
+            return ProjectExStorage.GetElementsWithSchema(revitModelData.RvtDocument, otherSchema);
         }
 
         public ProjectExStorage GetOrCreateExtensibileStorageOnElement(Element element, bool isReadonly)

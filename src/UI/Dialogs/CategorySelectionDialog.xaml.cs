@@ -28,8 +28,8 @@ namespace ReversibleBIMModule.UI.Dialogs
                 return;
             }
 
-            // With one part, the match for it is selected. With two parts, the first match is
-            // expanded and the second is searched only beneath it.
+            // With one part, the match for it is selected. With two or three parts, the first match
+            // is expanded and the second is searched only beneath it, and the third beneath that.
             var splitted = category.Split('-');
             // The search is depth-first, so the first part can match a nested header, not only a
             // top-level one.
@@ -40,10 +40,15 @@ namespace ReversibleBIMModule.UI.Dialogs
                 return;
             }
 
-            if (splitted.Length == 2)
+            if (splitted.Length >= 2)
             {
                 rootElement.IsExpanded = true;
                 var newTreeViewItem = SearchTreeView(rootElement, splitted[1]);
+                if (newTreeViewItem != null && splitted.Length == 3)
+                {
+                    newTreeViewItem.IsExpanded = true;
+                    newTreeViewItem = SearchTreeView(newTreeViewItem, splitted[2]);
+                }
 
                 if (newTreeViewItem == null)
                 {

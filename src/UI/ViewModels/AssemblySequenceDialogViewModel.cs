@@ -275,10 +275,15 @@ namespace ReversibleBIMModule.UI.ViewModels
         /// <summary>
         /// Starts from the row after the selected group header and takes its GroupId. It then marks
         /// rows as selected until the GroupId changes or the list ends. The loop stops at Count
-        /// before indexing, so the last group does not overflow.
+        /// before indexing, so the last group does not overflow. A header on the last row has no
+        /// group to mark.
         /// </summary>
         private void HighlightSelectedGroup_Execute(object obj)
         {
+            if (SelectedIndexSequenceElementsGrid + 1 >= ElementsInSequence.Count)
+            {
+                return;
+            }
             int currentGroupId = ElementsInSequence[SelectedIndexSequenceElementsGrid + 1].GroupId;
             int index = SelectedIndexSequenceElementsGrid;
             do
@@ -291,9 +296,8 @@ namespace ReversibleBIMModule.UI.ViewModels
                 ElementsInSequence[index].IsSelected = true;
             }
             while (index < ElementsInSequence.Count && ElementsInSequence[index].GroupId == currentGroupId);
-            // The loop leaves one row past the group marked as selected. If that row starts the
-            // next group, it is unmarked again.
-            if (index < ElementsInSequence.Count && ElementsInSequence[index].IsGroupStart)
+            // The loop leaves one row past the group marked as selected, and it is unmarked again.
+            if (index < ElementsInSequence.Count && ElementsInSequence[index].GroupId != currentGroupId)
             {
                 ElementsInSequence[index].IsSelected = false;
             }
@@ -662,13 +666,13 @@ namespace ReversibleBIMModule.UI.ViewModels
         }
 
         /// <summary>
-        /// The default handler moves the item first. Numbers are then regenerated only when the
-        /// drop target is the sequence, not the available list.
+        /// The default handler moves the item first. Numbers are then regenerated when the
+        /// sequence gains or loses rows, not for a move within the available list.
         /// </summary>
         void IDropTarget.Drop(IDropInfo dropInfo)
         {
             GongSolutions.Wpf.DragDrop.DragDrop.DefaultDropHandler.Drop(dropInfo);
-            if (dropInfo.TargetCollection.Equals(ElementsInSequence))
+            if (dropInfo.TargetCollection.Equals(ElementsInSequence) || dropInfo.DragInfo.SourceCollection.Equals(ElementsInSequence))
             {
                 ElementsInSequence.GenerateAssemblyNumbers();
             }

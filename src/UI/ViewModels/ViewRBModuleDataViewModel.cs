@@ -282,9 +282,8 @@ namespace ReversibleBIMModule.UI.ViewModels
             ConnectionSubType tempSubType = (ConnectionSubType)selectedElement.ConnectionType;
 
             // With several rows selected the dialog is preset with their shared subtype, or
-            // Unknown when they differ; zero selected rows also reach this branch, and TrueForAll
-            // on an empty list returns true before SelectedRows[0] is read.
-            if (SelectedRows.Count != 1)
+            // Unknown when they differ; with one or none it is preset with the clicked row's.
+            if (SelectedRows.Count > 1)
             {
                 if(SelectedRows.TrueForAll(x => x.ConnectionType == SelectedRows[0].ConnectionType))
                 {
@@ -326,9 +325,8 @@ namespace ReversibleBIMModule.UI.ViewModels
             {
                 foreach (SingleConnectionViewModel item in this.SelectedRows)
                 {
-                    // The hazard check reads the type before it is overwritten, so it reflects the
-                    // previous connection type.
-                    if (item.ConnectionType >= (int)ConnectionType.FromConnection)
+                    // The hazard check reads the new connection type.
+                    if ((int)connectionTypeViewModel.CheckedSubType >= (int)ConnectionType.FromConnection)
                     {
                         this.Hazard = "Connection";
                     }

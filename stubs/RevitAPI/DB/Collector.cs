@@ -24,13 +24,17 @@ namespace Autodesk.Revit.DB
             this.document = document ?? throw new ArgumentNullException(nameof(document));
         }
 
-        /// <summary>Searches only the given ids; ids not in the document are dropped, an empty set gives nothing.</summary>
+        /// <summary>Searches only the given ids; ids not in the document are dropped. An empty set throws, as in Revit.</summary>
         public FilteredElementCollector(Document document, ICollection<ElementId> elementIds)
             : this(document)
         {
             if (elementIds is null)
             {
                 throw new ArgumentNullException(nameof(elementIds));
+            }
+            if (elementIds.Count == 0)
+            {
+                throw new ArgumentException("The input element id collection is empty.", nameof(elementIds));
             }
             idSet = new HashSet<int>(elementIds.Where(x => x is not null).Select(x => x.IntegerValue));
         }

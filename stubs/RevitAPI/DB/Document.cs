@@ -101,6 +101,19 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>
+        /// Closes the document, which then leaves the open documents. The stand-in saves nothing;
+        /// a family opened again gives the same document back.
+        /// </summary>
+        public bool Close(bool saveModified)
+        {
+            lock (openDocuments)
+            {
+                openDocuments.RemoveAll(x => !x.TryGetTarget(out Document document) || document == this);
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Removes an element from the document. Stand-in: allowed outside a transaction (to build
         /// models); inside an open transaction the deletion is undone by a roll-back. Elements that
         /// depend on it are not deleted.

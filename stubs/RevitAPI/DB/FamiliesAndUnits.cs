@@ -54,6 +54,12 @@ namespace Autodesk.Revit.DB
         {
             (CurrentType ?? throw new InvalidOperationException("The family has no current type.")).SetValue(familyParameter, value);
         }
+
+        /// <summary>Sets the text of the parameter for the current type.</summary>
+        public void Set(FamilyParameter familyParameter, string value)
+        {
+            (CurrentType ?? throw new InvalidOperationException("The family has no current type.")).SetValue(familyParameter, value);
+        }
     }
 
     /// <summary>The types of a family; enumerates FamilyType objects.</summary>
@@ -115,7 +121,7 @@ namespace Autodesk.Revit.DB
             return familyParameter.StorageType == StorageType.ElementId && values.TryGetValue(familyParameter, out object value) ? (ElementId)value : ElementId.InvalidElementId;
         }
 
-        internal void SetValue(FamilyParameter familyParameter, double value)
+        internal void SetValue(FamilyParameter familyParameter, object value)
         {
             values[familyParameter ?? throw new ArgumentNullException(nameof(familyParameter))] = value;
         }
@@ -239,9 +245,27 @@ namespace Autodesk.Revit.DB
             return value * factor;
         }
 
-        /// <summary>The spec's name in capitals: "autodesk.spec:number-2.0.0" gives "NUMBER".</summary>
+        /// <summary>
+        /// Stand-in rule: a spec of the "autodesk.spec" namespaces has units, except the plain data
+        /// specs of text, integer and yes/no ("autodesk.spec:spec.string-2.0.0" and the like); an
+        /// empty id is no spec.
+        /// </summary>
+        public static bool IsMeasurableSpec(ForgeTypeId specTypeId)
+        {
+            string id = (specTypeId ?? throw new ArgumentNullException(nameof(specTypeId))).TypeId;
+            return id.StartsWith("autodesk.spec", StringComparison.Ordinal) && !id.StartsWith("autodesk.spec:spec.", StringComparison.Ordinal);
+        }
+
+        /// <summary>
+        /// The spec's name in capitals: "autodesk.spec:number-2.0.0" gives "NUMBER". Throws for a
+        /// spec that is not measurable.
+        /// </summary>
         public static string GetTypeCatalogStringForSpec(ForgeTypeId specTypeId)
         {
+            if (!IsMeasurableSpec(specTypeId))
+            {
+                throw new ArgumentException("The spec is not measurable.", nameof(specTypeId));
+            }
             return ToCatalogString(specTypeId);
         }
 
@@ -279,10 +303,14 @@ namespace Autodesk.Revit.DB
         {
         }
 
-        /// <summary>The options set for the spec; General when none were set.</summary>
+        /// <summary>The options set for the spec; General when none were set. Throws for a spec that is not measurable.</summary>
         public FormatOptions GetFormatOptions(ForgeTypeId specTypeId)
         {
-            if (specTypeId is not null && formatOptions.TryGetValue(specTypeId, out FormatOptions options))
+            if (!UnitUtils.IsMeasurableSpec(specTypeId))
+            {
+                throw new ArgumentException("The spec is not measurable.", nameof(specTypeId));
+            }
+            if (formatOptions.TryGetValue(specTypeId, out FormatOptions options))
             {
                 return options;
             }
