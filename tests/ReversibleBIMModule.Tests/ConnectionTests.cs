@@ -154,6 +154,10 @@ namespace ReversibleBIMModule.Tests
             });
             Assert.Equal(new Dictionary<int, int> { { ia, -2 } }, Map(b));
             Assert.Equal(new Dictionary<int, int> { { ib, -2 } }, Map(a));
+
+            // An element whose storage holds no connections has nothing to clean.
+            DetectConnectionHelper.CleanElementFromDeletedElements(model.Data, d);
+            Assert.True(d.GetEntity(ReversibileModuleExStorage.ExDataSchema).IsValid());
         }
     }
 }

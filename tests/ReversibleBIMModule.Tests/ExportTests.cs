@@ -240,11 +240,15 @@ namespace ReversibleBIMModule.Tests
             column.FamilyDocument.GetUnits().SetFormatOptions(length, new FormatOptions(UnitTypeId.Millimeters));
             var volume = manager.AddParameter("RBIM Volume", StorageType.Double, new ForgeTypeId("autodesk.spec:number-2.0.0"));
             var width = manager.AddParameter("Width", StorageType.Double, length, UnitTypeId.Millimeters);
+            // A text parameter has no unit, and C2 has no text.
+            var note = manager.AddParameter("Note", StorageType.String, new ForgeTypeId("autodesk.spec:spec.string-2.0.0"));
             foreach (string name in new[] { "C1", "C2" })
             {
                 manager.NewType(name);
                 manager.Set(volume, 0.0);
                 manager.Set(width, name == "C1" ? 1.0 : 2.0);
+                if (name == "C1")
+                    manager.Set(note, "Cast");
             }
 
             // RbimObjectsLibraryCommand's steps after its folder picker, for the selected family.
@@ -264,8 +268,8 @@ namespace ReversibleBIMModule.Tests
             }
 
             Assert.Equal(new[] { "Column" }, grouped.Keys);
-            Assert.Equal($",RBIM Volume##OTHER##,Width##LENGTH##MILLIMETERS\n{a.Id},2,304.8\n", File.ReadAllText(Path.Combine(folder, "Column C1.txt"), Encoding.Unicode));
-            Assert.Equal($",RBIM Volume##OTHER##,Width##LENGTH##MILLIMETERS\n{b.Id},0.4,609.6\n", File.ReadAllText(Path.Combine(folder, "Column C2.txt"), Encoding.Unicode));
+            Assert.Equal($",RBIM Volume##OTHER##,Width##LENGTH##MILLIMETERS,Note##OTHER##\n{a.Id},2,304.8,Cast\n", File.ReadAllText(Path.Combine(folder, "Column C1.txt"), Encoding.Unicode));
+            Assert.Equal($",RBIM Volume##OTHER##,Width##LENGTH##MILLIMETERS,Note##OTHER##\n{b.Id},0.4,609.6,\n", File.ReadAllText(Path.Combine(folder, "Column C2.txt"), Encoding.Unicode));
         }
 
         [Fact]
@@ -296,6 +300,17 @@ namespace ReversibleBIMModule.Tests
             model.InTransaction(() => wallType.get_Parameter(GlobalSettings.RbimMaterialParameterGuid).Set("Unobtainium"));
             Assert.Null(CommonRevitAPIMethods.GetFunctionAndMaterialLookup(data, out var functions)[wallType.Id.IntegerValue]);
             Assert.Equal("Enclosing", functions[wallType.Id.IntegerValue]);
+        }
+
+        [Fact]
+        public void CollectionWithoutAProgressWindowTakesEveryElement()
+        {
+            var data = model.Data;
+            var ids = ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(data);
+            ProgressFormData none = null;
+            Assert.Equal(3, CommonRevitAPIMethods.GetModelReportElements(data, new ElementExStorage(), new AssemblyExStorage(), ids, ref none).Elements.Count);
+            none = null;
+            Assert.Equal(3, CommonRevitAPIMethods.GetExportElements(data, new ElementExStorage(), new AssemblyExStorage(), ids, ref none).ExportElements.Count);
         }
     }
 }

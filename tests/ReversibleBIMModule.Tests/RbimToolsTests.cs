@@ -93,6 +93,26 @@ namespace ReversibleBIMModule.Tests
         }
 
         [Fact]
+        public void RpIndicatorsScoreAHazardousConnectionAsItsEquivalentAndFlagOnlySpecialConnections()
+        {
+            Sequence(251);
+            var data = model.Data;
+            // CalculateTotalReusePotentialCommand's steps before it stores the totals.
+            var elements = ReusePotentialAnalyzerHelper.GetAllReusePotentialElements(data);
+            var helper = new ReusePotentialIndicatorHelper(data, CommonRevitAPIMethods.GetLoadbearingTypes(data, ref elements), ReusePotentialAnalyzerHelper.GetFollowingElementsConnections(data), ReusePotentialAnalyzerHelper.GetPreviousElementsConnections(data));
+            foreach (var element in elements.Values.ToList())
+            {
+                var current = element;
+                helper.CalculateReuseIndicators(ref elements, ref current, data.ProjectBuiltDate);
+            }
+
+            // b (203, 251) and c (251) score R5 by load-bearing and horizontal high risk: 0.9.
+            var indicators = new[] { a, b, c }.Select(x => elements[Id(x)].ReusePotentialIndicator).ToList();
+            Assert.Equal(new[] { 0.9, 0.9, 0.9 }, indicators.Select(x => x.R5));
+            Assert.All(indicators, x => Assert.False(x.HasD3D4Connection));
+        }
+
+        [Fact]
         public void TotalRpLeavesOutIndicatorsWithoutAScore()
         {
             Assert.Equal(0.1, new ReusePotentialIndicator { R2 = 1000, R4 = double.NaN }.TotalRPScore);
@@ -245,6 +265,9 @@ namespace ReversibleBIMModule.Tests
             var project = new ProjectExStorage(info, true);
             Assert.Equal((Id(a), Id(b), 2), (project.FirstElementInSequence, project.LastElementInSequence, project.SequenceCount));
             Assert.Equal("settings", new ProjectSettingsExStorage(info, true).ProjectSettings);
+
+            // A schema that is not loaded has nothing to erase.
+            ExtensibleStorageUpgradeHelper.EraseSchemaAndEntities(model.Document, Guid.NewGuid());
         }
 
         [Fact]

@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 using GongSolutions.Wpf.DragDrop;
 using RbmCommon;
 using RbmCommon.Models;
+using ReversibleBIMModule.Handlers;
 using ReversibleBIMModule.Helpers;
 using ReversibleBIMModule.Helpers.ExtensibleStorage;
 using ReversibleBIMModule.Interfaces;
@@ -38,29 +40,46 @@ namespace ReversibleBIMModule.Tests
 
         private static List<AssemblyElementViewModel> End => new List<AssemblyElementViewModel> { AssemblySequenceHelper.GetGroupEndViewModel() };
 
-        [Fact]
-        public void SavedSequenceIsLinkedNumberedAndRecordedOnTheProject()
+        private readonly TestModel model = new TestModel();
+        private readonly IAssemblyStorage<AssemblySequenceExStorage> storage = new AssemblyExStorage();
+        private readonly IProjectStorage<ProjectExStorage> project = new ProjectStorage();
+
+        /// <summary>Boxes with the sequence parameter, as many as given.</summary>
+        private List<FamilyInstance> Boxes(int count)
         {
-            var model = new TestModel();
-            var elements = Enumerable.Range(0, 3).Select(x => model.AddBox(x, 0, 0, x + 1, 1, 1)).ToList();
+            var elements = Enumerable.Range(0, count).Select(x => model.AddBox(x, 0, 0, x + 1, 1, 1)).ToList();
             elements.ForEach(x => x.AddParameter(GlobalSettings.RbimAssemblySequenceParameterGuid, "RBIM Assembly Sequence", StorageType.String));
-            int[] ids = elements.Select(x => x.Id.IntegerValue).ToArray();
-            var rows = new[] { Row(ids[0]) }.Concat(Start).Concat(new[] { Row(ids[1]), Row(ids[2]) }).Concat(End).ToList();
+            return elements;
+        }
+
+        /// <summary>Numbers the rows and saves them as the dialog's save does.</summary>
+        private void Save(List<AssemblyElementViewModel> rows)
+        {
             AssemblySequenceHelper.GenerateAssemblySequenceNumber(ref rows);
 
             // As the dialog's save hands the rows to the update handler: in order, without separators.
             var sequence = rows.Where(x => !x.IsSeparator).ToDictionary(x => x.ElementId, x => new SequenceElement { ElementId = x.ElementId, SequenceNumber = x.GeneratedAssemblySequenceNumber, InGroup = x.InGroup, GroupId = x.GroupId });
             var data = model.Data;
-            IAssemblyStorage<AssemblySequenceExStorage> storage = new AssemblyExStorage();
-            IProjectStorage<ProjectExStorage> project = new ProjectStorage();
             model.InTransaction(() =>
             {
                 AssemblySequenceHelper.PruneModelFromCopiedElements(data, storage);
                 AssemblySequenceHelper.CreateOrOverwriteAsemblySequenceInModel(data, storage, project, sequence);
                 return 0;
             });
+        }
 
-            Assert.Equal(new[] { "1", "2", "2" }, elements.Select(x => x.get_Parameter(GlobalSettings.RbimAssemblySequenceParameterGuid).AsString()));
+        private static string[] Numbers(params Element[] elements) => elements.Select(x => x.get_Parameter(GlobalSettings.RbimAssemblySequenceParameterGuid).AsString()).ToArray();
+
+        [Fact]
+        public void SavedSequenceIsLinkedNumberedAndRecordedOnTheProject()
+        {
+            var elements = Boxes(3);
+            int[] ids = elements.Select(x => x.Id.IntegerValue).ToArray();
+            var rows = new[] { Row(ids[0]) }.Concat(Start).Concat(new[] { Row(ids[1]), Row(ids[2]) }).Concat(End).ToList();
+            Save(rows);
+            var data = model.Data;
+
+            Assert.Equal(new[] { "1", "2", "2" }, Numbers(elements.ToArray()));
             Assert.Equal(new[] { (-1, ids[1], false, -1), (ids[0], ids[2], true, 2), (ids[1], -1, true, 2) },
                 elements.Select(x => storage.GetOrCreateExtensibileStorageOnElement(x)).Select(x => (x.Previous, x.Next, x.InGroup, x.GroupId)));
             var record = project.GetOrCreateExtensibileStorageOnElement(data.UniqueElement);
@@ -74,6 +93,38 @@ namespace ReversibleBIMModule.Tests
             var copy = model.Document.CopyElement(elements[1].Id);
             model.InTransaction(() => storage.OverwriteElementSequence(elements[0], -1, copy.Id.IntegerValue, false, -1));
             Assert.Equal(new[] { ids[2] }, AssemblySequenceHelper.GetElementsFromSequence(data, elements[0].Id, 15).Select(x => x.IntegerValue));
+        }
+
+        [Fact]
+        public void RemovingTheFirstMemberOfAGroupKeepsTheNumbersThatFollow()
+        {
+            var elements = Boxes(4);
+            int[] ids = elements.Select(x => x.Id.IntegerValue).ToArray();
+            Save(new[] { Row(ids[0]) }.Concat(Start).Concat(new[] { Row(ids[1]), Row(ids[2]) }).Concat(End).Concat(new[] { Row(ids[3]) }).ToList());
+
+            new DeleteElementFromSequenceEventHandler(ids[1]).Execute(new UIApplication(model.UiDocument));
+            Assert.Equal(new[] { "1", "2", "3" }, Numbers(elements[0], elements[2], elements[3]));
+            Assert.Equal((ids[0], ids[3]), (storage.GetOrCreateExtensibileStorageOnElement(elements[2]).Previous, storage.GetOrCreateExtensibileStorageOnElement(elements[2]).Next));
+        }
+
+        [Fact]
+        public void GapFixOnOpeningRelinksTheOneElementLeft()
+        {
+            var elements = Boxes(2);
+            int[] ids = elements.Select(x => x.Id.IntegerValue).ToArray();
+            Save(new List<AssemblyElementViewModel> { Row(ids[0]), Row(ids[1]) });
+            model.Document.Delete(elements[1].Id);
+
+            // As the sequence dialog's Idling handler does when fewer elements are left than the project record counts.
+            var data = model.Data;
+            var left = model.InTransaction(() => AssemblySequenceHelper.PruneModelFromCopiedElements(data, storage));
+            Assert.True(left.Count < project.GetOrCreateExtensibileStorageOnElement(data.UniqueElement, true).SequenceCount);
+            AssemblySequenceHelper.OverwriteModelData(data, AssemblySequenceHelper.GetElementsForGapFixing(data, left));
+
+            var record = storage.GetOrCreateExtensibileStorageOnElement(elements[0]);
+            Assert.Equal((-1, -1), (record.Previous, record.Next));
+            var projectRecord = project.GetOrCreateExtensibileStorageOnElement(data.UniqueElement);
+            Assert.Equal((ids[0], ids[0], 1), (projectRecord.FirstElementInSequence, projectRecord.LastElementInSequence, projectRecord.SequenceCount));
         }
 
         [Fact]

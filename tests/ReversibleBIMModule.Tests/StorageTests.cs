@@ -66,6 +66,8 @@ namespace ReversibleBIMModule.Tests
             var projectRecord = project.GetOrCreateExtensibileStorageOnElement(data.UniqueElement);
             Assert.Equal((a.Id.IntegerValue, 9, 2), (projectRecord.FirstElementInSequence, projectRecord.LastElementInSequence, projectRecord.SequenceCount));
             Assert.Equal(new ElementId(9), Helpers.AssemblySequenceHelper.GetLastElementInSequenceId(data));
+            // Asked for another schema, the storage lists the elements carrying that one.
+            Assert.Equal(new[] { data.UniqueElement.Id }, sequence.GetElementsWithSchema(data, ProjectExStorage.ExDataSchema));
         }
 
         [Fact]

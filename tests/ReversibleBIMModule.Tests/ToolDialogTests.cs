@@ -62,6 +62,22 @@ namespace ReversibleBIMModule.Tests
             var typologyVm = new ElementDisassemblyTypologyDialogViewModel { SelectedTypologyIndex = 1, ApplyToElementsWithEmptyValue = true };
             Assert.True(ElementDisassemblyTypologyHelper.UpdateDisassemblyTypology(data, typologyVm.SelectedTypology, typologyVm.ApplyToElementsWithEmptyValue, elements));
             Assert.Equal(new[] { "Standard selective", "Component based" }, Values(typology, a, b));
+
+            // An element without the parameter is selected, a warning shown (a WPF window, which
+            // Mono cannot load) and nothing written.
+            var bare = model.AddBox(5, 0, 0, 6, 1, 1);
+            foreach (Func<bool> update in new Func<bool>[]
+            {
+                () => ElementConditionHelper.UpdateElementCondition(data, "Good", new List<Element> { a, bare }),
+                () => ElementDisassemblyTypologyHelper.UpdateDisassemblyTypology(data, "Component based", false, new List<Element> { a, bare }),
+            })
+            {
+                model.UiDocument.Selection.SetElementIds(new List<ElementId>());
+                Exception e = Record.Exception(() => update());
+                Assert.True(e is TypeLoadException || e is FileNotFoundException, e?.ToString());
+                Assert.Equal(new[] { bare.Id }, model.UiDocument.Selection.GetElementIds());
+            }
+            Assert.Equal(new[] { "Poor", "Standard selective" }, new[] { Values(GlobalSettings.RbimElementConditionParameterGuid, a)[0], Values(typology, a)[0] });
         }
 
         [Fact]
@@ -78,7 +94,8 @@ namespace ReversibleBIMModule.Tests
             vm.SelectedMaterial = materials.Single(x => x.Name == "Glass");
             string name = vm.SelectedMaterial.GetMaterialName(vm.UseMaterialWithHazardousCoating, vm.MarkMaterialAsHazardous);
             var data = model.Data;
-            MaterialTypeHelper.SetMaterials(data, name, MaterialTypeHelper.GetUniqueTypes(data, new List<Element> { a, b }));
+            // A type without the material parameter (the plain box's) is passed over.
+            MaterialTypeHelper.SetMaterials(data, name, MaterialTypeHelper.GetUniqueTypes(data, new List<Element> { model.AddBox(5, 0, 0, 6, 1, 1), a, b }));
             Assert.Equal(new[] { "Glass (HM)" }, Values(GlobalSettings.RbimMaterialParameterGuid, type));
             Assert.True(CommonRevitAPIMethods.GetElementMaterial(data, type.Id).IsHazardousMaterial);
         }
