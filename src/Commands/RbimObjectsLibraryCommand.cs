@@ -107,13 +107,22 @@ namespace ReversibleBIMModule.Commands
                 }
             }
 
-            ModelExport modelExport = CommonRevitAPIMethods.GetModelReportElements(
-                revitModelData,
-                new ElementExStorage(),
-                new AssemblyExStorage(),
-                reusePotEids,
-                ref progressData,
-                null);
+            ModelExport modelExport;
+            try
+            {
+                modelExport = CommonRevitAPIMethods.GetModelReportElements(
+                    revitModelData,
+                    new ElementExStorage(),
+                    new AssemblyExStorage(),
+                    reusePotEids,
+                    ref progressData,
+                    null);
+            }
+            finally
+            {
+                // The progress window shows the collection only, and closes however it ends.
+                progressData.CancelRequested = true;
+            }
 
             // Null elements: the collection was cancelled or a type has no RBIM material.
             if (modelExport.Elements is null)
