@@ -10,33 +10,33 @@ namespace ReversibleBIMModule.Handlers
     {
         private readonly int elementId;
         private readonly int numberOfElementsFromSequence;
-        private readonly SelectioCommandType selectionType;
+        private readonly SelectionCommandType selectionType;
         private readonly IList<int> elementList;
 
         public Action ExecuteActionAfterSelectingInstances { get; set; }
 
-        public SelectElementsEventHandler(SelectioCommandType selectioCommandType, int elementId)
+        public SelectElementsEventHandler(SelectionCommandType selectionCommandType, int elementId)
         {
             this.elementId = elementId;
-            selectionType = selectioCommandType;
+            selectionType = selectionCommandType;
         }
 
-        public SelectElementsEventHandler(SelectioCommandType selectioCommandType, IList<int> elementList)
+        public SelectElementsEventHandler(SelectionCommandType selectionCommandType, IList<int> elementList)
         {
             this.elementList = elementList;
-            selectionType = selectioCommandType;
+            selectionType = selectionCommandType;
         }
 
-        public SelectElementsEventHandler(SelectioCommandType selectioCommandType, int elementId, int numberOfElementsFromSequence) : this(selectioCommandType, elementId)
+        public SelectElementsEventHandler(SelectionCommandType selectionCommandType, int elementId, int numberOfElementsFromSequence) : this(selectionCommandType, elementId)
         {
             this.numberOfElementsFromSequence = numberOfElementsFromSequence;
         }
 
-        public SelectElementsEventHandler(SelectioCommandType selectioCommandType)
+        public SelectElementsEventHandler(SelectionCommandType selectionCommandType)
         {
-            if (selectioCommandType != SelectioCommandType.LastInSequence) throw new Exception("Not implemented");
+            if (selectionCommandType != SelectionCommandType.LastInSequence) throw new Exception("Not implemented");
 
-            this.selectionType = selectioCommandType;
+            this.selectionType = selectionCommandType;
         }
 
         public void Execute(UIApplication app)
@@ -46,16 +46,16 @@ namespace ReversibleBIMModule.Handlers
 
             switch (selectionType)
             {
-                case SelectioCommandType.ElementsOfSameType:
+                case SelectionCommandType.ElementsOfSameType:
                     {
                         using Element element = revitModelData.RvtDocument.GetElement(new ElementId(elementId));
                         toBeSelected = CommonRevitAPIMethods.GetElementsOfTypeId(revitModelData, element);
                         break;
                     }
-                case SelectioCommandType.MultipleElementsInSequence:
+                case SelectionCommandType.MultipleElementsInSequence:
                     toBeSelected = AssemblySequenceHelper.GetElementsFromSequence(revitModelData, new ElementId(elementId), numberOfElementsFromSequence);
                     break;
-                case SelectioCommandType.LastInSequence:
+                case SelectionCommandType.LastInSequence:
                     ElementId lastSequenceId = AssemblySequenceHelper.GetLastElementInSequenceId(revitModelData);
 
                     if (lastSequenceId == ElementId.InvalidElementId)
@@ -65,10 +65,10 @@ namespace ReversibleBIMModule.Handlers
 
                     toBeSelected.Add(lastSequenceId);
                     break;
-                case SelectioCommandType.SingleElement:
+                case SelectionCommandType.SingleElement:
                     toBeSelected.Add(new ElementId(elementId));
                     break;
-                case SelectioCommandType.MultipleElements:
+                case SelectionCommandType.MultipleElements:
                     foreach (int eid in elementList)
                     {
                         toBeSelected.Add(new ElementId(eid));

@@ -170,7 +170,7 @@ namespace ReversibleBIMModule.UI.ViewModels
             if (obj is System.Collections.IList selectedItems)
             {
                 IEnumerable<AssemblyElementViewModel> selectedElements = selectedItems.Cast<AssemblyElementViewModel>();
-                SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectioCommandType.MultipleElements,
+                SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectionCommandType.MultipleElements,
                      selectedElements.Select(x => x.ElementId).ToList());
                 if (AssemblySequenceHandler.BaseExternalEventHandler != null && AssemblySequenceHandler.ExternalEvent != null)
                 {
@@ -238,7 +238,7 @@ namespace ReversibleBIMModule.UI.ViewModels
             if (obj is System.Collections.IList selectedItems)
             {
                 IEnumerable<AssemblyElementViewModel> selectedElements = selectedItems.Cast<AssemblyElementViewModel>();
-                SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectioCommandType.MultipleElements,
+                SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectionCommandType.MultipleElements,
                      selectedElements.Select(x => x.ElementId).ToList());
                 if (AssemblySequenceHandler.BaseExternalEventHandler != null && AssemblySequenceHandler.ExternalEvent != null)
                 {
@@ -420,7 +420,7 @@ namespace ReversibleBIMModule.UI.ViewModels
             // The Revit handler takes an int id, so the element id is narrowed here. The same is
             // done in the other per-element commands.
             int elementId = Convert.ToInt32(vm.ElementId);
-            SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectioCommandType.ElementsOfSameType, elementId);
+            SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectionCommandType.ElementsOfSameType, elementId);
             if (AssemblySequenceHandler.BaseExternalEventHandler != null && AssemblySequenceHandler.ExternalEvent != null)
             {
                 AssemblySequenceHandler.BaseExternalEventHandler.ExecuteAction = handler;
@@ -451,7 +451,7 @@ namespace ReversibleBIMModule.UI.ViewModels
 
         private void HighlightLastSequenceElementCommand_Execute(object obj)
         {
-            SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectioCommandType.LastInSequence);
+            SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectionCommandType.LastInSequence);
             if (AssemblySequenceHandler.BaseExternalEventHandler != null && AssemblySequenceHandler.ExternalEvent != null)
             {
                 AssemblySequenceHandler.BaseExternalEventHandler.ExecuteAction = handler;
@@ -485,7 +485,7 @@ namespace ReversibleBIMModule.UI.ViewModels
             int elementId = Convert.ToInt32(vm.ElementId);
             // A negative count asks for the 15 sequence elements before this one, and a positive
             // count asks for those after it.
-            SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectioCommandType.MultipleElementsInSequence, elementId, -15);
+            SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectionCommandType.MultipleElementsInSequence, elementId, -15);
             if (AssemblySequenceHandler.BaseExternalEventHandler != null && AssemblySequenceHandler.ExternalEvent != null)
             {
                 AssemblySequenceHandler.BaseExternalEventHandler.ExecuteAction = handler;
@@ -501,7 +501,7 @@ namespace ReversibleBIMModule.UI.ViewModels
             }
 
             int elementId = Convert.ToInt32(vm.ElementId);
-            SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectioCommandType.MultipleElementsInSequence, elementId, 15);
+            SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectionCommandType.MultipleElementsInSequence, elementId, 15);
             if (AssemblySequenceHandler.BaseExternalEventHandler != null && AssemblySequenceHandler.ExternalEvent != null)
             {
                 AssemblySequenceHandler.BaseExternalEventHandler.ExecuteAction = handler;

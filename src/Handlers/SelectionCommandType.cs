@@ -1,7 +1,7 @@
 namespace ReversibleBIMModule.Handlers
 {
     //Enums
-    internal enum SelectioCommandType
+    internal enum SelectionCommandType
     {
         /// <summary>
         /// Values are matched by name in shown code only; their order carries no meaning here.

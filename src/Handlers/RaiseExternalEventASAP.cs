@@ -7,7 +7,7 @@ namespace ReversibleBIMModule.Handlers
     /// <summary>
     /// Raise external event as soon as possible
     /// </summary>
-    internal class RaiseExtenralEventASAP
+    internal class RaiseExternalEventASAP
     {
         [DllImport("user32.dll")]
         private static extern IntPtr GetForegroundWindow();
@@ -17,16 +17,16 @@ namespace ReversibleBIMModule.Handlers
 
         public static void RaiseExternalEvent2018()
         {
-            IntPtr watermarkHwnd = GetForegroundWindow();
+            IntPtr foregroundWindowHandle = GetForegroundWindow();
         }
 
         public static void RaiseExternalEvent(UIApplication uIApplication)
         {
             {
-                IntPtr watermarkHwnd = GetForegroundWindow();
+                IntPtr foregroundWindowHandle = GetForegroundWindow();
 
                 SetForegroundWindow(uIApplication.MainWindowHandle);
-                SetForegroundWindow(watermarkHwnd);
+                SetForegroundWindow(foregroundWindowHandle);
             }
         }
     }
