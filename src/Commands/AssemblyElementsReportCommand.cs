@@ -33,7 +33,7 @@ namespace ReversibleBIMModule.Commands
             foreach (ElementId elementId in e)
             {
                 // One report row is built per element, in the order the storage returns them.
-                reportElements.Add(CommonRevitAPIMethods.GetElementElementReportData(revitModelData, elementStorage, elementId));
+                reportElements.Add(CommonRevitAPIMethods.GetElementReportData(revitModelData, elementStorage, elementId));
             }
 
             string title = "Elements in assembly sequence";
@@ -45,7 +45,7 @@ namespace ReversibleBIMModule.Commands
             using (ReportDialog reportDialog = new ReportDialog(new ReportDialogViewModel(title, uc)))
             {
                 // Parenting to the Revit window keeps the modal report in front of Revit.
-                RbmCommon.Helpers.WindowInteropHandler.SetParetOfWpfWindow(reportDialog, revitModelData.RevitWindowHandle);
+                RbmCommon.Helpers.WindowInteropHandler.SetOwnerOfWpfWindow(reportDialog, revitModelData.RevitWindowHandle);
                 reportDialog.ShowDialog();
             }
 

@@ -22,7 +22,7 @@ namespace ReversibleBIMModule.Commands
         /// that are not yet processed. Any unprocessed intermediary neighbour adds one sequence
         /// only once, however many there are. Neighbours that are counted are added to processed.
         /// </summary>
-        public int GetNumberOfSequences(int current, int curretSequenceNumber, Dictionary<int, ReusePotentialElement> reusePotentialElements, ReusePotentialElement reusePotentialElement, ref HashSet<int> processed)
+        public int GetNumberOfSequences(int current, int currentSequenceNumber, Dictionary<int, ReusePotentialElement> reusePotentialElements, ReusePotentialElement reusePotentialElement, ref HashSet<int> processed)
         {
             // An element with no connections has no following sequences.
             if (reusePotentialElement.ElementConnections.Count == 0)
@@ -38,7 +38,7 @@ namespace ReversibleBIMModule.Commands
                     {
                         numberOfSequences = 1;
                     }
-                    else if (curretSequenceNumber <= reusePotentialElements[c.Key].SequenceNumber)
+                    else if (currentSequenceNumber <= reusePotentialElements[c.Key].SequenceNumber)
                     {
                         n.Add(c.Key);
                         processed.Add(c.Key);

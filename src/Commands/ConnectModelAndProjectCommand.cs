@@ -25,7 +25,7 @@ namespace ReversibleBIMModule.Commands
             {
                 using (LogInDialog loginForm = new LogInDialog(new LogInDialogViewModel(revitModelData.RestClient)))
                 {
-                    WindowInteropHandler.SetParetOfWpfWindow(loginForm, revitModelData.RevitWindowHandle);
+                    WindowInteropHandler.SetOwnerOfWpfWindow(loginForm, revitModelData.RevitWindowHandle);
                     // A null dialog result counts as accepted. Both branches return Succeeded, so
                     // cancelling only ends the command early.
                     if (!(loginForm.ShowDialog() ?? true))

@@ -50,7 +50,7 @@ namespace ReversibleBIMModule.Commands
             string selectedCategory = string.Empty;
             using (Ex s = new Ex(elementFunction, currentCategory))
             {
-                RbmCommon.Helpers.WindowInteropHandler.SetParetOfWpfWindow(s, revitModelData.RevitWindowHandle);
+                RbmCommon.Helpers.WindowInteropHandler.SetOwnerOfWpfWindow(s, revitModelData.RevitWindowHandle);
                 // A null dialog result counts as accepted; only an explicit false cancels.
                 if (!(s.ShowDialog() ?? true))
                 {

@@ -45,7 +45,7 @@ namespace ReversibleBIMModule.Commands
             using (var elementProductTypeDialog = new ElementProductTypeDialog(elementProductTypeDialogViewModel))
             {
                 // Set revit window as parent for dialog so dialog will be always on top
-                WindowInteropHandler.SetParetOfWpfWindow(elementProductTypeDialog, revitModelData.RevitWindowHandle);
+                WindowInteropHandler.SetOwnerOfWpfWindow(elementProductTypeDialog, revitModelData.RevitWindowHandle);
 
                 // if results returns cancel, open cancels
                 if (elementProductTypeDialog.ShowDialog() == false)

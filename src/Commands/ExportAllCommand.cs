@@ -101,7 +101,7 @@ namespace ReversibleBIMModule.Commands
 
                 var sw = new Stopwatch();
 
-                string templafePath = applicationCommand.TemplatesPath;
+                string templatesPath = applicationCommand.TemplatesPath;
 
                 sw.Start();
 
@@ -112,15 +112,15 @@ namespace ReversibleBIMModule.Commands
                 // is cast to ConnectionSubType first.
                 modelExport.Elements.ForEach(x => x.ElementConnectionsAsEnum =
                     x.ElementConnections.ToDictionary(k => k.Key, v => (ConnectionSubType)v.Value));
-                ExportExcelReport.ExportConnectionsPerElement(templafePath, Path.Combine(directoryPath, $"Connections per element.xlsx"), modelExport);
+                ExportExcelReport.ExportConnectionsPerElement(templatesPath, Path.Combine(directoryPath, $"Connections per element.xlsx"), modelExport);
 
                 ExportExcelReport.ExportElementsPerFunction(Path.Combine(directoryPath, $"Materials per element.xlsx"), modelExport);
-                ExportExcelReport.ExportElementsPerFunctionUnformatted(templafePath, Path.Combine(directoryPath, $"Materials per element unformatted.xlsx"), modelExport);
+                ExportExcelReport.ExportElementsPerFunctionUnformatted(templatesPath, Path.Combine(directoryPath, $"Materials per element unformatted.xlsx"), modelExport);
 
                 ExportExcelReport.ExportMaterialsPerLevel(Path.Combine(directoryPath, $"Materials per level.xlsx"), modelExport);
 
 
-                ExportExcelReport.ExportExcelFile(templafePath, Path.Combine(directoryPath, $"Reuse strategies.xlsx"), "ReuseStrategies", modelExport);
+                ExportExcelReport.ExportExcelFile(templatesPath, Path.Combine(directoryPath, $"Reuse strategies.xlsx"), "ReuseStrategies", modelExport);
 
                 // This removes elements from the list, so it must run after every full-list
                 // report. Only elements with hazardous material or a connection value of 250 or
@@ -130,7 +130,7 @@ namespace ReversibleBIMModule.Commands
                 // The hazardous report is skipped when no element qualifies.
                 if (modelExport.Elements.Count != 0)
                 {
-                    ExportExcelReport.ExportHazardousElementsPerFunction(templafePath, Path.Combine(directoryPath, $"Hazardous element list.xlsx"), modelExport);
+                    ExportExcelReport.ExportHazardousElementsPerFunction(templatesPath, Path.Combine(directoryPath, $"Hazardous element list.xlsx"), modelExport);
                 }
 
                 sw.Stop();

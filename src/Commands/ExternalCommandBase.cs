@@ -53,7 +53,7 @@ namespace ReversibleBIMModule.Commands
                 {
                     using (LogInDialog logInDialog = new LogInDialog(new LogInDialogViewModel(RevitModelData.RestClient)))
                     {
-                        WindowInteropHandler.SetParetOfWpfWindow(logInDialog, RevitModelData.RevitWindowHandle);
+                        WindowInteropHandler.SetOwnerOfWpfWindow(logInDialog, RevitModelData.RevitWindowHandle);
                         bool? logInDialogResult = logInDialog.ShowDialog();
                         // A cancelled login (false) stops the command. Any other result continues
                         // to the next check.

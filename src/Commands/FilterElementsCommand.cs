@@ -23,7 +23,7 @@ namespace ReversibleBIMModule.Commands
             {
                 // Parents the WPF dialog to the Revit main window so it stays modal over Revit
                 // rather than behind it.
-                WindowInteropHandler.SetParetOfWpfWindow(filterElementsDialog, revitModelData.RevitWindowHandle);
+                WindowInteropHandler.SetOwnerOfWpfWindow(filterElementsDialog, revitModelData.RevitWindowHandle);
                 // ShowDialog returns a nullable bool; only an explicit false ends the command, so
                 // a null result carries on to the filter.
                 if (filterElementsDialog.ShowDialog() == false)

@@ -169,9 +169,9 @@ namespace ReversibleBIMModule.Commands
 
                         // Looks up parameters by type name; a type name absent from the family's
                         // types throws KeyNotFoundException.
-                        foreach(KeyValuePair<string, TypeCatalogParameter> typeParametNameToParameter in typeCatalogParameters[typeAndElements.Key])
+                        foreach(KeyValuePair<string, TypeCatalogParameter> typeParameterNameToParameter in typeCatalogParameters[typeAndElements.Key])
                         {
-                            tableContent.AppendFormat(",{0}", TypeCatalogHelper.GetValue(typeCatalogParameters, element, typeParametNameToParameter.Value));
+                            tableContent.AppendFormat(",{0}", TypeCatalogHelper.GetValue(typeCatalogParameters, element, typeParameterNameToParameter.Value));
                         }
 
                         tableContent.Append("\n");
@@ -218,7 +218,7 @@ namespace ReversibleBIMModule.Commands
             return typeToValueMapping[elementReportData.TypeName][typeCatalogParameter.TypeCatalogColumnName].TypeCatalogParameterSafeValue;
         }
 
-        public static Dictionary<string, Dictionary<string, List<ElementReportData>>> GroupAndFilterElements(RevitModelData revitModelData, ModelExport modelExport2)
+        public static Dictionary<string, Dictionary<string, List<ElementReportData>>> GroupAndFilterElements(RevitModelData revitModelData, ModelExport modelExport)
         {
             Dictionary<string, Dictionary<string, List<ElementReportData>>> instancesGroupedByFamilyThenByType = new Dictionary<string, Dictionary<string, List<ElementReportData>>>();
 
@@ -233,7 +233,7 @@ namespace ReversibleBIMModule.Commands
                     .Where(e => e as FamilySymbol is null)
                     .Select(x => x.Id.IntegerValue));
 
-            foreach (ElementReportData element in modelExport2.Elements)
+            foreach (ElementReportData element in modelExport.Elements)
             {
                 if (allTypeEids.Contains(element.TypeId))
                 {

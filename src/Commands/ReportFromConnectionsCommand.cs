@@ -47,7 +47,7 @@ namespace ReversibleBIMModule.Commands
             using (ReportDialog reportDialog = new ReportDialog(new ReportDialogViewModel(header, reportFromToConnectionListUControlViewModel)))
             {
                 // Parenting to the Revit main window keeps the modal dialog above Revit.
-                RbmCommon.Helpers.WindowInteropHandler.SetParetOfWpfWindow(reportDialog, revitModelData.RevitWindowHandle);
+                RbmCommon.Helpers.WindowInteropHandler.SetOwnerOfWpfWindow(reportDialog, revitModelData.RevitWindowHandle);
                 reportDialog.ShowDialog();
             }
 

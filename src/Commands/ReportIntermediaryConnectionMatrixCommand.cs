@@ -35,7 +35,7 @@ namespace ReversibleBIMModule.Commands
 
             using (ReportDialog reportDialog = new ReportDialog(new ReportDialogViewModel("Intermediary Matrix", reportIntermediaryConnectionsUControlViewModel)))
             {
-                RbmCommon.Helpers.WindowInteropHandler.SetParetOfWpfWindow(reportDialog, revitModelData.RevitWindowHandle);
+                RbmCommon.Helpers.WindowInteropHandler.SetOwnerOfWpfWindow(reportDialog, revitModelData.RevitWindowHandle);
                 reportDialog.ShowDialog();
             }
 

@@ -39,7 +39,7 @@ namespace ReversibleBIMModule.Commands
 
             using (ReportDialog reportDialog = new ReportDialog(new ReportDialogViewModel(header, reportFromToConnectionListUControlViewModel)))
             {
-                RbmCommon.Helpers.WindowInteropHandler.SetParetOfWpfWindow(reportDialog, revitModelData.RevitWindowHandle);
+                RbmCommon.Helpers.WindowInteropHandler.SetOwnerOfWpfWindow(reportDialog, revitModelData.RevitWindowHandle);
                 reportDialog.ShowDialog();
             }
 

@@ -26,7 +26,7 @@ namespace ReversibleBIMModule.Commands
                 LogInDialogViewModel logInDialogViewModel = new LogInDialogViewModel(revitModelData.RestClient);
                 using (LogInDialog logInDialog = new LogInDialog(logInDialogViewModel))
                 {
-                    WindowInteropHandler.SetParetOfWpfWindow(logInDialog, revitModelData.RevitWindowHandle);
+                    WindowInteropHandler.SetOwnerOfWpfWindow(logInDialog, revitModelData.RevitWindowHandle);
                     if (logInDialog.ShowDialog() == false)
                     {
                         return Autodesk.Revit.UI.Result.Succeeded;

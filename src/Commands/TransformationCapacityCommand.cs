@@ -25,11 +25,11 @@ namespace ReversibleBIMModule.Commands
             // The R13 and R6 values are computed before the dialog opens, so the user sees them
             // already filled in.
             dimensionTabViewModel.FloorToFloorHeightR13 = TransformationCapacityHelper.GetLevelHeight(revitModelData);
-            dimensionTabViewModel.DistanceToCommunicationCoreR6 = TransformationCapacityHelper.GetLongestPathOfTrevel(revitModelData);
+            dimensionTabViewModel.DistanceToCommunicationCoreR6 = TransformationCapacityHelper.GetLongestPathOfTravel(revitModelData);
 
             using (TransformationCapacityDialog transformationCapacityDialog = new TransformationCapacityDialog(new TransformationCapacityViewModel(positionTabViewModel, dimensionTabViewModel)))
             {
-                RbmCommon.Helpers.WindowInteropHandler.SetParetOfWpfWindow(transformationCapacityDialog, revitModelData.RevitWindowHandle);
+                RbmCommon.Helpers.WindowInteropHandler.SetOwnerOfWpfWindow(transformationCapacityDialog, revitModelData.RevitWindowHandle);
                 bool? dialogResult = transformationCapacityDialog.ShowDialog();
                 // Every dialog result leads to Succeeded. A cancel (false) only ends the command
                 // earlier.

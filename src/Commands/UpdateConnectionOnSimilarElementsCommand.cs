@@ -13,7 +13,7 @@ namespace ReversibleBIMModule.Commands
         /// </summary>
         public override Result HandleCommand(RevitModelData revitModelData, IApplicationCommand applicationCommand)
         {
-            return ConnectionTypeHandler.HandleUpdateOfSmilarElements(revitModelData, applicationCommand);
+            return ConnectionTypeHandler.HandleUpdateOfSimilarElements(revitModelData, applicationCommand);
         }
 
     }

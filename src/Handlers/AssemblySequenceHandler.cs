@@ -32,7 +32,7 @@ namespace ReversibleBIMModule.Handlers
             }
 
             assemblySequenceDialog = new AssemblySequenceDialog(new AssemblySequenceDialogViewModel());
-            WindowInteropHandler.SetParetOfWpfWindow(assemblySequenceDialog, revitModelData.RevitWindowHandle);
+            WindowInteropHandler.SetOwnerOfWpfWindow(assemblySequenceDialog, revitModelData.RevitWindowHandle);
 
             UIApplication = revitModelData.UiApplication;
             UIApplication.Idling += UiApplication_Idling;

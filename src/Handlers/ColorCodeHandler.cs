@@ -23,7 +23,7 @@ namespace ReversibleBIMModule.Handlers
 
             using (ColorCodingOptionsDialog colorCodingOptionsDialog = new ColorCodingOptionsDialog(colorCodingOptionsViewModel))
             {
-                WindowInteropHandler.SetParetOfWpfWindow(colorCodingOptionsDialog, revitModelData.RevitWindowHandle);
+                WindowInteropHandler.SetOwnerOfWpfWindow(colorCodingOptionsDialog, revitModelData.RevitWindowHandle);
 
                 if (colorCodingOptionsDialog.ShowDialog() == false)
                 {

@@ -46,14 +46,14 @@ namespace ReversibleBIMModule.Handlers
             ConnectionTypeDialogViewModel dialogViewModel = new ConnectionTypeDialogViewModel(elementInfo1, elementInfo2, connectionType, false);
             using (ConnectionTypeDialog dialog = new ConnectionTypeDialog(dialogViewModel))
             {
-                WindowInteropHandler.SetParetOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
+                WindowInteropHandler.SetOwnerOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
                 if (dialog.ShowDialog() == false)
                 {
                     return Autodesk.Revit.UI.Result.Succeeded;
                 }
             }
             // The dialog can either delete the connection or set the checked subtype.
-            ConnectionTypeHelper.UpdateConectionBetweenElements(selectedElements[0], selectedElements[1], dialogViewModel.DeleteConnection, dialogViewModel.CheckedSubType);
+            ConnectionTypeHelper.UpdateConnectionBetweenElements(selectedElements[0], selectedElements[1], dialogViewModel.DeleteConnection, dialogViewModel.CheckedSubType);
             return Autodesk.Revit.UI.Result.Succeeded;
         }
 
@@ -69,7 +69,7 @@ namespace ReversibleBIMModule.Handlers
             return Autodesk.Revit.UI.Result.Succeeded;
         }
 
-        internal static Autodesk.Revit.UI.Result HandleUpdateOfSmilarElements(RevitModelData revitModelData, IApplicationCommand applicationCommand)
+        internal static Autodesk.Revit.UI.Result HandleUpdateOfSimilarElements(RevitModelData revitModelData, IApplicationCommand applicationCommand)
         {
             Dictionary<ElementId, Dictionary<int, int>> similarElements = GetSimilarElements(revitModelData);
             // One outer transaction holds all updates, and each target element gets its own
@@ -84,7 +84,7 @@ namespace ReversibleBIMModule.Handlers
                         subTransaction.Start();
                         foreach (var rmElementIdTypeIdPair in elementIdTypeIdPair.Value)
                         {
-                            ConnectionTypeHelper.UpdateConection(revitModelData, elementIdTypeIdPair.Key.IntegerValue, rmElementIdTypeIdPair.Key, false, (ConnectionSubType)rmElementIdTypeIdPair.Value);
+                            ConnectionTypeHelper.UpdateConnection(revitModelData, elementIdTypeIdPair.Key.IntegerValue, rmElementIdTypeIdPair.Key, false, (ConnectionSubType)rmElementIdTypeIdPair.Value);
                         }
                         subTransaction.Commit();
                     }
@@ -161,7 +161,7 @@ namespace ReversibleBIMModule.Handlers
                 System.Windows.Visibility.Visible);
             using (ViewRBModuleDataDialog dialog = new ViewRBModuleDataDialog(viewModel))
             {
-                WindowInteropHandler.SetParetOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
+                WindowInteropHandler.SetOwnerOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
                 if (dialog.ShowDialog() == false)
                 {
                     return similarElementConnSpecification;
@@ -180,7 +180,7 @@ namespace ReversibleBIMModule.Handlers
             SelectElementsDialogViewModel selectElementsViewModel = new SelectElementsDialogViewModel(similarElemBasicInfo);
             using (SelectElementsDialog dialog = new SelectElementsDialog(selectElementsViewModel))
             {
-                WindowInteropHandler.SetParetOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
+                WindowInteropHandler.SetOwnerOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
                 if (dialog.ShowDialog() == false)
                 {
                     return similarElementConnSpecification;

@@ -33,7 +33,7 @@ namespace ReversibleBIMModule.Handlers
             var viewModel = new ElementConditionDialogViewModel();
             using (var dialog = new ElementConditionDialog(viewModel))
             {
-                WindowInteropHandler.SetParetOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
+                WindowInteropHandler.SetOwnerOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
                 if (dialog.ShowDialog() == false)
                 {
                     return Autodesk.Revit.UI.Result.Succeeded;

@@ -32,7 +32,7 @@ namespace ReversibleBIMModule.Handlers
             var viewModel = new ElementDisassemblyTypologyDialogViewModel();
             using (var dialog = new ElementDisassemblyTypologyDialog(viewModel))
             {
-                WindowInteropHandler.SetParetOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
+                WindowInteropHandler.SetOwnerOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
                 if (dialog.ShowDialog() == false)
                 {
                     return Autodesk.Revit.UI.Result.Succeeded;

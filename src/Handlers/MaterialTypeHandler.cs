@@ -36,7 +36,7 @@ namespace ReversibleBIMModule.Handlers
             MaterialDialogViewModel viewModel = new MaterialDialogViewModel(MaterialProvider.GetMaterialsWithoutAdditionalHazards());
             using (MaterialDialog dialog = new MaterialDialog(viewModel))
             {
-                WindowInteropHandler.SetParetOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
+                WindowInteropHandler.SetOwnerOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
                 if (dialog.ShowDialog() == false)
                 {
                     return Autodesk.Revit.UI.Result.Succeeded;

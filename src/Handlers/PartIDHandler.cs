@@ -32,7 +32,7 @@ namespace ReversibleBIMModule.Handlers
                     selectedElements[0]));
             using (var dialog = new PartIdDialog(viewModel))
             {
-                WindowInteropHandler.SetParetOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
+                WindowInteropHandler.SetOwnerOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
                 if (dialog.ShowDialog() == false)
                 {
                     return Autodesk.Revit.UI.Result.Succeeded;

@@ -27,7 +27,7 @@ namespace ReversibleBIMModule.Handlers
             reportIntermediaryConnectionsUCViewModel.GenerateTable(rmIdReusePotElemDataPairs);
             using (ReportDialog dialog = new ReportDialog(new ReportDialogViewModel("Intermediary Matrix", reportIntermediaryConnectionsUCViewModel)))
             {
-                WindowInteropHandler.SetParetOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
+                WindowInteropHandler.SetOwnerOfWpfWindow(dialog, revitModelData.RevitWindowHandle);
                 // The report only shows data; its dialog result is not used.
                 dialog.ShowDialog();
             }

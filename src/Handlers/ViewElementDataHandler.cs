@@ -50,7 +50,7 @@ namespace ReversibleBIMModule.Handlers
             using (ViewRBModuleDataDialog viewRbmDataDialog = new ViewRBModuleDataDialog(new ViewRBModuleDataViewModel(revitModelData, CommonRevitAPIMethods.GetElementInfo(revitModelData, selectedElement[0].Id), connectedElements, Visibility.Collapsed)))
             {
                 // Parenting to the Revit main window keeps the modal dialog above Revit.
-                RbmCommon.Helpers.WindowInteropHandler.SetParetOfWpfWindow(viewRbmDataDialog, revitModelData.RevitWindowHandle);
+                RbmCommon.Helpers.WindowInteropHandler.SetOwnerOfWpfWindow(viewRbmDataDialog, revitModelData.RevitWindowHandle);
                 viewRbmDataDialog.ShowDialog();
             }
 

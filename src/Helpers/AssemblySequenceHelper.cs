@@ -269,13 +269,13 @@ namespace ReversibleBIMModule.Helpers
 
       var allElementsInModel = PruneModelFromCopiedElements(revitModelData, sequenceStorage);
 
-      CreateOrOverwriteAsemblySequenceInModel(revitModelData, sequenceStorage, projectStorage, orderedElements);
+      CreateOrOverwriteAssemblySequenceInModel(revitModelData, sequenceStorage, projectStorage, orderedElements);
       // Elements taken out of the sequence in the dialog lose their sequence data, as in RemoveElementFromSequence.
       foreach (int elementId in allElementsInModel.Keys.Except(orderedElements.Keys))
         _ = revitModelData.RvtDocument.GetElement(new ElementId(elementId)).DeleteEntity(AssemblySequenceExStorage.ExDataSchema);
     }
 
-    internal static void CreateOrOverwriteAsemblySequenceInModel(
+    internal static void CreateOrOverwriteAssemblySequenceInModel(
       RevitModelData revitModelData,
       IAssemblyStorage<AssemblySequenceExStorage> sequenceStorage,
       IProjectStorage<ProjectExStorage> projectStorage,
@@ -400,10 +400,10 @@ namespace ReversibleBIMModule.Helpers
 
     internal static int GetAssemblySequenceNumber(Element element)
     {
-      using var paramater = element.get_Parameter(GlobalSettings.RbimAssemblySequenceParameterGuid);
+      using var parameter = element.get_Parameter(GlobalSettings.RbimAssemblySequenceParameterGuid);
       // A missing, empty or blank parameter reads as -1, meaning the element has no sequence
       // number.
-      return paramater == null || !paramater.HasValue || string.IsNullOrWhiteSpace(paramater.AsString()) ? -1 : Convert.ToInt32(paramater.AsString());
+      return parameter == null || !parameter.HasValue || string.IsNullOrWhiteSpace(parameter.AsString()) ? -1 : Convert.ToInt32(parameter.AsString());
     }
 
     internal static void SetAssemblySequenceNumber(Element element, int value)

@@ -536,7 +536,7 @@ namespace ReversibleBIMModule.Helpers
         /// Report data without lifecycle or function. The connection count comes from the
         /// connection storage.
         /// </summary>
-        internal static RbmCommon.Models.ElementReportData GetElementElementReportData(RevitModelData revitModelData, IReversibileModuleStorage<ReversibileModuleExStorage> storage, ElementId elementId)
+        internal static RbmCommon.Models.ElementReportData GetElementReportData(RevitModelData revitModelData, IReversibileModuleStorage<ReversibileModuleExStorage> storage, ElementId elementId)
         {
             RbmCommon.Models.ElementReportData data;
 

@@ -42,7 +42,7 @@ namespace ReversibleBIMModule.Helpers
         /// Returns DeleteConection when deleting, otherwise the new type. Needs an open transaction
         /// from the caller.
         /// </summary>
-        internal static RbmCommon.Models.ConnectionSubType UpdateConection(RevitModelData revitModelData, int firstElementId, int secondElementId, bool deleteConnection, RbmCommon.Models.ConnectionSubType newConnectionBetweenElements)
+        internal static RbmCommon.Models.ConnectionSubType UpdateConnection(RevitModelData revitModelData, int firstElementId, int secondElementId, bool deleteConnection, RbmCommon.Models.ConnectionSubType newConnectionBetweenElements)
         {
             RbmCommon.Models.ConnectionSubType currentConnection = RbmCommon.Models.ConnectionSubType.DeleteConection;
             var element1 = revitModelData.RvtDocument.GetElement(new ElementId(firstElementId));
@@ -70,7 +70,7 @@ namespace ReversibleBIMModule.Helpers
 
                 foreach (var elementId in elements)
                 {
-                    UpdateConection(revitModelData, firstElementId, elementId, deleteConnection, newConnectionBetweenElements);
+                    UpdateConnection(revitModelData, firstElementId, elementId, deleteConnection, newConnectionBetweenElements);
                 }
                 transaction.Commit();
             }
@@ -85,7 +85,7 @@ namespace ReversibleBIMModule.Helpers
             }
         }
 
-        internal static void UpdateConectionBetweenElements(Element element1, Element element2, bool removeConnection, RbmCommon.Models.ConnectionSubType newConnectionBetweenElements)
+        internal static void UpdateConnectionBetweenElements(Element element1, Element element2, bool removeConnection, RbmCommon.Models.ConnectionSubType newConnectionBetweenElements)
         {
             using (var transaction = new Transaction(element1.Document))
             {

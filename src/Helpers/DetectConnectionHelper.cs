@@ -177,13 +177,13 @@ namespace ReversibleBIMModule.Helpers
             Dictionary<ElementId, SolidElementConnection> modelElements = new Dictionary<ElementId, SolidElementConnection>();
 
             modelElements = GetDataForIntersectionAnalysis(revitModelData, ref progressDialogVM);
-            IntersectModelElemets(revitModelData, modelElements, ref progressDialogVM);
+            IntersectModelElements(revitModelData, modelElements, ref progressDialogVM);
 
             stopwatch.Stop();
             return modelElements;
         }
 
-        internal static void IntersectModelElemets(RevitModelData revitModelData,
+        internal static void IntersectModelElements(RevitModelData revitModelData,
                                                    Dictionary<ElementId,
                                                    SolidElementConnection> modelElements,
                                                    ref ProgressFormData progressDialogVM)

@@ -13,10 +13,10 @@ namespace ReversibleBIMModule.Helpers
         /// </summary>
         internal static ICollection<ElementId> FilterElements(RevitModelData revitModelData,
                                                           ICollection<ElementId> elementIds,
-                                                          Guid rbimPrameter,
-                                                          string prameterValue)
+                                                          Guid rbimParameterGuid,
+                                                          string parameterValue)
         {
-            var sharedParameter = SharedParameterElement.Lookup(revitModelData.RvtDocument, rbimPrameter);
+            var sharedParameter = SharedParameterElement.Lookup(revitModelData.RvtDocument, rbimParameterGuid);
             if (sharedParameter == null)
             {
                 MessageHelper.ShowWarning(revitModelData.RevitWindowHandle, "Selected parameter does not exist!\nPlease create an RBIM parameter and try again, or select a different RBIM parameter.");
@@ -24,7 +24,7 @@ namespace ReversibleBIMModule.Helpers
             }
 
             // The final true makes the string comparison case sensitive.
-            ElementParameterFilter elementParameterFilter = new ElementParameterFilter(ParameterFilterRuleFactory.CreateEqualsRule(sharedParameter.Id, prameterValue, true));
+            ElementParameterFilter elementParameterFilter = new ElementParameterFilter(ParameterFilterRuleFactory.CreateEqualsRule(sharedParameter.Id, parameterValue, true));
 
             // A collector over no ids throws, and there is nothing to filter.
             if (elementIds.Count == 0)

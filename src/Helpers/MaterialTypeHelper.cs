@@ -36,9 +36,9 @@ namespace ReversibleBIMModule.Helpers
         /// </summary>
         internal static void SetMaterials(RevitModelData revitModelData, string material, ICollection<Element> types)
         {
-            using (Transaction transactionRmoveConnection = new Transaction(revitModelData.RvtDocument, "RBIM-SetMaterial"))
+            using (Transaction transaction = new Transaction(revitModelData.RvtDocument, "RBIM-SetMaterial"))
             {
-                transactionRmoveConnection.Start();
+                transaction.Start();
                 foreach (var type in types)
                 {
                     using (var subTransaction = new SubTransaction(revitModelData.RvtDocument))
@@ -48,7 +48,7 @@ namespace ReversibleBIMModule.Helpers
                         subTransaction.Commit();
                     }
                 }
-                transactionRmoveConnection.Commit();
+                transaction.Commit();
             }
         }
     }

@@ -12,30 +12,30 @@ namespace ReversibleBIMModule.Helpers
     /// </summary>
     class ReusePotentialAnalyzerHelper
     {
-        private static List<ElementId> GetElementsInAssemblySequenceWithDetectedConnecitons(RevitModelData revitModelData, IReversibileModuleStorage<ReversibileModuleExStorage> reversibileStorage)
+        private static List<ElementId> GetElementsInAssemblySequenceWithDetectedConnections(RevitModelData revitModelData, IReversibileModuleStorage<ReversibileModuleExStorage> reversibileStorage)
         {
 
             // Passing null as the second argument asks the storage for elements carrying the
             // reversibility schema. What null selects is decided inside GetElementsWithSchema.
-            var elemementWithSchema = reversibileStorage.GetElementsWithSchema(revitModelData, null);
+            var elementsWithSchema = reversibileStorage.GetElementsWithSchema(revitModelData, null);
 
 
             // This keeps only elements that also carry an assembly sequence, so an element needs
             // both schemas to count. The result is empty if none qualify.
-            var foundElementsIds = CommonRevitAPIMethods.FilterElementsBySchemaGuid(revitModelData, elemementWithSchema, AssemblySequenceExStorage.ExDataGuid);
+            var foundElementsIds = CommonRevitAPIMethods.FilterElementsBySchemaGuid(revitModelData, elementsWithSchema, AssemblySequenceExStorage.ExDataGuid);
 
             return foundElementsIds;
         }
 
-        private static List<ElementId> GetElementsInAssemblySequenceWithDetectedConnecitonsFromSelectedElements(RevitModelData revitModelData)
+        private static List<ElementId> GetElementsInAssemblySequenceWithDetectedConnectionsFromSelectedElements(RevitModelData revitModelData)
         {
 
             var selectedElements = CommonRevitAPIMethods.GetSelectedElementIds(revitModelData);
             // With the current selection the reversibility schema is checked by Guid here rather
             // than through the storage. An empty selection gives an empty result.
-            var elemementWithSchema = CommonRevitAPIMethods.FilterElementsBySchemaGuid(revitModelData, selectedElements, ReversibileModuleExStorage.ExDataGuid);
+            var elementsWithSchema = CommonRevitAPIMethods.FilterElementsBySchemaGuid(revitModelData, selectedElements, ReversibileModuleExStorage.ExDataGuid);
 
-            var foundElementsIds = CommonRevitAPIMethods.FilterElementsBySchemaGuid(revitModelData, elemementWithSchema, AssemblySequenceExStorage.ExDataGuid);
+            var foundElementsIds = CommonRevitAPIMethods.FilterElementsBySchemaGuid(revitModelData, elementsWithSchema, AssemblySequenceExStorage.ExDataGuid);
 
             return foundElementsIds;
         }
@@ -45,7 +45,7 @@ namespace ReversibleBIMModule.Helpers
             IReversibileModuleStorage<ReversibileModuleExStorage> reversibileStorage = new ElementExStorage();
             IAssemblyStorage<AssemblySequenceExStorage> assemblyStorage = new AssemblyExStorage();
 
-            var elementsInAssemblySequence = GetElementsInAssemblySequenceWithDetectedConnecitons(revitModelData, reversibileStorage);
+            var elementsInAssemblySequence = GetElementsInAssemblySequenceWithDetectedConnections(revitModelData, reversibileStorage);
 
             return CommonRevitAPIMethods.GetReusePotentialElements(revitModelData, reversibileStorage, assemblyStorage, elementsInAssemblySequence);
         }
@@ -58,7 +58,7 @@ namespace ReversibleBIMModule.Helpers
             IReversibileModuleStorage<ReversibileModuleExStorage> reversibileStorage = new ElementExStorage();
             IAssemblyStorage<AssemblySequenceExStorage> assemblyStorage = new AssemblyExStorage();
 
-            var elementsInAssemblySequence = GetElementsInAssemblySequenceWithDetectedConnecitons(revitModelData, reversibileStorage);
+            var elementsInAssemblySequence = GetElementsInAssemblySequenceWithDetectedConnections(revitModelData, reversibileStorage);
 
             return elementsInAssemblySequence;
         }
@@ -68,7 +68,7 @@ namespace ReversibleBIMModule.Helpers
             IReversibileModuleStorage<ReversibileModuleExStorage> reversibileStorage = new ElementExStorage();
             IAssemblyStorage<AssemblySequenceExStorage> assemblyStorage = new AssemblyExStorage();
 
-            var elementsInAssemblySequence = GetElementsInAssemblySequenceWithDetectedConnecitonsFromSelectedElements(revitModelData);
+            var elementsInAssemblySequence = GetElementsInAssemblySequenceWithDetectedConnectionsFromSelectedElements(revitModelData);
 
             return CommonRevitAPIMethods.GetReusePotentialElements(revitModelData, reversibileStorage, assemblyStorage, elementsInAssemblySequence);
         }
@@ -82,7 +82,7 @@ namespace ReversibleBIMModule.Helpers
             IReversibileModuleStorage<ReversibileModuleExStorage> reversibileStorage = new ElementExStorage();
             IAssemblyStorage<AssemblySequenceExStorage> assemblyStorage = new AssemblyExStorage();
 
-            var elementsInAssemblySequence = GetElementsInAssemblySequenceWithDetectedConnecitons(revitModelData, reversibileStorage);
+            var elementsInAssemblySequence = GetElementsInAssemblySequenceWithDetectedConnections(revitModelData, reversibileStorage);
 
             var allPotentialElements = CommonRevitAPIMethods.GetReusePotentialElements(revitModelData, reversibileStorage, assemblyStorage, elementsInAssemblySequence);
             // Null: a type has no RBIM material; GetReusePotentialElements has warned and selected it.
@@ -142,7 +142,7 @@ namespace ReversibleBIMModule.Helpers
             IReversibileModuleStorage<ReversibileModuleExStorage> reversibileStorage = new ElementExStorage();
 
 
-            var elementsInAssemblySequence = GetElementsInAssemblySequenceWithDetectedConnecitons(revitModelData, reversibileStorage);
+            var elementsInAssemblySequence = GetElementsInAssemblySequenceWithDetectedConnections(revitModelData, reversibileStorage);
 
             var allPotentialElements = CommonRevitAPIMethods.GetReusePotentialElements(revitModelData, reversibileStorage, assemblyStorage, elementsInAssemblySequence);
             // Null: a type has no RBIM material; GetReusePotentialElements has warned and selected it.

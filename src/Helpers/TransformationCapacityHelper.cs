@@ -9,7 +9,7 @@ namespace ReversibleBIMModule.Helpers
     {
         #region Public Methods
 
-        public static double GetLongestPathOfTrevel(RevitModelData revitModelData)
+        public static double GetLongestPathOfTravel(RevitModelData revitModelData)
         {
             var pathsOfTravel = new FilteredElementCollector(revitModelData.RvtDocument)
                         .OfCategory(BuiltInCategory.OST_PathOfTravelLines).ToElements();

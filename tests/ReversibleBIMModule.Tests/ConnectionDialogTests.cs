@@ -44,7 +44,7 @@ namespace ReversibleBIMModule.Tests
             vm.ButtonUpdateClickCommand.Execute(null);
             Assert.True(vm.DialogResult);
 
-            ConnectionTypeHelper.UpdateConectionBetweenElements(a, b, vm.DeleteConnection, vm.CheckedSubType);
+            ConnectionTypeHelper.UpdateConnectionBetweenElements(a, b, vm.DeleteConnection, vm.CheckedSubType);
             var storage = new ElementExStorage();
             Assert.Equal(253, storage.GetAllConnectionsOnElement(a)[b.Id.IntegerValue]);
             Assert.Equal(253, storage.GetAllConnectionsOnElement(b)[a.Id.IntegerValue]);

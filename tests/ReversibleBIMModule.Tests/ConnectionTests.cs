@@ -83,11 +83,11 @@ namespace ReversibleBIMModule.Tests
         public void ConnectionTypeIsSetAndRemovedOnBothElements()
         {
             Detect(overwrite: true);
-            ConnectionTypeHelper.UpdateConectionBetweenElements(a, b, false, ConnectionSubType.Class_3);
+            ConnectionTypeHelper.UpdateConnectionBetweenElements(a, b, false, ConnectionSubType.Class_3);
             Assert.Equal((int)ConnectionSubType.Class_3, Map(a)[ib]);
             Assert.Equal((int)ConnectionSubType.Class_3, Map(b)[ia]);
 
-            ConnectionTypeHelper.UpdateConectionBetweenElements(b, a, true, ConnectionSubType.Unchecked);
+            ConnectionTypeHelper.UpdateConnectionBetweenElements(b, a, true, ConnectionSubType.Unchecked);
             Assert.Equal(-2, Map(a)[ib]);
             Assert.Equal(-2, Map(b)[ia]);
         }
@@ -96,7 +96,7 @@ namespace ReversibleBIMModule.Tests
         public void UndefinedConnectionsAreBothEndsOfAnUntypedLinkAndElementsWithoutLinks()
         {
             Detect(overwrite: true);
-            ConnectionTypeHelper.UpdateConectionBetweenElements(a, b, false, ConnectionSubType.Class_0);
+            ConnectionTypeHelper.UpdateConnectionBetweenElements(a, b, false, ConnectionSubType.Class_0);
             Assert.Equal(new[] { ib, ic, id }, DetectConnectionHelper.GetElementWithUndefinedConnections(model.Data).Select(x => x.IntegerValue).OrderBy(x => x));
         }
 
@@ -111,7 +111,7 @@ namespace ReversibleBIMModule.Tests
                 using (var subTransaction = new SubTransaction(model.Document))
                 {
                     subTransaction.Start();
-                    var result = ConnectionTypeHelper.UpdateConection(data, ic, ib, false, (ConnectionSubType)205);
+                    var result = ConnectionTypeHelper.UpdateConnection(data, ic, ib, false, (ConnectionSubType)205);
                     subTransaction.Commit();
                     return result;
                 }
@@ -131,7 +131,7 @@ namespace ReversibleBIMModule.Tests
             foreach (var element in new Element[] { a, c })
                 foreach (var parameter in TestModel.RbimParameters.Where(x => !x.IsType))
                     element.AddParameter(parameter.Guid, parameter.Name, parameter.StorageType);
-            ConnectionTypeHelper.UpdateConectionBetweenElements(b, c, false, ConnectionSubType.Class_1);
+            ConnectionTypeHelper.UpdateConnectionBetweenElements(b, c, false, ConnectionSubType.Class_1);
 
             var rows = CommonRevitAPIMethods.GetConnectionsAsSingleConnections(model.Data, storage.GetAllConnectionsOnElement(b)).OrderBy(x => x.ElementBasicInfo.ElementId).ToList();
             Assert.Equal(new[] { ia, ic }, rows.Select(x => x.ElementBasicInfo.ElementId));

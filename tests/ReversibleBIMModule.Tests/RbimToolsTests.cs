@@ -209,7 +209,7 @@ namespace ReversibleBIMModule.Tests
         {
             var data = model.Data;
             Assert.Equal(-1, TransformationCapacityHelper.GetLevelHeight(data));
-            Assert.Equal(-1, TransformationCapacityHelper.GetLongestPathOfTrevel(data));
+            Assert.Equal(-1, TransformationCapacityHelper.GetLongestPathOfTravel(data));
 
             var level1 = new Level(model.Document, "Level 1", 12);
             new Level(model.Document, "Level 2", 25);

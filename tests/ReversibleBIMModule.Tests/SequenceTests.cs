@@ -63,7 +63,7 @@ namespace ReversibleBIMModule.Tests
             model.InTransaction(() =>
             {
                 AssemblySequenceHelper.PruneModelFromCopiedElements(data, storage);
-                AssemblySequenceHelper.CreateOrOverwriteAsemblySequenceInModel(data, storage, project, sequence);
+                AssemblySequenceHelper.CreateOrOverwriteAssemblySequenceInModel(data, storage, project, sequence);
                 return 0;
             });
         }

@@ -237,7 +237,7 @@ namespace ReversibleBIMModule.Tests
             Assert.Equal(new Dictionary<int, int> { { ib, 203 } }, from[ia].ElementConnections);
 
             // As AssemblyElementsReportCommand builds the rows of the sequence list.
-            var rows = sequence.GetElementsWithSchema(data).Select(x => CommonRevitAPIMethods.GetElementElementReportData(data, connections, x));
+            var rows = sequence.GetElementsWithSchema(data).Select(x => CommonRevitAPIMethods.GetElementReportData(data, connections, x));
             Assert.Equal(new[] { (ia, "1", 1, "Steel"), (ib, "2", 2, "Steel"), (ic, "3", 1, "Steel") }, rows.Select(x => (x.ElementId, x.AssemblySequenceNumber, x.NumberOfConnections, x.MaterialName)).OrderBy(x => x.Item2));
         }
     }

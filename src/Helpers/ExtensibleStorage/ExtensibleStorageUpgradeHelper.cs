@@ -165,18 +165,18 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
                 return true;
 
             List<ElementId> elementIds = AssemblySequenceExStorage.GetElementsWithSchema(revitModelData.RvtDocument, schema);
-            List<AssemblySequenceExStorageBackup> ssequences = new List<AssemblySequenceExStorageBackup>();
+            List<AssemblySequenceExStorageBackup> sequenceBackups = new List<AssemblySequenceExStorageBackup>();
             for (int i = 0; i < elementIds.Count; i++)
             {
                 Element element = revitModelData.RvtDocument.GetElement(elementIds[i]);
                 if (element.GetEntity(schema).IsValid())
                 {
                     AssemblySequenceExStorage sequence = new AssemblySequenceExStorage(element, true);
-                    ssequences.Add(new AssemblySequenceExStorageBackup() { ElementId = elementIds[i].IntegerValue, GroupId = sequence.GroupId, InGroup = sequence.InGroup, Next = sequence.Next, Previous = sequence.Previous });
+                    sequenceBackups.Add(new AssemblySequenceExStorageBackup() { ElementId = elementIds[i].IntegerValue, GroupId = sequence.GroupId, InGroup = sequence.InGroup, Next = sequence.Next, Previous = sequence.Previous });
                 }
             }
 
-            if (ssequences.Count == 0)
+            if (sequenceBackups.Count == 0)
             {
                 MessageHelper.ShowInformation(revitModelData.RevitWindowHandle, "No elements to upgrade!\n");
                 return true;
@@ -184,10 +184,10 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
 
             using Transaction transaction = new Transaction(revitModelData.RvtDocument);
             transaction.Start("RBIM-RestoreData");
-            foreach (AssemblySequenceExStorageBackup ssequence in ssequences)
+            foreach (AssemblySequenceExStorageBackup sequenceBackup in sequenceBackups)
             {
                 using SubTransaction subTransaction = new SubTransaction(revitModelData.RvtDocument);
-                Element element = revitModelData.RvtDocument.GetElement(new ElementId(ssequence.ElementId));
+                Element element = revitModelData.RvtDocument.GetElement(new ElementId(sequenceBackup.ElementId));
                 if (element.Document.IsWorkshared)
                 {
                     string editedBy = GetEditedBy(element);
@@ -200,7 +200,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
                 }
 
                 subTransaction.Start();
-                _ = new AssemblySequenceExStorage(element, false, ssequence.Previous, ssequence.Next, ssequence.InGroup, ssequence.GroupId);
+                _ = new AssemblySequenceExStorage(element, false, sequenceBackup.Previous, sequenceBackup.Next, sequenceBackup.InGroup, sequenceBackup.GroupId);
                 subTransaction.Commit();
             }
             transaction.Commit();

@@ -52,8 +52,8 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
             schemaBuilder.SetVendorId(_vendorId);
             schemaBuilder.SetSchemaName("ReversibileModuleExStorage_v1");
 
-            FieldBuilder conectionCounterBuilder = schemaBuilder.AddSimpleField("ElementId", typeof(int));
-            conectionCounterBuilder.SetDocumentation("Original element Id.");
+            FieldBuilder elementIdFieldBuilder = schemaBuilder.AddSimpleField("ElementId", typeof(int));
+            elementIdFieldBuilder.SetDocumentation("Original element Id.");
 
             FieldBuilder elementIdConnectionTypeMapBuilder = schemaBuilder.AddMapField("ElementConnectionTypeMap", typeof(int), typeof(int));
             elementIdConnectionTypeMapBuilder.SetDocumentation("Key is other element id, value is type of connection.");

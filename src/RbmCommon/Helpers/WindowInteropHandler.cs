@@ -10,7 +10,7 @@ namespace RbmCommon.Helpers
         /// Makes the native window behind ownerHandle (the Revit main window) the owner of a WPF
         /// window, so the window stays above it and ShowDialog blocks it.
         /// </summary>
-        public static void SetParetOfWpfWindow(Window window, IntPtr ownerHandle)
+        public static void SetOwnerOfWpfWindow(Window window, IntPtr ownerHandle)
         {
             new WindowInteropHelper(window).Owner = ownerHandle;
         }

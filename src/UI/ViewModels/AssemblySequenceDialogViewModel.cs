@@ -144,9 +144,9 @@ namespace ReversibleBIMModule.UI.ViewModels
             CopyElementIdCommand = new RelayCommand(CopyElementIdCommand_Execute, CopyElementIdCommand_CanExecute);
             SelectAllOfSameTypeCommand = new RelayCommand(SelectAllOfSameTypeCommand_Execute, SelectAllOfSameTypeCommand_CanExecute);
             HighlightLastSequenceElementCommand = new RelayCommand(HighlightLastSequenceElementCommand_Execute);
-            GetPrevious15ElementsCommand = new RelayCommand(GetPrevious15ElementsCommand_Execute, SelectedElementIsRevitElement_CanExecte);
-            GetFollowing15ElementsCommand = new RelayCommand(GetFollowing15ElementsCommand_Execute, SelectedElementIsRevitElement_CanExecte);
-            DeleteElementFromSequenceCommand = new RelayCommand(DeleteElementFromSequenceCommand_Execute, SelectedElementIsRevitElement_CanExecte);
+            GetPrevious15ElementsCommand = new RelayCommand(GetPrevious15ElementsCommand_Execute, SelectedElementIsRevitElement_CanExecute);
+            GetFollowing15ElementsCommand = new RelayCommand(GetFollowing15ElementsCommand_Execute, SelectedElementIsRevitElement_CanExecute);
+            DeleteElementFromSequenceCommand = new RelayCommand(DeleteElementFromSequenceCommand_Execute, SelectedElementIsRevitElement_CanExecute);
             // Filtering by the model selection needs parts to filter, so it is off while the
             // available list is empty.
             FilterBySelectionInModelCommand = new RelayCommand(FilterBySelectionInModelCommand_Execute, (object o) => AvailableElements.Count != 0);
@@ -364,7 +364,7 @@ namespace ReversibleBIMModule.UI.ViewModels
             return true;
         }
 
-        private bool SelectedElementIsRevitElement_CanExecte(object obj)
+        private bool SelectedElementIsRevitElement_CanExecute(object obj)
         {
             if (SelectedIndexSequenceElementsGrid == -1)
             {
