@@ -42,7 +42,7 @@ namespace ReversibleBIMModule
 
         public void SetupDockablePane(DockablePaneProviderData data)
         {
-            data.FrameworkElement = this as FrameworkElement;
+            data.FrameworkElement = this;
             data.InitialState = new DockablePaneState()
             {
                 DockPosition = DockPosition.Tabbed,
@@ -77,8 +77,7 @@ namespace ReversibleBIMModule
         /// <param name="e"></param>
         private static void HidePaneOnLoad(object o, ViewActivatedEventArgs e)
         {
-            DockablePane pane = uiControlledApplication.GetDockablePane(PaneId);
-            pane.Hide();
+            uiControlledApplication.GetDockablePane(PaneId).Hide();
             // Removing itself means only the first activated view hides the pane; later views
             // leave it as the user set it.
             uiControlledApplication.ViewActivated -= HidePaneOnLoad;

@@ -28,21 +28,21 @@ namespace ReversibleBIMModule.Commands
             IReversibileModuleStorage<ReversibileModuleExStorage> elementStorage = new ElementExStorage();
 
             //Get elements in assembly
-            List<ElementId> e = storage.GetElementsWithSchema(revitModelData).ToList();
+            List<ElementId> elementsInAssembly = storage.GetElementsWithSchema(revitModelData).ToList();
 
-            foreach (ElementId elementId in e)
+            foreach (ElementId elementId in elementsInAssembly)
             {
                 // One report row is built per element, in the order the storage returns them.
                 reportElements.Add(CommonRevitAPIMethods.GetElementReportData(revitModelData, elementStorage, elementId));
             }
 
             string title = "Elements in assembly sequence";
-            ReportSequenceListUControlViewModel uc = new ReportSequenceListUControlViewModel
+            ReportSequenceListUControlViewModel reportSequenceListUControlViewModel = new ReportSequenceListUControlViewModel
             {
                 ReportElements = reportElements
             };
 
-            using (ReportDialog reportDialog = new ReportDialog(new ReportDialogViewModel(title, uc)))
+            using (ReportDialog reportDialog = new ReportDialog(new ReportDialogViewModel(title, reportSequenceListUControlViewModel)))
             {
                 // Parenting to the Revit window keeps the modal report in front of Revit.
                 RbmCommon.Helpers.WindowInteropHandler.SetOwnerOfWpfWindow(reportDialog, revitModelData.RevitWindowHandle);

@@ -81,43 +81,43 @@ namespace ReversibleBIMModule.Commands
                     {
                         foreach (var conn in reusePotentialElement.Value.ElementConnections)
                         {
-                            var ee = reusePotentialElements[conn.Key];
+                            var connectedElement = reusePotentialElements[conn.Key];
                             // An intermediary neighbour counts as step 1. The neighbours beyond it
                             // count when their sequence is not earlier than this element's
                             // sequence.
-                            if (ee.ElementBasicInfo.IsIntermediary)
+                            if (connectedElement.ElementBasicInfo.IsIntermediary)
                             {
                                 steps.Add(1);
-                                foreach (var sm in ee.ElementConnections)
+                                foreach (var neighbourConnection in connectedElement.ElementConnections)
                                 {
                                     //ako je connectovan intermidary element sa trenutnim elementom, preskoci i njega
 
-                                    if (sm.Key == reusePotentialElement.Key) continue;
+                                    if (neighbourConnection.Key == reusePotentialElement.Key) continue;
 
-                                    var elementSm = reusePotentialElements[sm.Key];
-                                    if (!elementSm.ElementBasicInfo.IsIntermediary && elementSm.SequenceNumber >= reusePotentialElement.Value.SequenceNumber)
+                                    var neighbourElement = reusePotentialElements[neighbourConnection.Key];
+                                    if (!neighbourElement.ElementBasicInfo.IsIntermediary && neighbourElement.SequenceNumber >= reusePotentialElement.Value.SequenceNumber)
                                     {
-                                        steps.Add(elementSm.SequenceNumber);
+                                        steps.Add(neighbourElement.SequenceNumber);
                                     }
                                 }
                                 continue;
                             }
 
                             //ponavljanje triju koraka: uzmi reuse potential element i pronadji mu zadnji veci sequence od svih koji su mu spojeni 
-                            if (ee.SequenceNumber < reusePotentialElement.Value.SequenceNumber)
+                            if (connectedElement.SequenceNumber < reusePotentialElement.Value.SequenceNumber)
                             {
-                                if ((reusePotentialElement.Value.SequenceNumber - ee.SequenceNumber) <= 1)
+                                if ((reusePotentialElement.Value.SequenceNumber - connectedElement.SequenceNumber) <= 1)
                                 {
-                                    foreach (var sm in ee.ElementConnections)
+                                    foreach (var neighbourConnection in connectedElement.ElementConnections)
                                     {
                                         //ako je connectovan intermidary element sa trenutnim elementom, preskoci i njega
 
-                                        if (sm.Key == reusePotentialElement.Key) continue;
+                                        if (neighbourConnection.Key == reusePotentialElement.Key) continue;
 
-                                        var elementSm = reusePotentialElements[sm.Key];
-                                        if (!elementSm.ElementBasicInfo.IsIntermediary && elementSm.SequenceNumber > reusePotentialElement.Value.SequenceNumber)
+                                        var neighbourElement = reusePotentialElements[neighbourConnection.Key];
+                                        if (!neighbourElement.ElementBasicInfo.IsIntermediary && neighbourElement.SequenceNumber > reusePotentialElement.Value.SequenceNumber)
                                         {
-                                            steps.Add(elementSm.SequenceNumber);
+                                            steps.Add(neighbourElement.SequenceNumber);
                                         }
                                     }
                                 }
@@ -127,17 +127,17 @@ namespace ReversibleBIMModule.Commands
                                 // A neighbour at the same or a later sequence counts as a step
                                 // itself, along with its non-intermediary neighbours at the same
                                 // or later sequence.
-                                steps.Add(ee.SequenceNumber);
-                                foreach (var sm in ee.ElementConnections)
+                                steps.Add(connectedElement.SequenceNumber);
+                                foreach (var neighbourConnection in connectedElement.ElementConnections)
                                 {
                                     //ako je connectovan intermidary element sa trenutnim elementom, preskoci i njega
 
-                                    if (sm.Key == reusePotentialElement.Key) continue;
+                                    if (neighbourConnection.Key == reusePotentialElement.Key) continue;
 
-                                    var elementSm = reusePotentialElements[sm.Key];
-                                    if (!elementSm.ElementBasicInfo.IsIntermediary && elementSm.SequenceNumber >= reusePotentialElement.Value.SequenceNumber)
+                                    var neighbourElement = reusePotentialElements[neighbourConnection.Key];
+                                    if (!neighbourElement.ElementBasicInfo.IsIntermediary && neighbourElement.SequenceNumber >= reusePotentialElement.Value.SequenceNumber)
                                     {
-                                        steps.Add(elementSm.SequenceNumber);
+                                        steps.Add(neighbourElement.SequenceNumber);
                                     }
                                 }
                             }

@@ -5,7 +5,7 @@ using RbmCommon;
 using ReversibleBIMModule.Helpers; 
 using ReversibleBIMModule.Interfaces; 
 using System.Linq;
-using Ex = ReversibleBIMModule.UI.Dialogs.CategorySelectionDialog;
+using ReversibleBIMModule.UI.Dialogs;
 
 namespace ReversibleBIMModule.Commands
 {
@@ -48,16 +48,16 @@ namespace ReversibleBIMModule.Commands
             // the parameter.
             var currentCategory = physicalElements[0].get_Parameter(GlobalSettings.RbimCategoryParameterGuid).AsString();
             string selectedCategory = string.Empty;
-            using (Ex s = new Ex(elementFunction, currentCategory))
+            using (CategorySelectionDialog categorySelectionDialog = new CategorySelectionDialog(elementFunction, currentCategory))
             {
-                RbmCommon.Helpers.WindowInteropHandler.SetOwnerOfWpfWindow(s, revitModelData.RevitWindowHandle);
+                RbmCommon.Helpers.WindowInteropHandler.SetOwnerOfWpfWindow(categorySelectionDialog, revitModelData.RevitWindowHandle);
                 // A null dialog result counts as accepted; only an explicit false cancels.
-                if (!(s.ShowDialog() ?? true))
+                if (!(categorySelectionDialog.ShowDialog() ?? true))
                 {
                     return Result.Succeeded;
                 }
 
-                selectedCategory = s.SelectedCategory;
+                selectedCategory = categorySelectionDialog.SelectedCategory;
             }
             
             using (Transaction transaction = new Transaction(revitModelData.RvtDocument, "RBIM-SetCategory"))

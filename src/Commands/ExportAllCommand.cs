@@ -58,19 +58,19 @@ namespace ReversibleBIMModule.Commands
 
             // The progress form runs on a separate STA thread with its own message loop, so it
             // stays responsive while the Revit thread is busy collecting elements.
-            Thread t = new Thread(data =>
+            Thread progressFormThread = new Thread(data =>
             {
                 object[] dataArray = data as object[];
-                ProgressForm pf = new ProgressForm((ProgressFormData)dataArray[0]);
-                Autodesk.Revit.DB.Rectangle mwe = dataArray[1] as Autodesk.Revit.DB.Rectangle;
+                ProgressForm progressForm = new ProgressForm((ProgressFormData)dataArray[0]);
+                Autodesk.Revit.DB.Rectangle revitRectangle = dataArray[1] as Autodesk.Revit.DB.Rectangle;
                 // Revit's window extents are passed so the form can place itself over the Revit
                 // window.
-                pf.RevitRectangle = new[] { mwe.Left, mwe.Top, mwe.Right, mwe.Bottom };
-                pf.ShowDialog();
+                progressForm.RevitRectangle = new[] { revitRectangle.Left, revitRectangle.Top, revitRectangle.Right, revitRectangle.Bottom };
+                progressForm.ShowDialog();
                 return;
             });
-            t.SetApartmentState(ApartmentState.STA);
-            t.Start(new object[] { progressFormData, new Autodesk.Revit.DB.Rectangle(revitModelData.UiApplication.MainWindowExtents) });
+            progressFormThread.SetApartmentState(ApartmentState.STA);
+            progressFormThread.Start(new object[] { progressFormData, new Autodesk.Revit.DB.Rectangle(revitModelData.UiApplication.MainWindowExtents) });
 
             // This short pause gives the progress window time to appear before the blocking work
             // starts.

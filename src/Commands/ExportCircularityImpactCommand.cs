@@ -101,13 +101,13 @@ namespace ReversibleBIMModule.Commands
                 Thread.Sleep(300);
 
                 // Debug information
-                var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
+                var exportStopwatch = new System.Diagnostics.Stopwatch();
 
                 // Execute the command
-                csvWriteStopwatch.Start();
+                exportStopwatch.Start();
                 // The stopwatch times only this export call.
                 ExportExcelReport.ExportCircularityImpact(saveFileDialog.FileName, modelReport);
-                csvWriteStopwatch.Stop();
+                exportStopwatch.Stop();
 
                 // Shown only when the export returns, and the finally block then closes the
                 // progress window.

@@ -103,13 +103,13 @@ namespace ReversibleBIMModule.Commands
                 });
 
                 // Debug information
-                var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
+                var exportStopwatch = new System.Diagnostics.Stopwatch();
 
                 // Execute the command
-                csvWriteStopwatch.Start();
+                exportStopwatch.Start();
                 // This export takes the template path as well as the target file.
                 ExportExcelReport.ExportConnectionsPerElement(applicationCommand.TemplatesPath, saveFileDialog.FileName, modelReport);
-                csvWriteStopwatch.Stop();
+                exportStopwatch.Stop();
 
                 // After the export succeeds, the finally block closes the progress window.
                 Helpers.MessageHelper.ShowInformation(revitModelData.RevitWindowHandle, "Report created!");

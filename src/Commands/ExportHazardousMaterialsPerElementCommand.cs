@@ -109,13 +109,13 @@ namespace ReversibleBIMModule.Commands
                 progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
 
                 // Debug information
-                var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
+                var exportStopwatch = new System.Diagnostics.Stopwatch();
 
                 // Execute the command
-                csvWriteStopwatch.Start();
+                exportStopwatch.Start();
                 // The filtered list is written through the template.
                 ExportExcelReport.ExportHazardousElementsPerFunction(applicationCommand.TemplatesPath, saveFileDialog.FileName, modelReport);
-                csvWriteStopwatch.Stop();
+                exportStopwatch.Stop();
 
                 Helpers.MessageHelper.ShowInformation(revitModelData.RevitWindowHandle, "Report created!");
             }

@@ -91,13 +91,13 @@ namespace ReversibleBIMModule.Commands
                 progressFormData.ProgressText = "Generating report... This operation can't be canceled!";
 
                 // Debug information
-                var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
+                var exportStopwatch = new System.Diagnostics.Stopwatch();
 
                 // Execute the command
-                csvWriteStopwatch.Start();
+                exportStopwatch.Start();
                 // This export takes no template path.
                 ExportExcelReport.ExportElementsPerFunction(saveFileDialog.FileName, modelReport);
-                csvWriteStopwatch.Stop();
+                exportStopwatch.Stop();
 
                 // After this message, the finally block closes the progress window.
                 Helpers.MessageHelper.ShowInformation(revitModelData.RevitWindowHandle, "Report created!");

@@ -92,13 +92,13 @@ namespace ReversibleBIMModule.Commands
                 Thread.Sleep(300);
 
                 // Debug information
-                var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
+                var exportStopwatch = new System.Diagnostics.Stopwatch();
 
                 // Execute the command
-                csvWriteStopwatch.Start();
+                exportStopwatch.Start();
                 // Takes the template path as well as the output file.
                 ExportExcelReport.ExportElementsPerFunctionUnformatted(applicationCommand.TemplatesPath, saveFileDialog.FileName, modelReport);
-                csvWriteStopwatch.Stop();
+                exportStopwatch.Stop();
 
                 // The finally block closes the progress window whether or not the export succeeds.
                 Helpers.MessageHelper.ShowInformation(revitModelData.RevitWindowHandle, "Report created!");

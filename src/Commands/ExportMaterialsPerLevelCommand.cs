@@ -92,13 +92,13 @@ namespace ReversibleBIMModule.Commands
                 Thread.Sleep(300);
 
                 // Debug information
-                var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
+                var exportStopwatch = new System.Diagnostics.Stopwatch();
 
                 // Execute the command
-                csvWriteStopwatch.Start();
+                exportStopwatch.Start();
                 // This export takes no template path.
                 ExportExcelReport.ExportMaterialsPerLevel(saveFileDialog.FileName, modelReport);
-                csvWriteStopwatch.Stop();
+                exportStopwatch.Stop();
 
                 // After the export, the finally block closes the progress window.
                 Helpers.MessageHelper.ShowInformation(revitModelData.RevitWindowHandle, "Report created!");

@@ -89,14 +89,14 @@ namespace ReversibleBIMModule.Commands
                 Thread.Sleep(300);
 
                 // Debug information
-                var csvWriteStopwatch = new System.Diagnostics.Stopwatch();
+                var exportStopwatch = new System.Diagnostics.Stopwatch();
 
                 // Execute the command
-                csvWriteStopwatch.Start();
+                exportStopwatch.Start();
                 // The file name is always "Reuse strategies.xlsx", and the export uses the
                 // "ReuseStrategies" template.
                 ExportExcelReport.ExportExcelFile(applicationCommand.TemplatesPath, Path.Combine(folderPath, "Reuse strategies.xlsx"), "ReuseStrategies", modelReport);
-                csvWriteStopwatch.Stop();
+                exportStopwatch.Stop();
 
                 Helpers.MessageHelper.ShowInformation(revitModelData.RevitWindowHandle, "Reports created!");
             }

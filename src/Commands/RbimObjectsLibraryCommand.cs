@@ -227,7 +227,7 @@ namespace ReversibleBIMModule.Commands
 
             // Collects the ids of non-family types, such as system types, so that elements of
             // those types can be dropped below.
-            HashSet<int> allTypeEids = new HashSet<int>(
+            HashSet<int> nonFamilyTypeIds = new HashSet<int>(
                 collector
                     .Cast<ElementType>()
                     .Where(e => e as FamilySymbol is null)
@@ -235,7 +235,7 @@ namespace ReversibleBIMModule.Commands
 
             foreach (ElementReportData element in modelExport.Elements)
             {
-                if (allTypeEids.Contains(element.TypeId))
+                if (nonFamilyTypeIds.Contains(element.TypeId))
                 {
                     continue;
                 }

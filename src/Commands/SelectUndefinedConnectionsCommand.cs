@@ -30,8 +30,7 @@ namespace ReversibleBIMModule.Commands
             }
 
             // An empty collection is still passed on to the selection call.
-            System.Collections.Generic.ICollection<ElementId> idsInvActiveCatsNotConnectedElements = DetectConnectionHelper.GetElementWithUndefinedConnections(revitModelData);
-            CommonRevitAPIMethods.SelectElements(revitModelData, idsInvActiveCatsNotConnectedElements);
+            CommonRevitAPIMethods.SelectElements(revitModelData, DetectConnectionHelper.GetElementWithUndefinedConnections(revitModelData));
 
             return Result.Succeeded;
         }

@@ -23,8 +23,7 @@ namespace ReversibleBIMModule.Commands
             if (!revitModelData.RestClient.IsValidToken)
             {
                 MessageHelper.ShowInformation(revitModelData.RevitWindowHandle, "Starting login");
-                LogInDialogViewModel logInDialogViewModel = new LogInDialogViewModel(revitModelData.RestClient);
-                using (LogInDialog logInDialog = new LogInDialog(logInDialogViewModel))
+                using (LogInDialog logInDialog = new LogInDialog(new LogInDialogViewModel(revitModelData.RestClient)))
                 {
                     WindowInteropHandler.SetOwnerOfWpfWindow(logInDialog, revitModelData.RevitWindowHandle);
                     if (logInDialog.ShowDialog() == false)

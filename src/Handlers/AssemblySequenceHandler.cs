@@ -139,13 +139,13 @@ namespace ReversibleBIMModule.Handlers
             {
                 if (!listOfHandledElements[i].IsGroupEnding && !listOfHandledElements[i].IsGroupStart && listOfHandledElements[i].ElementIsInParallelAssembly)
                 {
-                    int groupId = i + 1;
+                    int firstGroupMemberIndex = i + 1;
 
                     listOfHandledElements.Insert(i, AssemblySequenceHelper.GetGroupStartViewModel());
 
                     i++;
 
-                    for (; i < listOfHandledElements.Count && listOfHandledElements[groupId].GroupId == listOfHandledElements[i].GroupId; i++)
+                    for (; i < listOfHandledElements.Count && listOfHandledElements[firstGroupMemberIndex].GroupId == listOfHandledElements[i].GroupId; i++)
                     {
                     }
 

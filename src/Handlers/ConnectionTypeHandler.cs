@@ -64,8 +64,7 @@ namespace ReversibleBIMModule.Handlers
         internal static Autodesk.Revit.UI.Result HandleHighlightOfSimilarElements(RevitModelData revitModelData, IApplicationCommand applicationCommand)
         {
             Dictionary<ElementId, Dictionary<int, int>> similarElements = GetSimilarElements(revitModelData);
-            ICollection<ElementId> elementIds = similarElements.Keys;
-            CommonRevitAPIMethods.SelectElements(revitModelData, elementIds);
+            CommonRevitAPIMethods.SelectElements(revitModelData, similarElements.Keys);
             return Autodesk.Revit.UI.Result.Succeeded;
         }
 
@@ -77,14 +76,14 @@ namespace ReversibleBIMModule.Handlers
             using (Transaction transaction = new Transaction(revitModelData.RvtDocument, "RBIM-UpdateConnections"))
             {
                 transaction.Start();
-                foreach (var elementIdTypeIdPair in similarElements)
+                foreach (var elementIdConnectionsPair in similarElements)
                 {
                     using (SubTransaction subTransaction = new SubTransaction(revitModelData.RvtDocument))
                     {
                         subTransaction.Start();
-                        foreach (var rmElementIdTypeIdPair in elementIdTypeIdPair.Value)
+                        foreach (var rmElemIdConnTypePair in elementIdConnectionsPair.Value)
                         {
-                            ConnectionTypeHelper.UpdateConnection(revitModelData, elementIdTypeIdPair.Key.IntegerValue, rmElementIdTypeIdPair.Key, false, (ConnectionSubType)rmElementIdTypeIdPair.Value);
+                            ConnectionTypeHelper.UpdateConnection(revitModelData, elementIdConnectionsPair.Key.IntegerValue, rmElemIdConnTypePair.Key, false, (ConnectionSubType)rmElemIdConnTypePair.Value);
                         }
                         subTransaction.Commit();
                     }

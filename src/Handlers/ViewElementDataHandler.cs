@@ -17,9 +17,9 @@ namespace ReversibleBIMModule.Handlers
         internal static Result ViewElementData(RevitModelData revitModelData, IApplicationCommand applicationCommand)
         {
             //get selected
-            var selectedElement = CommonRevitAPIMethods.GetSelectedElements(revitModelData);
+            var selectedElements = CommonRevitAPIMethods.GetSelectedElements(revitModelData);
             // Only the first selected element is inspected; the rest of the selection is ignored.
-            if (!CommonRevitAPIMethods.ElementHasExStorage(selectedElement[0], ReversibileModuleExStorage.ExDataSchema))
+            if (!CommonRevitAPIMethods.ElementHasExStorage(selectedElements[0], ReversibileModuleExStorage.ExDataSchema))
             {
                 MessageHelper.ShowInformation(revitModelData.RevitWindowHandle, "No connections created for selected element.");
                 return Result.Succeeded;
@@ -27,7 +27,7 @@ namespace ReversibleBIMModule.Handlers
             // The selected element has the storage schema from here on, so its connections can be
             // read.
             IReversibileModuleStorage<ReversibileModuleExStorage> elementStorage = new ElementExStorage();
-            var allElementConnections = elementStorage.GetAllConnectionsOnElement(selectedElement[0]);
+            var allElementConnections = elementStorage.GetAllConnectionsOnElement(selectedElements[0]);
 
             //if connection has deleted element, prune model
             if (!CommonRevitAPIMethods.ElementsExistsInModel(revitModelData, allElementConnections.Keys))
@@ -41,13 +41,13 @@ namespace ReversibleBIMModule.Handlers
                     transaction.Commit();
                 }
                 //get connections again
-                allElementConnections = elementStorage.GetAllConnectionsOnElement(selectedElement[0]);
+                allElementConnections = elementStorage.GetAllConnectionsOnElement(selectedElements[0]);
             }
 
             var connectedElements = CommonRevitAPIMethods.GetConnectionsAsSingleConnections(revitModelData, allElementConnections);
 
             //show dialog
-            using (ViewRBModuleDataDialog viewRbmDataDialog = new ViewRBModuleDataDialog(new ViewRBModuleDataViewModel(revitModelData, CommonRevitAPIMethods.GetElementInfo(revitModelData, selectedElement[0].Id), connectedElements, Visibility.Collapsed)))
+            using (ViewRBModuleDataDialog viewRbmDataDialog = new ViewRBModuleDataDialog(new ViewRBModuleDataViewModel(revitModelData, CommonRevitAPIMethods.GetElementInfo(revitModelData, selectedElements[0].Id), connectedElements, Visibility.Collapsed)))
             {
                 // Parenting to the Revit main window keeps the modal dialog above Revit.
                 RbmCommon.Helpers.WindowInteropHandler.SetOwnerOfWpfWindow(viewRbmDataDialog, revitModelData.RevitWindowHandle);

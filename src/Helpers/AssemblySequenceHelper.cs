@@ -38,8 +38,7 @@ namespace ReversibleBIMModule.Helpers
       {
         using var currentElement = revitModelData.RvtDocument.GetElement(allAssemblySequenceElements[count]);
         var sequenceStorageOnCurrentElement = sequenceStorage.GetOrCreateExtensibileStorageOnElement(currentElement);
-        bool currentHasSchema = sequenceStorageOnCurrentElement.IsValid;
-        if (!currentHasSchema)
+        if (!sequenceStorageOnCurrentElement.IsValid)
         {
           try
           {
@@ -153,7 +152,7 @@ namespace ReversibleBIMModule.Helpers
       selectedElementViewModels[startsFrom].GeneratedAssemblySequenceNumber = startingPoint;
 
       int lastSeparator = -1;
-      int firstSeparatorAfterBegin = -1;
+      int lastGroupEnd = -1;
 
       if (startsFrom > 0 && selectedElementViewModels[startsFrom - 1].IsGroupStart)
       {
@@ -173,7 +172,7 @@ namespace ReversibleBIMModule.Helpers
           {
             // A new group start bumps the number only when there are real elements between it and
             // the previous separator, so two adjacent markers do not leave a gap.
-            if (lastSeparator != firstSeparatorAfterBegin && lastSeparator != -1)
+            if (lastSeparator != lastGroupEnd && lastSeparator != -1)
             {
               int difference = count - lastSeparator;
               if (difference > 1)
@@ -184,7 +183,7 @@ namespace ReversibleBIMModule.Helpers
           }
           else
           {
-            if (lastSeparator != firstSeparatorAfterBegin)
+            if (lastSeparator != lastGroupEnd)
             {
               int difference = count - lastSeparator;
               if (difference > 1)
@@ -195,7 +194,7 @@ namespace ReversibleBIMModule.Helpers
 
             // An end marker resets the state to "outside a group", which is what the equality test
             // below checks.
-            firstSeparatorAfterBegin = count;
+            lastGroupEnd = count;
           }
 
           lastSeparator = count;
@@ -205,14 +204,14 @@ namespace ReversibleBIMModule.Helpers
 
         // Equal markers mean no group is open, so each element gets its own number and the counter
         // moves on.
-        if (lastSeparator == firstSeparatorAfterBegin)
+        if (lastSeparator == lastGroupEnd)
         {
           element.GeneratedAssemblySequenceNumber = startingPoint;
           ++startingPoint;
           element.InGroup = false;
           element.GroupId = -1;
         }
-        else if (lastSeparator > firstSeparatorAfterBegin)
+        else if (lastSeparator > lastGroupEnd)
         {
           element.GeneratedAssemblySequenceNumber = startingPoint;
           element.InGroup = true;
@@ -360,19 +359,19 @@ namespace ReversibleBIMModule.Helpers
       {
         using (var element = revitModelData.RvtDocument.GetElement(new ElementId(currentStorage.Next)))
         {
-          int sequ = GetAssemblySequenceNumber(element);
+          int sequenceNumber = GetAssemblySequenceNumber(element);
 
-          if (sequ == currentSequence)
+          if (sequenceNumber == currentSequence)
           {
             return;
           }
-          else if (sequ - currentSequence == 1)
+          else if (sequenceNumber - currentSequence == 1)
           {
             return;
           }
-          else if (sequ - currentSequence > 1)
+          else if (sequenceNumber - currentSequence > 1)
           {
-            offset = sequ - currentSequence - 1;
+            offset = sequenceNumber - currentSequence - 1;
           }
         }
       }
@@ -383,10 +382,10 @@ namespace ReversibleBIMModule.Helpers
       {
         using (var element = revitModelData.RvtDocument.GetElement(new ElementId(currentStorage.Next)))
         {
-          int sequ = GetAssemblySequenceNumber(element);
+          int sequenceNumber = GetAssemblySequenceNumber(element);
           using var transaction = new SubTransaction(revitModelData.RvtDocument);
           _ = transaction.Start();
-          SetAssemblySequenceNumber(element, sequ - offset);
+          SetAssemblySequenceNumber(element, sequenceNumber - offset);
           _ = transaction.Commit();
 
           currentStorage = sequenceStorage.GetOrCreateExtensibileStorageOnElement(element);
@@ -495,8 +494,8 @@ namespace ReversibleBIMModule.Helpers
       {
         using (var previousElement = revitModelData.RvtDocument.GetElement(new ElementId(currentAssemblyData.Previous)))
         {
-          var currentData = sequenceStorage.GetOrCreateExtensibileStorageOnElement(previousElement);
-          _ = sequenceStorage.OverwriteElementSequence(previousElement, currentData.Previous, -1, currentData.InGroup, currentData.GroupId);
+          var previousData = sequenceStorage.GetOrCreateExtensibileStorageOnElement(previousElement);
+          _ = sequenceStorage.OverwriteElementSequence(previousElement, previousData.Previous, -1, previousData.InGroup, previousData.GroupId);
         }
 
         // Removing the last element makes its predecessor the new last entry.
@@ -505,11 +504,11 @@ namespace ReversibleBIMModule.Helpers
       else
       {
         using var previousElement = revitModelData.RvtDocument.GetElement(new ElementId(currentAssemblyData.Previous));
-        var currentData = sequenceStorage.GetOrCreateExtensibileStorageOnElement(previousElement);
+        var previousData = sequenceStorage.GetOrCreateExtensibileStorageOnElement(previousElement);
 
         // Bridges the gap: the previous element now points to the removed element's next, and the
         // next points back to the previous.
-        _ = sequenceStorage.OverwriteElementSequence(previousElement, currentData.Previous, currentAssemblyData.Next, currentData.InGroup, currentData.GroupId);
+        _ = sequenceStorage.OverwriteElementSequence(previousElement, previousData.Previous, currentAssemblyData.Next, previousData.InGroup, previousData.GroupId);
         var nextElement = revitModelData.RvtDocument.GetElement(new ElementId(currentAssemblyData.Next));
         try
         {

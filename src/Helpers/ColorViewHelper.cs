@@ -181,8 +181,8 @@ namespace ReversibleBIMModule.Helpers
             // These two sets last for the whole run, not for one element. Each connected id's
             // element is fetched and its type checked only once, and every id ends up in at most
             // one of the two sets.
-            var globalGuidForCharacteristicOfFixation = new HashSet<int>();
-            var globalGuidForCharac = new HashSet<int>();
+            var intermediaryConnectedIds = new HashSet<int>();
+            var countedConnectedIds = new HashSet<int>();
 
             var connectionCount = 0;
             using (Transaction t = new Transaction(revitModelData.RvtDocument, "RBM-ColorView"))
@@ -206,13 +206,13 @@ namespace ReversibleBIMModule.Helpers
                             }
                             // Ids in this set were already found to be intermediary elements. They
                             // are skipped on every later element and never looked up again.
-                            if (globalGuidForCharacteristicOfFixation.Contains(conn.Key))
+                            if (intermediaryConnectedIds.Contains(conn.Key))
                             {
                                 continue;
                             }
                             // Ids in this set were already found to be ordinary elements. They
                             // count at once, without fetching the element again.
-                            if (globalGuidForCharac.Contains(conn.Key))
+                            if (countedConnectedIds.Contains(conn.Key))
                             {
                                 connectionCount++;
                                 continue;
@@ -232,12 +232,12 @@ namespace ReversibleBIMModule.Helpers
                                 // lookup.
                                 if (intermediaryTypes.ContainsKey(connEl.GetTypeId().IntegerValue))
                                 {
-                                    globalGuidForCharacteristicOfFixation.Add(conn.Key);
+                                    intermediaryConnectedIds.Add(conn.Key);
                                 }
                                 else
                                 {
                                     connectionCount++;
-                                    globalGuidForCharac.Add(conn.Key);
+                                    countedConnectedIds.Add(conn.Key);
                                 }
                             }
                         }
@@ -250,15 +250,15 @@ namespace ReversibleBIMModule.Helpers
             // are only needed during this call.
             listOfAllSchemaElements.Clear();
             intermediaryTypes.Clear();
-            globalGuidForCharacteristicOfFixation.Clear();
-            globalGuidForCharac.Clear();
+            intermediaryConnectedIds.Clear();
+            countedConnectedIds.Clear();
 
         }
 
         public static void ColorByAssemblySequence(RevitModelData revitModelData)
         {
             var solidFillPatternId = GetSolidFillPatternId(revitModelData);
-            var assemblyElementsMatch = ((IAssemblyStorage<AssemblySequenceExStorage>)new AssemblyExStorage()).GetElementsWithSchema(revitModelData);
+            var assemblyElementsMatch = new AssemblyExStorage().GetElementsWithSchema(revitModelData);
             // With no elements holding assembly sequence data there is nothing to colour, so the
             // user is told to define the assembly sequence first.
             if (assemblyElementsMatch.Count == 0)
@@ -284,7 +284,7 @@ namespace ReversibleBIMModule.Helpers
         public static void ColorByDisassemblySequence(RevitModelData revitModelData)
         {
             var solidFillPatternId = GetSolidFillPatternId(revitModelData);
-            var assemblyElementsMatch = ((IAssemblyStorage<AssemblySequenceExStorage>)new AssemblyExStorage()).GetElementsWithSchema(revitModelData);
+            var assemblyElementsMatch = new AssemblyExStorage().GetElementsWithSchema(revitModelData);
             if (assemblyElementsMatch.Count == 0)
             {
                 MessageHelper.ShowInformation(revitModelData.RevitWindowHandle, "No elements found!\nPlease define assembly sequence first!");
@@ -371,10 +371,10 @@ namespace ReversibleBIMModule.Helpers
                             // connection check below is skipped for these elements.
                             continue;
                         }
-                        var connController = exStorageHandler.GetExistingConnectionsOnElement(element);
+                        var existingConnections = exStorageHandler.GetExistingConnectionsOnElement(element);
                         // A non-hazardous element is marked OtherDispatch if any of its stored
                         // connections has a state value at or above INTERMEDIARY.
-                        if (connController.Values.Any(x => x >= (int)ConnectionState.INTERMEDIARY))
+                        if (existingConnections.Values.Any(x => x >= (int)ConnectionState.INTERMEDIARY))
                         {
                             ColorViewHelper.ColorElementByHazardType(revitModelData, elementId, solidFillPatternId, HazardType.OtherDispatch);
                         }

@@ -410,15 +410,15 @@ namespace ReversibleBIMModule.Helpers
         /// </summary>
         private static bool GetBooleanParameterValue(Element element, Guid parameterGuid)
         {
-            using (Parameter loadBearingParameter = element.get_Parameter(parameterGuid))
+            using (Parameter parameter = element.get_Parameter(parameterGuid))
             {
-                if (loadBearingParameter is null)
+                if (parameter is null)
                     return false;
                 else
                 {
-                    if (loadBearingParameter.HasValue)
+                    if (parameter.HasValue)
                     {
-                        if (loadBearingParameter.AsInteger() == 1)
+                        if (parameter.AsInteger() == 1)
                             return true;
                         else
                             return false;
@@ -1317,19 +1317,19 @@ namespace ReversibleBIMModule.Helpers
         internal static void SelectElementsInvalidForTotalRPCalculation(RevitModelData revitModelData)
         {
             FilteredElementCollector collector = new FilteredElementCollector(revitModelData.RvtDocument);
-            ICollection<ElementId> connectedElementIds = collector.WherePasses(new ExtensibleStorageFilter(AssemblySequenceExStorage.ExDataGuid)).ToElementIds();
+            ICollection<ElementId> elementInAssemblyIds = collector.WherePasses(new ExtensibleStorageFilter(AssemblySequenceExStorage.ExDataGuid)).ToElementIds();
 
             FilteredElementCollector collector2 = new FilteredElementCollector(revitModelData.RvtDocument);
-            ICollection<ElementId> elementInAssemblyIds = collector2.WherePasses(new ExtensibleStorageFilter(ReversibileModuleExStorage.ExDataGuid)).ToElementIds();
+            ICollection<ElementId> connectedElementIds = collector2.WherePasses(new ExtensibleStorageFilter(ReversibileModuleExStorage.ExDataGuid)).ToElementIds();
 
             List<ElementId> difference;
 
             // Each id set is searched for ids missing from the other one, and those ids become the
             // selection; the larger set's are listed first.
-            if (connectedElementIds.Count > elementInAssemblyIds.Count)
-                difference = connectedElementIds.Except(elementInAssemblyIds, new IdComparer()).Concat(elementInAssemblyIds.Except(connectedElementIds, new IdComparer())).ToList();
-            else
+            if (elementInAssemblyIds.Count > connectedElementIds.Count)
                 difference = elementInAssemblyIds.Except(connectedElementIds, new IdComparer()).Concat(connectedElementIds.Except(elementInAssemblyIds, new IdComparer())).ToList();
+            else
+                difference = connectedElementIds.Except(elementInAssemblyIds, new IdComparer()).Concat(elementInAssemblyIds.Except(connectedElementIds, new IdComparer())).ToList();
 
             SelectElements(revitModelData, difference);
         }

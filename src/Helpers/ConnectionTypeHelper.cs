@@ -105,9 +105,9 @@ namespace ReversibleBIMModule.Helpers
         /// <summary>
         /// Needs an open transaction from the caller.
         /// </summary>
-        internal static void DeleteInvalidConnections(Element element, List<int> deletedElement)
+        internal static void DeleteInvalidConnections(Element element, List<int> deletedElementIds)
         {
-            foreach (var elemId in deletedElement)
+            foreach (var elemId in deletedElementIds)
             {
                 storage.RemoveConnectionWithDeletedElement(element, elemId);
             }

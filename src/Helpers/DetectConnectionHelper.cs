@@ -138,9 +138,9 @@ namespace ReversibleBIMModule.Helpers
             Stopwatch stopwatch = new Stopwatch();
             stopwatch.Start();
 
-            // The tolerance is in Revit's internal feet; 0.0032808398950131233 ft is 1 mm, so
+            // The tolerance is in Revit's internal feet; ONE_MM is 1 mm in feet, so
             // elements within 1 mm of the bounding box are candidates.
-            List<ElementId> elementsInBoundingBox = CommonRevitAPIMethods.GetElementsIntersectingElementBoundingBox(element, revitModelData.UiDocument.ActiveView, 0.0032808398950131233);
+            List<ElementId> elementsInBoundingBox = CommonRevitAPIMethods.GetElementsIntersectingElementBoundingBox(element, revitModelData.UiDocument.ActiveView, CommonRevitAPIMethods.ONE_MM);
 
             var elementsToCheck = new Dictionary<ElementId, SolidElementConnection>();
 
@@ -223,7 +223,7 @@ namespace ReversibleBIMModule.Helpers
         {
             // Elements without storage are treated as deleted: any connection pointing to them is
             // dropped.
-            List<ElementId> ElementsWithExtStorage = ((IReversibileModuleStorage<ReversibileModuleExStorage>)new ElementExStorage()).GetElementsWithSchema(revitModelData, null);
+            List<ElementId> ElementsWithExtStorage = new ElementExStorage().GetElementsWithSchema(revitModelData, null);
             if (ElementsWithExtStorage.Count == 0) return;
             var elementsWithStorage = new Dictionary<int, ReversibileModuleExStorage>();
 
@@ -240,25 +240,25 @@ namespace ReversibleBIMModule.Helpers
                 transactionCleanConnections.Start();
                 foreach (var element in elementsWithStorage)
                 {
-                    var exStorage = new Dictionary<int, int>();
+                    var remainingConnections = new Dictionary<int, int>();
                     int numberOfConnectionsOld = element.Value.ElementConnectionTypeMap.Count;
                     foreach (var connection in element.Value.ElementConnectionTypeMap)
                     {
                         if (elementsWithStorage.ContainsKey(connection.Key))
                         {
-                            exStorage.Add(connection.Key, connection.Value);
+                            remainingConnections.Add(connection.Key, connection.Value);
                         }
                     }
                     // Only elements whose map actually shrank are written, which keeps the
                     // transaction small.
-                    if (exStorage.Count != numberOfConnectionsOld)
+                    if (remainingConnections.Count != numberOfConnectionsOld)
                     {
                         using (var subTransaction = new SubTransaction(revitModelData.RvtDocument))
                         {
                             subTransaction.Start();
                             using (var elementWithExt = revitModelData.RvtDocument.GetElement(new ElementId(element.Key)))
                             {
-                                ReversibileModuleExStorage.Update(elementWithExt, exStorage);
+                                ReversibileModuleExStorage.Update(elementWithExt, remainingConnections);
                             }
                             subTransaction.Commit();
                         }
@@ -364,9 +364,9 @@ namespace ReversibleBIMModule.Helpers
             if (elementsInModelWithSchemaGuids.Count == exStorage.TotalNumberOfConnections) return;
 
             var exStorageNew = new Dictionary<int, int>();
-            foreach (var existingConnections in elementsInModelWithSchemaGuids)
+            foreach (var existingElementId in elementsInModelWithSchemaGuids)
             {
-                exStorageNew.Add(existingConnections.IntegerValue, exStorage.ElementConnectionTypeMap[existingConnections.IntegerValue]);
+                exStorageNew.Add(existingElementId.IntegerValue, exStorage.ElementConnectionTypeMap[existingElementId.IntegerValue]);
             }
 
             using (var transactionCleanConnectionsOnElement = new Transaction(revitModelData.RvtDocument, "RBM-CleanConnection"))

@@ -9,8 +9,8 @@ namespace ReversibleBIMModule.Helpers
     {
         ///<summary>Update type of disassembly value of elements in given list</summary>
         internal static bool UpdateDisassemblyTypology(RevitModelData revitModelData,
-                                                      string disassemblyTopology,
-                                                      bool applyToAllNonempty,
+                                                      string disassemblyTypology,
+                                                      bool applyToElementsWithEmptyValue,
                                                       List<Element> elements)
         {
             // Only the first element is checked up front; the parameter is looked up by name here
@@ -27,7 +27,7 @@ namespace ReversibleBIMModule.Helpers
                 trans.Start();
                 // When set, only elements whose value is null or empty get the new typology;
                 // existing values are kept.
-                if (applyToAllNonempty)
+                if (applyToElementsWithEmptyValue)
                 {
                     foreach (Element element in elements)
                     {
@@ -46,7 +46,7 @@ namespace ReversibleBIMModule.Helpers
                             }
                             if (string.IsNullOrEmpty(parameter.AsString()))
                             {
-                                element.get_Parameter(GlobalSettings.RbimDisassemblyTypologyParameterGuid).Set(disassemblyTopology);
+                                element.get_Parameter(GlobalSettings.RbimDisassemblyTypologyParameterGuid).Set(disassemblyTypology);
                             }
                         }
                     }
@@ -66,7 +66,7 @@ namespace ReversibleBIMModule.Helpers
                             trans.RollBack();
                             return false;
                         }
-                        element.get_Parameter(GlobalSettings.RbimDisassemblyTypologyParameterGuid).Set(disassemblyTopology);
+                        element.get_Parameter(GlobalSettings.RbimDisassemblyTypologyParameterGuid).Set(disassemblyTypology);
                     }
                 }
                 return trans.Commit() == TransactionStatus.Committed;

@@ -22,9 +22,7 @@ namespace ReversibleBIMModule.Helpers
 
             // This keeps only elements that also carry an assembly sequence, so an element needs
             // both schemas to count. The result is empty if none qualify.
-            var foundElementsIds = CommonRevitAPIMethods.FilterElementsBySchemaGuid(revitModelData, elementsWithSchema, AssemblySequenceExStorage.ExDataGuid);
-
-            return foundElementsIds;
+            return CommonRevitAPIMethods.FilterElementsBySchemaGuid(revitModelData, elementsWithSchema, AssemblySequenceExStorage.ExDataGuid);
         }
 
         private static List<ElementId> GetElementsInAssemblySequenceWithDetectedConnectionsFromSelectedElements(RevitModelData revitModelData)
@@ -35,9 +33,7 @@ namespace ReversibleBIMModule.Helpers
             // than through the storage. An empty selection gives an empty result.
             var elementsWithSchema = CommonRevitAPIMethods.FilterElementsBySchemaGuid(revitModelData, selectedElements, ReversibileModuleExStorage.ExDataGuid);
 
-            var foundElementsIds = CommonRevitAPIMethods.FilterElementsBySchemaGuid(revitModelData, elementsWithSchema, AssemblySequenceExStorage.ExDataGuid);
-
-            return foundElementsIds;
+            return CommonRevitAPIMethods.FilterElementsBySchemaGuid(revitModelData, elementsWithSchema, AssemblySequenceExStorage.ExDataGuid);
         }
 
         internal static Dictionary<int, ReusePotentialElement> GetAllReusePotentialElements(RevitModelData revitModelData)
@@ -58,9 +54,7 @@ namespace ReversibleBIMModule.Helpers
             IReversibileModuleStorage<ReversibileModuleExStorage> reversibileStorage = new ElementExStorage();
             IAssemblyStorage<AssemblySequenceExStorage> assemblyStorage = new AssemblyExStorage();
 
-            var elementsInAssemblySequence = GetElementsInAssemblySequenceWithDetectedConnections(revitModelData, reversibileStorage);
-
-            return elementsInAssemblySequence;
+            return GetElementsInAssemblySequenceWithDetectedConnections(revitModelData, reversibileStorage);
         }
 
         internal static Dictionary<int, ReusePotentialElement> GetReusePotentialElementsFromSelection(RevitModelData revitModelData)

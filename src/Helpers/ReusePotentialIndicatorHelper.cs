@@ -96,14 +96,14 @@ namespace ReversibleBIMModule.Helpers
                 // the same position or later in the sequence affect R7.
                 if (rpElements[connection.Key].SequenceNumber >= currentElementSequenceNumber)
                 {
-                    ReusePotentialElement connectedUlbmElement = rpElements[connection.Key];
+                    ReusePotentialElement connectedElement = rpElements[connection.Key];
                     // The neighbour's remaining life may not be computed yet, because elements are
                     // not processed in sequence order. RP6 fills it in on demand.
-                    if (connectedUlbmElement.ElementBasicInfo.RemainingLifecycleValue == int.MinValue)
+                    if (connectedElement.ElementBasicInfo.RemainingLifecycleValue == int.MinValue)
                     {
-                        CalculateIndicatorRP6(ref connectedUlbmElement, projectBuiltYear);
+                        CalculateIndicatorRP6(ref connectedElement, projectBuiltYear);
                     }
-                    int diff = connectedUlbmElement.ElementBasicInfo.RemainingLifecycleValue - reusePotentialElement.ElementBasicInfo.RemainingLifecycleValue;
+                    int diff = connectedElement.ElementBasicInfo.RemainingLifecycleValue - reusePotentialElement.ElementBasicInfo.RemainingLifecycleValue;
 
                     // An early return here ends the scan of the remaining connections. No later
                     // neighbour can raise or lower the result.
@@ -121,7 +121,7 @@ namespace ReversibleBIMModule.Helpers
                     {
                         // Resets to 0.9 only while no neighbour in the 1 to 8 year band has been
                         // seen. After a 0.5, that lower value is kept.
-                        if (hasNoUsefulLiveConnectedElements && connectedUlbmElement.ElementBasicInfo.RemainingLifecycleValue <= reusePotentialElement.ElementBasicInfo.RemainingLifecycleValue)
+                        if (hasNoUsefulLiveConnectedElements && connectedElement.ElementBasicInfo.RemainingLifecycleValue <= reusePotentialElement.ElementBasicInfo.RemainingLifecycleValue)
                         {
                             returnValue = 0.9;
                         }
@@ -130,7 +130,7 @@ namespace ReversibleBIMModule.Helpers
                         // recurse into each other without end.
                         if (!stop)
                         {
-                            double computedReusePotential = CalculateIndicatorRP7R(ref rpElements, ref connectedUlbmElement, projectBuiltYear, true);
+                            double computedReusePotential = CalculateIndicatorRP7R(ref rpElements, ref connectedElement, projectBuiltYear, true);
                             if(returnValue > computedReusePotential)
                             {
                                 returnValue = computedReusePotential;
@@ -270,7 +270,7 @@ namespace ReversibleBIMModule.Helpers
             int totalConnections = paralel + sequential;
 
             if (totalConnections == 0) { return 0.1; }
-            double percentage = (double)paralel / (double)totalConnections;
+            double percentage = (double)paralel / totalConnections;
 
             if (percentage >= 0.8) { return 0.9; }
             if (percentage >= 0.5) { return 0.6; }
@@ -855,11 +855,11 @@ namespace ReversibleBIMModule.Helpers
 
             // For rule 3 elements that fell through the blocks above, checks whether every
             // connection type is above 210.
-            var allConnectionsMoreThan209 = (connectionTypes.TrueForAll(connection => connection > 210));
+            var allConnectionsMoreThan210 = (connectionTypes.TrueForAll(connection => connection > 210));
 
             if (isInRule3 && directConnectionNumber <= 6)
             {
-                if (allConnectionsMoreThan209 == true)
+                if (allConnectionsMoreThan210 == true)
                 {
                     reusePotentialElement.ReusePotentialIndicator.R2 = 0.2;
                     return;
@@ -878,7 +878,7 @@ namespace ReversibleBIMModule.Helpers
 
             if (isInRule3 && directConnectionNumber > 6)
             {
-                if (allConnectionsMoreThan209 == true)
+                if (allConnectionsMoreThan210 == true)
                 {
                     reusePotentialElement.ReusePotentialIndicator.R2 = 0.2;
                     return;

@@ -17,15 +17,15 @@ namespace ReversibleBIMModule.Helpers
         internal static void SerializeToIntermediaryMatrix(string filePath, Dictionary<int, ReusePotentialElement> reusePotentialElements)
         {
             var csvContent = new StringBuilder();
-            var listDict = new Dictionary<int, int>(reusePotentialElements.Count);
-            var seqIndex = 0;
+            var columnIndexByElementId = new Dictionary<int, int>(reusePotentialElements.Count);
+            var columnIndex = 0;
             csvContent.Append("Sequence no.,ID");
             foreach (var element in reusePotentialElements)
             {
                 csvContent.AppendFormat(",{0}", element.Key);
                 // Maps an element id to its column index. A connection to an id missing from the
                 // dictionary throws KeyNotFoundException.
-                listDict.Add(element.Key, seqIndex++);
+                columnIndexByElementId.Add(element.Key, columnIndex++);
             }
             csvContent.AppendLine();
             var matrixValueList = new string[reusePotentialElements.Count];
@@ -39,9 +39,9 @@ namespace ReversibleBIMModule.Helpers
                 {
                     foreach (var connection in element.Value.ElementConnections)
                     {
-                        matrixValueList[listDict[connection.Key]] = connectionSubTypeMappingDict[(int)connection.Value];
+                        matrixValueList[columnIndexByElementId[connection.Key]] = connectionSubTypeMappingDict[connection.Value];
                     }
-                    matrixValueList[listDict[element.Key]] = "*";
+                    matrixValueList[columnIndexByElementId[element.Key]] = "*";
                     csvContent.AppendFormat("{0},{1}", element.Value.SequenceNumber, element.Value.ElementId);
                     foreach (var item in matrixValueList) csvContent.AppendFormat(",{0}", item);
                     csvContent.AppendLine();

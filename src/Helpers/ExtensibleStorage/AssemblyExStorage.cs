@@ -11,8 +11,8 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
 
         public AssemblySequenceExStorage CreateOrOverwriteExtensibileStorage(Element element, int previous, int next, bool inGroup, int groupId)
         {
-            Entity entityConnections = element.GetEntity(AssemblySequenceExStorage.ExDataSchema);
-            if (entityConnections == null || !entityConnections.IsValid())
+            Entity entity = element.GetEntity(AssemblySequenceExStorage.ExDataSchema);
+            if (entity == null || !entity.IsValid())
             {
                 return new AssemblySequenceExStorage(element, false, previous, next, inGroup, groupId);
             }

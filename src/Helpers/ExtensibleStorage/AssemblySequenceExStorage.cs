@@ -90,8 +90,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
             schemaBuilder.AddSimpleField("GroupId", typeof(Int32))
                 .SetDocumentation("Group id.");
 
-            Schema assemblySequenceExStorageSchema = schemaBuilder.Finish();
-            return assemblySequenceExStorageSchema;
+            return schemaBuilder.Finish();
         }
 
         internal AssemblySequenceExStorage(Element rvtElement, bool isReadOnly) : this(rvtElement, isReadOnly, -1, -1, false, -1) { }
@@ -246,7 +245,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
                             }
                         }
                         st.Start();
-                        AssemblySequenceExStorage newStorage = new AssemblySequenceExStorage(elem, false, item.Previous, item.Next, item.InGroup, item.GroupId);
+                        _ = new AssemblySequenceExStorage(elem, false, item.Previous, item.Next, item.InGroup, item.GroupId);
                         st.Commit();
                     }
                 }

@@ -69,8 +69,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
             schemaBuilder.AddSimpleField("SequenceCount", typeof(int))
                 .SetDocumentation("Number of elements in sequence.");
 
-            Schema assemblySequenceExStorageSchema = schemaBuilder.Finish();
-            return assemblySequenceExStorageSchema;
+            return schemaBuilder.Finish();
         }
 
         internal ProjectExStorage(Element rvtElement, bool isReadOnly) : this(rvtElement, isReadOnly, -1, -1, 0) { }
@@ -141,9 +140,9 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
         {
             FilteredElementCollector col;
             ExtensibleStorageFilter filter;
-            using (Schema assemblySequenceExStorageSchema = Schema.Lookup(schemaGuidV1))
+            using (Schema schemaV1 = Schema.Lookup(schemaGuidV1))
             {
-                if (assemblySequenceExStorageSchema == null) { return true; }
+                if (schemaV1 == null) { return true; }
             }
 
             col = new FilteredElementCollector(revitModelData.RvtDocument);
@@ -157,8 +156,8 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
 
             if (col.GetElementCount() == 0) { return true; }
 
-            var schema1 = col.FirstElement().GetEntity(Schema.Lookup(schemaGuidV1));
-            if (!schema1.IsValid()) { return true; }
+            var entityV1 = col.FirstElement().GetEntity(Schema.Lookup(schemaGuidV1));
+            if (!entityV1.IsValid()) { return true; }
 
             if (col.FirstElementId() != ElementId.InvalidElementId) { return hasNewSchema; }
 
@@ -177,16 +176,16 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
             for (int i = 0; i < elementIds.Count; i++)
             {
                 Element elem = document.GetElement(elementIds[i]);
-                Entity assemblySequenceEntity = elem.GetEntity(schemaV1);
+                Entity entityV1 = elem.GetEntity(schemaV1);
 
-                if (assemblySequenceEntity.IsValid())
+                if (entityV1.IsValid())
                 {
                     lstOriginalStorage.Add(new Tuple<ElementId, int, int, int>
                     (
                         elem.Id,
-                        assemblySequenceEntity.Get<int>(schemaV1.GetField("FirstElementInSequence")),
-                        assemblySequenceEntity.Get<int>(schemaV1.GetField("LastElementInSequence")),
-                        assemblySequenceEntity.Get<int>(schemaV1.GetField("SequenceCount"))
+                        entityV1.Get<int>(schemaV1.GetField("FirstElementInSequence")),
+                        entityV1.Get<int>(schemaV1.GetField("LastElementInSequence")),
+                        entityV1.Get<int>(schemaV1.GetField("SequenceCount"))
                    ));
                 }
             }
@@ -215,7 +214,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
                             }
                         }
                         st.Start();
-                        ProjectExStorage newStorage = new ProjectExStorage(elem, false, item.Item2, item.Item3, item.Item4);
+                        _ = new ProjectExStorage(elem, false, item.Item2, item.Item3, item.Item4);
                         st.Commit();
                     }
                 }

@@ -130,11 +130,11 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
             FilteredElementCollector col1 = new FilteredElementCollector(revitModelData.RvtDocument)
                 .WherePasses(new ExtensibleStorageFilter(schemaGuidV1));
 
-            var col2 = new FilteredElementCollector(revitModelData.RvtDocument)
+            var currentSchemaElementId = new FilteredElementCollector(revitModelData.RvtDocument)
                 .WherePasses(new ExtensibleStorageFilter(_currentExDataGuid))
                 .FirstElementId();
 
-            bool hasOtherElement = col2 != ElementId.InvalidElementId;
+            bool hasNewSchema = currentSchemaElementId != ElementId.InvalidElementId;
 
             if (col1.GetElementCount() == 0)
             {
@@ -151,7 +151,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
                 return true;
             }
 
-            if (hasOtherElement)
+            if (hasNewSchema)
             {
                 return true;
             }
@@ -181,8 +181,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
                 {
                     string oldSettings = entity.Get<string>(schema.GetField("ProjectSettings"));
 
-                    var idSetting = new Tuple<ElementId, string>(elem.Id, oldSettings);
-                    settings.Add(idSetting);
+                    settings.Add(new Tuple<ElementId, string>(elem.Id, oldSettings));
                 }
             }
 
@@ -207,10 +206,9 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
                             if (editedBy != null && editedBy != elem.Document.Application.Username)
                             {
                                 t.RollBack();
-                                string warning = "A locked workshared element was found. " +
+                                return "A locked workshared element was found. " +
                                     "Changes were rolled back!\n" +
                                     "Make sure that you have full and exclusive access to the model and try again.\n";
-                                return warning;
                             }
                         }
 

@@ -8,11 +8,11 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
     {
         public string GetSettings(RevitModelData revitModelData)
         {
-            using (var sub = new Transaction(revitModelData.RvtDocument, "RBIM-CreateSettings"))
+            using (var transaction = new Transaction(revitModelData.RvtDocument, "RBIM-CreateSettings"))
             {
-                sub.Start();
+                transaction.Start();
                 ProjectSettingsExStorage settings = new ProjectSettingsExStorage(revitModelData.UniqueElement, false);
-                sub.Commit();
+                transaction.Commit();
 
                 return settings?.ProjectSettings;
             }
@@ -20,9 +20,9 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
 
         public bool WriteSettings(RevitModelData revitModelData, string settings)
         {
-            using (var sub = new Transaction(revitModelData.RvtDocument, "RBIM-CreateSettings"))
+            using (var transaction = new Transaction(revitModelData.RvtDocument, "RBIM-CreateSettings"))
             {
-                sub.Start();
+                transaction.Start();
 
                 Entity entity = revitModelData.UniqueElement.GetEntity(ProjectSettingsExStorage.ExDataSchema);
                 ProjectSettingsExStorage projectSettings;
@@ -34,7 +34,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
                 {
                     projectSettings = ProjectSettingsExStorage.Update(revitModelData.UniqueElement, settings);
                 }
-                sub.Commit();
+                transaction.Commit();
 
                 return projectSettings.IsValid;
             }

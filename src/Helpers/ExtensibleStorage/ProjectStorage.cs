@@ -11,8 +11,8 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
 
         public ProjectExStorage CreateOrOverwriteExtensibileStorage(Element element, int firstElement, int lastElement, int totalNumberOfElementsInSequence)
         {
-            Entity entityConnections = element.GetEntity(ProjectExStorage.ExDataSchema);
-            if (entityConnections == null || !entityConnections.IsValid())
+            Entity entity = element.GetEntity(ProjectExStorage.ExDataSchema);
+            if (entity == null || !entity.IsValid())
             {
                 return new ProjectExStorage(element, false, firstElement, lastElement, totalNumberOfElementsInSequence);
             }

@@ -26,7 +26,7 @@ namespace ReversibleBIMModule.UI.ViewModels
 
         private ObservableSelectionCollection elementsInSequence = new ObservableSelectionCollection();
 
-        private int selectedIndexProperty;
+        private int selectedIndexSequenceElementsGrid;
 
         private int selectedIndexAvailableElementsGrid;
 
@@ -84,10 +84,10 @@ namespace ReversibleBIMModule.UI.ViewModels
 
         public int SelectedIndexSequenceElementsGrid
         {
-            get => selectedIndexProperty;
+            get => selectedIndexSequenceElementsGrid;
             set
             {
-                selectedIndexProperty = value;
+                selectedIndexSequenceElementsGrid = value;
                 OnPropertyChanged("SelectedIndexSequenceElementsGrid");
             }
         }
@@ -417,10 +417,7 @@ namespace ReversibleBIMModule.UI.ViewModels
             {
                 return;
             }
-            // The Revit handler takes an int id, so the element id is narrowed here. The same is
-            // done in the other per-element commands.
-            int elementId = Convert.ToInt32(vm.ElementId);
-            SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectionCommandType.ElementsOfSameType, elementId);
+            SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectionCommandType.ElementsOfSameType, vm.ElementId);
             if (AssemblySequenceHandler.BaseExternalEventHandler != null && AssemblySequenceHandler.ExternalEvent != null)
             {
                 AssemblySequenceHandler.BaseExternalEventHandler.ExecuteAction = handler;
@@ -466,8 +463,7 @@ namespace ReversibleBIMModule.UI.ViewModels
                 return;
             }
 
-            int elementId = Convert.ToInt32(vm.ElementId);
-            DeleteElementFromSequenceEventHandler handler = new DeleteElementFromSequenceEventHandler(elementId);
+            DeleteElementFromSequenceEventHandler handler = new DeleteElementFromSequenceEventHandler(vm.ElementId);
             if (AssemblySequenceHandler.BaseExternalEventHandler != null && AssemblySequenceHandler.ExternalEvent != null)
             {
                 AssemblySequenceHandler.BaseExternalEventHandler.ExecuteAction = handler;
@@ -482,10 +478,9 @@ namespace ReversibleBIMModule.UI.ViewModels
                 return;
             }
 
-            int elementId = Convert.ToInt32(vm.ElementId);
             // A negative count asks for the 15 sequence elements before this one, and a positive
             // count asks for those after it.
-            SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectionCommandType.MultipleElementsInSequence, elementId, -15);
+            SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectionCommandType.MultipleElementsInSequence, vm.ElementId, -15);
             if (AssemblySequenceHandler.BaseExternalEventHandler != null && AssemblySequenceHandler.ExternalEvent != null)
             {
                 AssemblySequenceHandler.BaseExternalEventHandler.ExecuteAction = handler;
@@ -500,8 +495,7 @@ namespace ReversibleBIMModule.UI.ViewModels
                 return;
             }
 
-            int elementId = Convert.ToInt32(vm.ElementId);
-            SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectionCommandType.MultipleElementsInSequence, elementId, 15);
+            SelectElementsEventHandler handler = new SelectElementsEventHandler(SelectionCommandType.MultipleElementsInSequence, vm.ElementId, 15);
             if (AssemblySequenceHandler.BaseExternalEventHandler != null && AssemblySequenceHandler.ExternalEvent != null)
             {
                 AssemblySequenceHandler.BaseExternalEventHandler.ExecuteAction = handler;
@@ -647,7 +641,7 @@ namespace ReversibleBIMModule.UI.ViewModels
                     continue;
                 }
                 int.TryParse(item.AssemblySequenceNumber, out int seqNr);
-                elements.Add(Convert.ToInt32(item.ElementId),
+                elements.Add(item.ElementId,
                     new SequenceElement()
                     {
                         ElementId = item.ElementId,

@@ -252,8 +252,7 @@ namespace ReversibleBIMModule.UI.ViewModels
             // A null or non-ConnectionSubTypeVM parameter is ignored here, but a
             // non-ConnectionSubTypeVM still reaches CheckConnectionType as null.
             if (obj == null) return;
-            ConnectionSubTypeVM item = obj as ConnectionSubTypeVM;
-            CheckConnectionType(item);
+            CheckConnectionType(obj as ConnectionSubTypeVM);
             IsValidForUpdate = CurrentConnectionType.ConnectionSubType >= ConnectionSubType.ConnectionsNotCreatedInProject
                 ? true : false;
         }

@@ -13,14 +13,14 @@ namespace ReversibleBIMModule.UI.ViewModels
     {
         private bool isExpanded;
         private string connectionTypeName;
-        private List<ConnectionSubTypeVM> connectionTypes;
+        private List<ConnectionSubTypeVM> connectionSubTypes;
 
         public List<ConnectionSubTypeVM> ConnectionSubTypesVM
         {
-            get => connectionTypes;
+            get => connectionSubTypes;
             set
             {
-                connectionTypes = value;
+                connectionSubTypes = value;
                 OnPropertyChanged("ConnectionSubTypesVM");
             }
         }

@@ -61,11 +61,11 @@ namespace ReversibleBIMModule.UI.ViewModels
         public ElementDisassemblyTypologyDialogViewModel()
         {
             WindowTitle = "Set element(s) typology";
-            SetDisassemblyTopologyButtonClickCommand = new RelayCommand(OnButtonSetTopologyClick);
+            SetDisassemblyTopologyButtonClickCommand = new RelayCommand(OnButtonSetTypologyClick);
             CancelButtonClickCommand = new RelayCommand(OnButtonCancelClick);
         }
 
-        private void OnButtonSetTopologyClick(object obj)
+        private void OnButtonSetTypologyClick(object obj)
         {
             DialogResult = true;
         }

@@ -13,19 +13,19 @@ namespace ReversibleBIMModule.UI.ViewModels
     /// </summary>
     public class ElementProductTypeDialogViewModel : ViewModelBase
     {
-        private int selectedConditionIndex;
-        private string selectedSelectedProductType;
+        private int selectedProductTypeIndex;
+        private string selectedProductType;
 
         public ICommand SetProductTypeButtonClickCommand { get; private set; }
         public ICommand CancelButtonClickCommand { get; private set; }
 
         public int SelectedProductTypeIndex
         {
-            get => selectedConditionIndex;
+            get => selectedProductTypeIndex;
             set
             {
-                selectedConditionIndex = value;
-                selectedSelectedProductType = ProductTypes[value];
+                selectedProductTypeIndex = value;
+                selectedProductType = ProductTypes[value];
                 OnPropertyChanged("SelectedProductTypeIndex");
             }
         }
@@ -35,8 +35,8 @@ namespace ReversibleBIMModule.UI.ViewModels
         /// </summary>
         public string SelectedProductType
         {
-            get => selectedSelectedProductType;
-            set { selectedSelectedProductType = value; }
+            get => selectedProductType;
+            set { selectedProductType = value; }
         }
 
         /// <summary>
@@ -48,11 +48,11 @@ namespace ReversibleBIMModule.UI.ViewModels
         public ElementProductTypeDialogViewModel()
         {
             WindowTitle = "Set element(s) product type";
-            SetProductTypeButtonClickCommand = new RelayCommand(OnButtonSetConditionClick);
+            SetProductTypeButtonClickCommand = new RelayCommand(OnButtonSetProductTypeClick);
             CancelButtonClickCommand = new RelayCommand(OnButtonCancelClick);
         }
 
-        private void OnButtonSetConditionClick(object obj)
+        private void OnButtonSetProductTypeClick(object obj)
         {
             DialogResult = true;
         }

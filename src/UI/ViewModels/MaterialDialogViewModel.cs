@@ -76,8 +76,7 @@ namespace ReversibleBIMModule.UI.ViewModels
 
         public MaterialDialogViewModel(List<RbimMaterial> materials) : this()
         {
-            var observableCollection = new ObservableCollection<RbimMaterial>(materials);
-            Materials = CollectionViewSource.GetDefaultView(observableCollection);
+            Materials = CollectionViewSource.GetDefaultView(new ObservableCollection<RbimMaterial>(materials));
             Materials.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
             // Null or whitespace text shows everything. Otherwise the match is a case-insensitive
             // substring of Name: "ste" matches "Steel".

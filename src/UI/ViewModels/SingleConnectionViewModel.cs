@@ -23,8 +23,7 @@ namespace ReversibleBIMModule.UI.ViewModels
                 // The int is treated as a ConnectionSubType, and its enum name is used as the
                 // colour key. The lookup throws if that name has no entry.
                 var connectionSubType = (ConnectionSubType)value;
-                var connectionSubTypeColor = ConnectionSubTypesColors.ConnectionColorAsRGBString[connectionSubType.ToString()];
-                ConnectionColor = connectionSubTypeColor;
+                ConnectionColor = ConnectionSubTypesColors.ConnectionColorAsRGBString[connectionSubType.ToString()];
             }
         }
 

@@ -46,11 +46,11 @@ namespace ReversibleBIMModule.UI.ViewModels
             positionTabVm = positionTabViewModel;
             dimensionTabVm = dimensionTabViewModel;
             WindowTitle = "Transfromation Capacity";
-            OkButtonClickCommand = new RelayCommand(OnButtonFilterClick);
+            OkButtonClickCommand = new RelayCommand(OnButtonOkClick);
             CancelButtonClickCommand = new RelayCommand(OnButtonCancelClick);
         }
 
-        private void OnButtonFilterClick(object obj)
+        private void OnButtonOkClick(object obj)
         {
             DialogResult = true;
         }

@@ -44,15 +44,15 @@ namespace ReversibleBIMModule.UI.ViewModels.ViewModelsUC
             // Matrix columns start after the fixed columns, so with two fixed columns the first
             // element sits at index 2.
             int indexOffset = this.IntermediaryConnectionsTable.Columns.Count;
-            Dictionary<int, int> elementIdRowIndex = new Dictionary<int, int>();
-            int currentRow = indexOffset;
+            Dictionary<int, int> elementIdColumnIndex = new Dictionary<int, int>();
+            int currentColumn = indexOffset;
             // Column order follows the dictionary's enumeration order, and the same order is used
             // for the rows, keeping the diagonal aligned.
             foreach (var element in reusePotentialElements )
             {
                 this.IntermediaryConnectionsTable.Columns.Add(element.Key.ToString());
-                elementIdRowIndex.Add(element.Key, currentRow);
-                ++currentRow;
+                elementIdColumnIndex.Add(element.Key, currentColumn);
+                ++currentColumn;
             }
 
             Dictionary<int, string> subTypes = Enum.GetValues(typeof(ConnectionSubType)).OfType<ConnectionSubType>()
@@ -69,10 +69,10 @@ namespace ReversibleBIMModule.UI.ViewModels.ViewModelsUC
                 {
                     // The lookup throws if a connection points to an element missing from the
                     // dictionary or has a value not defined in ConnectionSubType.
-                    rowData[elementIdRowIndex[connection.Key]] = subTypes[connection.Value];
+                    rowData[elementIdColumnIndex[connection.Key]] = subTypes[connection.Value];
                 }
                 // The diagonal cell marks the element itself and overwrites any self-connection.
-                rowData[elementIdRowIndex[element.Key]] = "*";
+                rowData[elementIdColumnIndex[element.Key]] = "*";
                 this.IntermediaryConnectionsTable.Rows.Add(rowData);
                 // A new array is needed because the previous one was handed to Rows.Add.
                 rowData = new System.Object[(reusePotentialElements.Count + indexOffset)];
