@@ -125,7 +125,7 @@ namespace ReversibleBIMModule.Commands
                 // This removes elements from the list, so it must run after every full-list
                 // report. Only elements with hazardous material or a connection value of 250 or
                 // more are kept.
-                modelExport.Elements.RemoveAll(x => !x.HasHazardousMaterial && !x.ElementConnections.Values.Any(y => y >= 250));
+                modelExport.Elements.RemoveAll(x => !x.HasHazardousMaterial && !x.ElementConnections.Values.Any(y => y >= (int)ConnectionType.FromConnection));
 
                 // The hazardous report is skipped when no element qualifies.
                 if (modelExport.Elements.Count != 0)

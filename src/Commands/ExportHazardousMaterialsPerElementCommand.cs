@@ -93,7 +93,7 @@ namespace ReversibleBIMModule.Commands
                 // Keeps an element only if it has a hazardous material or at least one connection
                 // value of 250 or above. For example, connection values 10 and 260 keep the element,
                 // while 10 and 40 with no hazardous material drop it.
-                modelReport.Elements.RemoveAll(x => !x.HasHazardousMaterial && !x.ElementConnections.Values.Any(y => y >= 250));
+                modelReport.Elements.RemoveAll(x => !x.HasHazardousMaterial && !x.ElementConnections.Values.Any(y => y >= (int)ConnectionType.FromConnection));
 
                 // If no elements has hazardous materials, cancel export
                 if (modelReport.Elements.Count == 0)

@@ -129,7 +129,7 @@ namespace ReversibleBIMModule.Handlers
             }
             // -1 marks a connection with no defined type. The source must have all types defined
             // before they can be copied.
-            if (existingCons.Values.Any(x => x == -1))
+            if (existingCons.Values.Any(x => x == (int)ConnectionSubType.Existing))
             {
                 MessageHelper.ShowInformation(revitModelData.RevitWindowHandle, "Undefined connection detected!\nPlease define all connections on selected element before using this function.");
                 return similarElementConnSpecification;
@@ -257,7 +257,7 @@ namespace ReversibleBIMModule.Handlers
                                 // Each selected row fills the first unset connection of matching
                                 // family type that hasn't been filled yet. Already typed
                                 // connections are never overwritten.
-                                if (rmElemIdConnTypePair.Value == -1 && !typedRmModelElemId.Contains(rmElemIdConnTypePair.Key) && rmElementFamilyTypes[rmElemIdConnTypePair.Key] == tuple.Key)
+                                if (rmElemIdConnTypePair.Value == (int)ConnectionSubType.Existing && !typedRmModelElemId.Contains(rmElemIdConnTypePair.Key) && rmElementFamilyTypes[rmElemIdConnTypePair.Key] == tuple.Key)
                                 {
                                     typedRmModelElemId.Add(rmElemIdConnTypePair.Key);
                                     rmElemIdConnTypePairs[rmElemIdConnTypePair.Key] = tuple.Value;

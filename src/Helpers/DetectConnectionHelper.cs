@@ -323,10 +323,10 @@ namespace ReversibleBIMModule.Helpers
                             // When the two sides disagree, -2 on either side wins; any other
                             // mismatch falls back to undefined. The other side is corrected in
                             // memory so its own pass sees agreement.
-                            if (otherElementConnectionType == -2 || elementConnection.Value == -2)
+                            if (otherElementConnectionType == (int)RbmCommon.Models.ConnectionSubType.Removed || elementConnection.Value == (int)RbmCommon.Models.ConnectionSubType.Removed)
                             {
-                                elementConnectionsCompare.Add(elementConnection.Key, -2);
-                                allConnectionsInModel[elementConnection.Key][currentElement] = -2;
+                                elementConnectionsCompare.Add(elementConnection.Key, (int)RbmCommon.Models.ConnectionSubType.Removed);
+                                allConnectionsInModel[elementConnection.Key][currentElement] = (int)RbmCommon.Models.ConnectionSubType.Removed;
                             }
                             else
                             {

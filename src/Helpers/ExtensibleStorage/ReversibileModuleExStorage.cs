@@ -38,7 +38,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
 
         internal int NumberOfExistingConnections
         {
-            get => ElementConnectionTypeMap.Where(x => x.Value != -2).Count();
+            get => ElementConnectionTypeMap.Where(x => x.Value != (int)RbmCommon.Models.ConnectionSubType.Removed).Count();
         }
 
         internal bool IsValid { get; }

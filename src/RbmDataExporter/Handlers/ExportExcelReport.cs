@@ -413,7 +413,7 @@ namespace RbmDataExporter.Handlers
         /// </summary>
         internal static bool IsHazardousConnection(ConnectionSubType connectionSubType)
         {
-            return (int)connectionSubType >= 250;
+            return connectionSubType >= ConnectionSubType.Class_0_Hazardous;
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace ReversibleBIMModule.UI.ViewModels
                 OnPropertyChanged("ConnectionColor");
                 // Values of 200 and above set ColorRowForeground, and it is recomputed whenever
                 // the colour is set.
-                ColorRowForeground = ConnectionType >= 200;
+                ColorRowForeground = ConnectionType >= (int)ConnectionSubType.Class_0;
             }
         }
 
