@@ -18,7 +18,7 @@ using ReversibleBIMModule.Helpers;
 
 using RevitModelData = ReversibleBIMModule.RevitModelData;
 
-using DataRectangle = Autodesk.Revit.DB.Rectangle;
+using Rectangle = Autodesk.Revit.DB.Rectangle;
 using ReversibleBIMModule.Interfaces;
 
 namespace ReversibleBIMModule.Commands
@@ -66,7 +66,7 @@ namespace ReversibleBIMModule.Commands
                 // The progress form runs on this thread and closes only when CancelRequested is
                 // set on the shared ProgressFormData.
                 var progress = new ProgressForm(objects[0] as ProgressFormData);
-                var revitRectangle = objects[1] as DataRectangle;
+                var revitRectangle = objects[1] as Rectangle;
                 // Gives the form the Revit window bounds as left, top, right and bottom, so it can
                 // be placed over Revit.
                 if (revitRectangle != null) progress.RevitRectangle = new[] { revitRectangle.Left, revitRectangle.Top, revitRectangle.Right, revitRectangle.Bottom };
@@ -78,7 +78,7 @@ namespace ReversibleBIMModule.Commands
             };
             // The rectangle is built here on the calling thread, and the worker only reads the
             // copy it is handed.
-            progressFormThread.Start(new object[] { progressFormData, new DataRectangle(revitModelData.UiApplication.MainWindowExtents) });
+            progressFormThread.Start(new object[] { progressFormData, new Rectangle(revitModelData.UiApplication.MainWindowExtents) });
             // Gives the progress thread time to show its window before collection starts sending
             // updates.
             Thread.Sleep(300);

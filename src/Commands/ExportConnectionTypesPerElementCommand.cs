@@ -20,7 +20,7 @@ using ReversibleBIMModule.Helpers.ExtensibleStorage;
 
 using RevitModelData = ReversibleBIMModule.RevitModelData;
 
-using DataRectangle = Autodesk.Revit.DB.Rectangle;
+using Rectangle = Autodesk.Revit.DB.Rectangle;
 using ReversibleBIMModule.Interfaces;
 
 namespace ReversibleBIMModule.Commands
@@ -64,7 +64,7 @@ namespace ReversibleBIMModule.Commands
 
                 // The form stays open until CancelRequested is set on the shared progress data.
                 var progress = new ProgressForm(objects[0] as ProgressFormData);
-                var revitRectangle = objects[1] as DataRectangle;
+                var revitRectangle = objects[1] as Rectangle;
                 if (revitRectangle != null) progress.RevitRectangle = new[] { revitRectangle.Left, revitRectangle.Top, revitRectangle.Right, revitRectangle.Bottom };
                 progress.ShowDialog();
             })
@@ -73,7 +73,7 @@ namespace ReversibleBIMModule.Commands
                 ApartmentState = ApartmentState.STA
             };
             // Window bounds are read on this thread and handed to the progress thread.
-            progressFormThread.Start(new object[] { progressFormData, new DataRectangle(revitModelData.UiApplication.MainWindowExtents) });
+            progressFormThread.Start(new object[] { progressFormData, new Rectangle(revitModelData.UiApplication.MainWindowExtents) });
             // Lets the progress window appear before element collection begins.
             Thread.Sleep(300);
 

@@ -13,7 +13,7 @@ using ReversibleBIMModule.Helpers;
 
 using RevitModelData = ReversibleBIMModule.RevitModelData;
 
-using DataRectangle = Autodesk.Revit.DB.Rectangle;
+using Rectangle = Autodesk.Revit.DB.Rectangle;
 using ReversibleBIMModule.Interfaces;
 
 namespace ReversibleBIMModule.Commands

@@ -19,7 +19,7 @@ using ReversibleBIMModule.Helpers.ExtensibleStorage;
 
 using RevitModelData = ReversibleBIMModule.RevitModelData;
 
-using DataRectangle = Autodesk.Revit.DB.Rectangle;
+using Rectangle = Autodesk.Revit.DB.Rectangle;
 using ReversibleBIMModule.Interfaces;
 
 namespace ReversibleBIMModule.Commands
@@ -62,7 +62,7 @@ namespace ReversibleBIMModule.Commands
 
                 // The progress form closes only when CancelRequested is set.
                 var progress = new ProgressForm(objects[0] as ProgressFormData);
-                var revitRectangle = objects[1] as DataRectangle;
+                var revitRectangle = objects[1] as Rectangle;
                 if (revitRectangle != null) progress.RevitRectangle = new[] { revitRectangle.Left, revitRectangle.Top, revitRectangle.Right, revitRectangle.Bottom };
                 progress.ShowDialog();
             })
@@ -71,7 +71,7 @@ namespace ReversibleBIMModule.Commands
                 ApartmentState = ApartmentState.STA
             };
             // Passes the progress data and the Revit window bounds to the progress thread.
-            progressFormThread.Start(new object[] { progressFormData, new DataRectangle(revitModelData.UiApplication.MainWindowExtents) });
+            progressFormThread.Start(new object[] { progressFormData, new Rectangle(revitModelData.UiApplication.MainWindowExtents) });
             // Lets the progress window appear before collection starts.
             Thread.Sleep(300);
 

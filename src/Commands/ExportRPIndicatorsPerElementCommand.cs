@@ -17,7 +17,7 @@ using ReversibleBIMModule.Helpers.ExtensibleStorage;
 
 using RevitModelData = ReversibleBIMModule.RevitModelData;
 
-using DataRectangle = Autodesk.Revit.DB.Rectangle;
+using Rectangle = Autodesk.Revit.DB.Rectangle;
 using ReversibleBIMModule.Interfaces;
 
 namespace ReversibleBIMModule.Commands
