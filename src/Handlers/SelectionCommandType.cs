@@ -4,7 +4,7 @@ namespace ReversibleBIMModule.Handlers
     internal enum SelectionCommandType
     {
         /// <summary>
-        /// Values are matched by name in shown code only; their order carries no meaning here.
+        /// Values are matched by name; their order carries no meaning.
         /// </summary>
         ElementsOfSameType,
         MultipleElementsInSequence,

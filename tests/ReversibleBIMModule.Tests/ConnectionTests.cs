@@ -11,7 +11,7 @@ using Xunit;
 namespace ReversibleBIMModule.Tests
 {
     /// <summary>
-    /// The connection jobs on three boxes in a row (a, b, c) and one apart (d).
+    /// The connection commands on three boxes in a row (a, b, c) and one apart (d).
     /// </summary>
     public class ConnectionTests
     {

@@ -17,7 +17,7 @@ using Xunit;
 namespace ReversibleBIMModule.Tests
 {
     /// <summary>
-    /// The export jobs on a model of two load-bearing columns (family "Column": C1 concrete 2 m³ on
+    /// The export commands on a model of two load-bearing columns (family "Column": C1 concrete 2 m³ on
     /// Level 0, C2 steel 0.4 m³ on Level 1) and an enclosing asbestos wall (1 m³, Level 1), in
     /// sequence a, b, c, with a-b load-bearing (203) and b-c hazardous (251) connections.
     /// </summary>
