@@ -96,7 +96,7 @@ namespace ReversibleBIMModule.Handlers
 
             if (extStorageInReusedElements.Count > 0)
             {
-                projectExStore = projectStorageManager.GetOrCreateExtensibileStorageOnElement(revitModelData.UniqueElement, true);
+                projectExStore = projectStorageManager.GetOrCreateExtensibleStorageOnElement(revitModelData.UniqueElement, true);
                 if (extStorageInReusedElements.Count < projectExStore.SequenceCount)
                 {
                     //There was at least one element for which we need to check if it was in an assembly sequence.
@@ -114,7 +114,7 @@ namespace ReversibleBIMModule.Handlers
 
             foreach (Element element in allFilteredPhysicalElements)
             {
-                AssemblySequenceExStorage elementExStorage = assemblySequence.GetOrCreateExtensibileStorageOnElement(element, true);
+                AssemblySequenceExStorage elementExStorage = assemblySequence.GetOrCreateExtensibleStorageOnElement(element, true);
                 if (elementExStorage.SchemaExists)
                 {
                     listOfHandledElements.Add(new AssemblyElementViewModel(

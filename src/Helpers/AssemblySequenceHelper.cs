@@ -37,7 +37,7 @@ namespace ReversibleBIMModule.Helpers
       for (int count = 0; count < allAssemblySequenceElements.Count; ++count)
       {
         using var currentElement = revitModelData.RvtDocument.GetElement(allAssemblySequenceElements[count]);
-        var sequenceStorageOnCurrentElement = sequenceStorage.GetOrCreateExtensibileStorageOnElement(currentElement);
+        var sequenceStorageOnCurrentElement = sequenceStorage.GetOrCreateExtensibleStorageOnElement(currentElement);
         if (!sequenceStorageOnCurrentElement.IsValid)
         {
           try
@@ -255,7 +255,7 @@ namespace ReversibleBIMModule.Helpers
       UpdateAssemblyExStorageAndParameterValue(revitModelData, sequenceStorage, ordered[lastIndex].Key, ordered[lastIndex].Value.SequenceNumber, lastIndex > 0 ? ordered[lastIndex - 1].Key : -1, -1, ordered[lastIndex].Value.InGroup, ordered[lastIndex].Value.InGroup ? ordered[lastIndex].Value.SequenceNumber : -1);
       // Project storage records the first and last element ids and the count so the sequence can
       // be found without scanning the model.
-      projectStorage.CreateOrOverwriteExtensibileStorage(revitModelData.UniqueElement, ordered[0].Key, ordered[ordered.Length - 1].Key, ordered.Length);
+      projectStorage.CreateOrOverwriteExtensibleStorage(revitModelData.UniqueElement, ordered[0].Key, ordered[ordered.Length - 1].Key, ordered.Length);
       _ = transaction.Commit();
     }
 
@@ -287,7 +287,7 @@ namespace ReversibleBIMModule.Helpers
         using var subTransaction = new SubTransaction(revitModelData.RvtDocument);
         _ = subTransaction.Start();
         CreateAssemblyStorageAndParameterValue(revitModelData, sequenceStorage, ordered[0].Key, ordered[0].Value.SequenceNumber, -1, -1, ordered[0].Value.InGroup, ordered[0].Value.GroupId);
-        projectStorage.CreateOrOverwriteExtensibileStorage(revitModelData.UniqueElement, ordered[0].Key, ordered[0].Key, 1);
+        projectStorage.CreateOrOverwriteExtensibleStorage(revitModelData.UniqueElement, ordered[0].Key, ordered[0].Key, 1);
         _ = subTransaction.Commit();
         return;
       }
@@ -320,7 +320,7 @@ namespace ReversibleBIMModule.Helpers
         CreateAssemblyStorageAndParameterValue(revitModelData, sequenceStorage, ordered[lastIndex].Key, ordered[lastIndex].Value.SequenceNumber, ordered[lastIndex - 1].Key, -1, ordered[lastIndex].Value.InGroup, ordered[lastIndex].Value.GroupId);
         // The project record is written inside the last sub-transaction, after all element links
         // exist.
-        projectStorage.CreateOrOverwriteExtensibileStorage(revitModelData.UniqueElement, ordered[0].Key, ordered[lastIndex].Key, ordered.Length);
+        projectStorage.CreateOrOverwriteExtensibleStorage(revitModelData.UniqueElement, ordered[0].Key, ordered[lastIndex].Key, ordered.Length);
         _ = subTransaction.Commit();
       }
     }
@@ -332,7 +332,7 @@ namespace ReversibleBIMModule.Helpers
       int previousElement, int nextElement, bool inGroup, int groupId)
     {
       using var currentElement = revitModelData.RvtDocument.GetElement(new ElementId(currentElementId));
-      storage.CreateOrOverwriteExtensibileStorage(currentElement, previousElement, nextElement, inGroup, groupId);
+      storage.CreateOrOverwriteExtensibleStorage(currentElement, previousElement, nextElement, inGroup, groupId);
       currentElement.get_Parameter(GlobalSettings.RbimAssemblySequenceParameterGuid).Set(sequenceNumber.ToString());
     }
 
@@ -349,7 +349,7 @@ namespace ReversibleBIMModule.Helpers
 
     public static void UpdateAssemblySequenceAfterElementIsRemoved(RevitModelData revitModelData, IAssemblyStorage<AssemblySequenceExStorage> sequenceStorage, Element elementToStartFrom)
     {
-      var currentStorage = sequenceStorage.GetOrCreateExtensibileStorageOnElement(elementToStartFrom);
+      var currentStorage = sequenceStorage.GetOrCreateExtensibleStorageOnElement(elementToStartFrom);
       int currentSequence = GetAssemblySequenceNumber(elementToStartFrom);
       int offset = 1;
       // The next element may share this number or the removed one's (a group), or follow on
@@ -388,7 +388,7 @@ namespace ReversibleBIMModule.Helpers
           SetAssemblySequenceNumber(element, sequenceNumber - offset);
           _ = transaction.Commit();
 
-          currentStorage = sequenceStorage.GetOrCreateExtensibileStorageOnElement(element);
+          currentStorage = sequenceStorage.GetOrCreateExtensibleStorageOnElement(element);
           if (currentStorage.Next == -1)
           {
             break;
@@ -421,7 +421,7 @@ namespace ReversibleBIMModule.Helpers
         return elementIds;
       }
 
-      var exData = sequenceStorage.GetOrCreateExtensibileStorageOnElement(currentElement);
+      var exData = sequenceStorage.GetOrCreateExtensibleStorageOnElement(currentElement);
       if (!exData.IsValid || !exData.SchemaExists)
       {
         return elementIds;
@@ -446,7 +446,7 @@ namespace ReversibleBIMModule.Helpers
         }
 
         using var currentElementFromLoop = revitModelData.RvtDocument.GetElement(new ElementId(nextId));
-        var loopedExData = sequenceStorage.GetOrCreateExtensibileStorageOnElement(currentElementFromLoop);
+        var loopedExData = sequenceStorage.GetOrCreateExtensibleStorageOnElement(currentElementFromLoop);
         if (!loopedExData.IsValid || !loopedExData.SchemaExists)
         {
           // Elements without valid storage are not added; the walk moves on along their links.
@@ -469,7 +469,7 @@ namespace ReversibleBIMModule.Helpers
 
     internal static bool RemoveElementFromSequence(RevitModelData revitModelData, IAssemblyStorage<AssemblySequenceExStorage> sequenceStorage, IProjectStorage<ProjectExStorage> projectStorage, Element elementToRemove)
     {
-      var currentAssemblyData = sequenceStorage.GetOrCreateExtensibileStorageOnElement(elementToRemove);
+      var currentAssemblyData = sequenceStorage.GetOrCreateExtensibleStorageOnElement(elementToRemove);
       if (!currentAssemblyData.IsValid)
       {
         _ = elementToRemove.DeleteEntity(AssemblySequenceExStorage.ExDataSchema);
@@ -488,23 +488,23 @@ namespace ReversibleBIMModule.Helpers
         throw new InvalidOperationException("Can't delete first element from sequence!");
       }
 
-      var projectExData = projectStorage.GetOrCreateExtensibileStorageOnElement(revitModelData.UniqueElement);
+      var projectExData = projectStorage.GetOrCreateExtensibleStorageOnElement(revitModelData.UniqueElement);
 
       if (currentAssemblyData.Next == -1)
       {
         using (var previousElement = revitModelData.RvtDocument.GetElement(new ElementId(currentAssemblyData.Previous)))
         {
-          var previousData = sequenceStorage.GetOrCreateExtensibileStorageOnElement(previousElement);
+          var previousData = sequenceStorage.GetOrCreateExtensibleStorageOnElement(previousElement);
           _ = sequenceStorage.OverwriteElementSequence(previousElement, previousData.Previous, -1, previousData.InGroup, previousData.GroupId);
         }
 
         // Removing the last element makes its predecessor the new last entry.
-        projectStorage.CreateOrOverwriteExtensibileStorage(revitModelData.UniqueElement, projectExData.FirstElementInSequence, currentAssemblyData.Previous, projectExData.SequenceCount - 1);
+        projectStorage.CreateOrOverwriteExtensibleStorage(revitModelData.UniqueElement, projectExData.FirstElementInSequence, currentAssemblyData.Previous, projectExData.SequenceCount - 1);
       }
       else
       {
         using var previousElement = revitModelData.RvtDocument.GetElement(new ElementId(currentAssemblyData.Previous));
-        var previousData = sequenceStorage.GetOrCreateExtensibileStorageOnElement(previousElement);
+        var previousData = sequenceStorage.GetOrCreateExtensibleStorageOnElement(previousElement);
 
         // Bridges the gap: the previous element now points to the removed element's next, and the
         // next points back to the previous.
@@ -512,7 +512,7 @@ namespace ReversibleBIMModule.Helpers
         var nextElement = revitModelData.RvtDocument.GetElement(new ElementId(currentAssemblyData.Next));
         try
         {
-          var nextData = sequenceStorage.GetOrCreateExtensibileStorageOnElement(nextElement);
+          var nextData = sequenceStorage.GetOrCreateExtensibleStorageOnElement(nextElement);
           _ = sequenceStorage.OverwriteElementSequence(nextElement, currentAssemblyData.Previous, nextData.Next, nextData.InGroup, nextData.GroupId);
         }
         finally
@@ -520,7 +520,7 @@ namespace ReversibleBIMModule.Helpers
           nextElement?.Dispose();
         }
 
-        projectStorage.CreateOrOverwriteExtensibileStorage(revitModelData.UniqueElement, projectExData.FirstElementInSequence, projectExData.LastElementInSequence, projectExData.SequenceCount - 1);
+        projectStorage.CreateOrOverwriteExtensibleStorage(revitModelData.UniqueElement, projectExData.FirstElementInSequence, projectExData.LastElementInSequence, projectExData.SequenceCount - 1);
 
         // Numbers after the removed element are shifted down from its predecessor.
         UpdateAssemblySequenceAfterElementIsRemoved(revitModelData, sequenceStorage, previousElement);
@@ -535,7 +535,7 @@ namespace ReversibleBIMModule.Helpers
 
     public static ElementId GetLastElementInSequenceId(RevitModelData revitModelData)
     {
-      var projectExStorage = ((IProjectStorage<ProjectExStorage>)new ProjectStorage()).GetOrCreateExtensibileStorageOnElement(revitModelData.UniqueElement);
+      var projectExStorage = ((IProjectStorage<ProjectExStorage>)new ProjectStorage()).GetOrCreateExtensibleStorageOnElement(revitModelData.UniqueElement);
       // An invalid project record yields InvalidElementId, so callers can tell an empty sequence
       // apart.
       return !projectExStorage.IsValid ? ElementId.InvalidElementId : new ElementId(projectExStorage.LastElementInSequence);

@@ -570,7 +570,7 @@ namespace ReversibleBIMModule.Helpers
                     // text and throws for empty or non-numeric text.
                     int elementSequenceNumber = Convert.ToInt32(element.get_Parameter(GlobalSettings.RbimAssemblySequenceParameterGuid).AsString());
                     Dictionary<int, int> connections = storage.GetExistingConnectionsOnElement(element);
-                    bool elementBelongsToGroup = assemblyStorage.GetOrCreateExtensibileStorageOnElement(element).InGroup;
+                    bool elementBelongsToGroup = assemblyStorage.GetOrCreateExtensibleStorageOnElement(element).InGroup;
 
                     // Stops at the first element whose type has no RBIM material. It warns,
                     // selects that element and returns null, so the caller never receives a

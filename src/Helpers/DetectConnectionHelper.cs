@@ -35,7 +35,7 @@ namespace ReversibleBIMModule.Helpers
             {
                 transationStorageStore.Start();
                 // Overwrite replaces each element's stored map; update goes through
-                // CreateOrUpdateExtensibileStorage instead, so types already chosen are not meant
+                // CreateOrUpdateExtensibleStorage instead, so types already chosen are not meant
                 // to be replaced.
                 if (overwriteConnections)
                     OverwriteOrCreateElementStorage(revitModelData, modelElements);
@@ -53,7 +53,7 @@ namespace ReversibleBIMModule.Helpers
                 {
                     // Every new connection starts as undefined; the type is chosen later by the
                     // user.
-                    storage.CreateOrUpdateExtensibileStorage(modelElementInstance, modelElement.Value.ConnectedToElements.ToDictionary(x => x.IntegerValue, x => undefinedConnection));
+                    storage.CreateOrUpdateExtensibleStorage(modelElementInstance, modelElement.Value.ConnectedToElements.ToDictionary(x => x.IntegerValue, x => undefinedConnection));
                 }
             }
         }
@@ -64,7 +64,7 @@ namespace ReversibleBIMModule.Helpers
             {
                 using (var modelElementInstance = revitModelData.RvtDocument.GetElement(modelElement.Key))
                 {
-                    storage.CreateOrOverwriteExtensibileStorage(modelElementInstance, modelElement.Value.ConnectedToElements.ToDictionary(x => x.IntegerValue, x => undefinedConnection));
+                    storage.CreateOrOverwriteExtensibleStorage(modelElementInstance, modelElement.Value.ConnectedToElements.ToDictionary(x => x.IntegerValue, x => undefinedConnection));
                 }
             }
         }

@@ -20,7 +20,7 @@ namespace ReversibleBIMModule.Interfaces
         /// <param name="inGroup">Whether the element belongs to a group</param>
         /// <param name="groupId">The id of the group</param>
         /// <returns>Returns an instance of <see cref="T" /> of the created extensibleStorage</returns>
-        T CreateOrOverwriteExtensibileStorage(Element element, int previous, int next, bool inGroup, int groupId);
+        T CreateOrOverwriteExtensibleStorage(Element element, int previous, int next, bool inGroup, int groupId);
 
         /// <summary>
         /// Get existing extensible storage on an <see cref="Element"/>, or create a new one if it does not exist.
@@ -28,7 +28,7 @@ namespace ReversibleBIMModule.Interfaces
         /// <param name="element">Element onto which an Extensible Storage should exist</param>
         /// <param name="isReadonly">Whether the extensibleStorage object should be kept in a Read-Only state</param>
         /// <returns>Returns an instance of <see cref="T" /> of the extensibleStorage</returns>
-        T GetOrCreateExtensibileStorageOnElement(Element element, bool isReadonly = true);
+        T GetOrCreateExtensibleStorageOnElement(Element element, bool isReadonly = true);
 
         /// <summary>
         /// Overwrites the sequence data of an Extensible Storage on an <see cref="Element" />

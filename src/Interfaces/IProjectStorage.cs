@@ -21,7 +21,7 @@ namespace ReversibleBIMModule.Interfaces
         /// <param name="firstElement">The first element in the sequence</param>
         /// <param name="lastElement">The last element in the sequence</param>
         /// <param name="totalNumberOfElementsInSequence">The total number of elements in sequence (whether it is the total of elements, or the last element sequence number</param>
-        T CreateOrOverwriteExtensibileStorage(Element element, int firstElement, int lastElement, int totalNumberOfElementsInSequence);
+        T CreateOrOverwriteExtensibleStorage(Element element, int firstElement, int lastElement, int totalNumberOfElementsInSequence);
 
         /// <summary>
         /// Get existing extensible storage, or create a new one if it does not exist
@@ -29,7 +29,7 @@ namespace ReversibleBIMModule.Interfaces
         /// <param name="element">Element onto which will have the extensible storage, it will be loaded or added</param>
         /// <param name="isReadonly"><seealso cref="True"/> whether the extensibleStorage object should allows changes or not</param>
         /// <returns></returns>
-        T GetOrCreateExtensibileStorageOnElement(Element element, bool isReadonly = true);
+        T GetOrCreateExtensibleStorageOnElement(Element element, bool isReadonly = true);
 
         /// <summary>
         /// Rewrites an existing <see cref="ExtensibleStorage" /> object onto an <see cref="Element" /> from the <see cref="ProjectSchema_Common" />.<br />

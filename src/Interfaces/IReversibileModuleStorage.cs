@@ -22,7 +22,7 @@ namespace ReversibleBIMModule.Interfaces
         /// <param name="element">Element onto which an Extensible Storage should be written</param>
         /// <param name="connections">The connections to write in the ExtensibleStorage object</param>
         /// <returns>Returns an instance of <see cref="T" /> of the created extensibleStorage</returns>
-        T CreateOrOverwriteExtensibileStorage(Element element, Dictionary<int, int> connections);
+        T CreateOrOverwriteExtensibleStorage(Element element, Dictionary<int, int> connections);
 
         /// <summary>
         /// Creates an Extensible Storage object on the <seealso cref="Element"/> with its connections,
@@ -33,7 +33,7 @@ namespace ReversibleBIMModule.Interfaces
         /// <param name="element">Element onto which an Extensible Storage should be written</param>
         /// <param name="connections">The connections to write in the ExtensibleStorage object</param>
         /// <returns>Returns an instance of <see cref="T" /> of the created extensibleStorage</returns>
-        T CreateOrUpdateExtensibileStorage(Element element, Dictionary<int, int> connections);
+        T CreateOrUpdateExtensibleStorage(Element element, Dictionary<int, int> connections);
 
         /// <summary>
         /// Get existing extensible storage on an <see cref="Element"/>, or create a new one if it does not exist.
@@ -42,7 +42,7 @@ namespace ReversibleBIMModule.Interfaces
         /// <param name="element">Element onto which an Extensible Storage should exist</param>
         /// <param name="isReadonly">Whether the extensibleStorage object should be kept in a Read-Only state</param>
         /// <returns>Returns an instance of <see cref="T" /> of the extensibleStorage</returns>
-        T GetOrCreateExtensibileStorageOnElement(Element element, bool isReadonly);
+        T GetOrCreateExtensibleStorageOnElement(Element element, bool isReadonly);
 
         /// <summary>
         /// Adds a connection a <see cref="Element"/> with its type of connection, and then saves it in the Document's Extensible Storage.

@@ -54,8 +54,8 @@ namespace ReversibleBIMModule.Tests
             Assert.Equal(new[] { ia, ic }, DetectConnectionHelper.GetElementsConnectedToElement(model.Data, b, ref progress).Select(x => x.IntegerValue).OrderBy(x => x));
 
             // As left by an earlier run when d touched b and c did not; a-b has since been typed.
-            model.InTransaction(() => storage.CreateOrOverwriteExtensibileStorage(b, new Dictionary<int, int> { { ia, 203 }, { id, -1 } }));
-            model.InTransaction(() => storage.CreateOrOverwriteExtensibileStorage(d, new Dictionary<int, int> { { ib, -1 } }));
+            model.InTransaction(() => storage.CreateOrOverwriteExtensibleStorage(b, new Dictionary<int, int> { { ia, 203 }, { id, -1 } }));
+            model.InTransaction(() => storage.CreateOrOverwriteExtensibleStorage(d, new Dictionary<int, int> { { ib, -1 } }));
             Detect(overwrite: false);
             Assert.Equal(new Dictionary<int, int> { { ia, 203 }, { ic, -1 } }, Map(b));
             Assert.Empty(Map(d));

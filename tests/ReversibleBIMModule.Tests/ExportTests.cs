@@ -43,12 +43,12 @@ namespace ReversibleBIMModule.Tests
             int ia = a.Id.IntegerValue, ib = b.Id.IntegerValue, ic = c.Id.IntegerValue;
             model.InTransaction(() =>
             {
-                connections.CreateOrOverwriteExtensibileStorage(a, new Dictionary<int, int> { { ib, 203 } });
-                connections.CreateOrOverwriteExtensibileStorage(b, new Dictionary<int, int> { { ia, 203 }, { ic, 251 } });
-                connections.CreateOrOverwriteExtensibileStorage(c, new Dictionary<int, int> { { ib, 251 } });
-                sequence.CreateOrOverwriteExtensibileStorage(a, -1, ib, false, 0);
-                sequence.CreateOrOverwriteExtensibileStorage(b, ia, ic, false, 0);
-                return sequence.CreateOrOverwriteExtensibileStorage(c, ib, -1, false, 0);
+                connections.CreateOrOverwriteExtensibleStorage(a, new Dictionary<int, int> { { ib, 203 } });
+                connections.CreateOrOverwriteExtensibleStorage(b, new Dictionary<int, int> { { ia, 203 }, { ic, 251 } });
+                connections.CreateOrOverwriteExtensibleStorage(c, new Dictionary<int, int> { { ib, 251 } });
+                sequence.CreateOrOverwriteExtensibleStorage(a, -1, ib, false, 0);
+                sequence.CreateOrOverwriteExtensibleStorage(b, ia, ic, false, 0);
+                return sequence.CreateOrOverwriteExtensibleStorage(c, ib, -1, false, 0);
             });
         }
 

@@ -42,14 +42,14 @@ namespace ReversibleBIMModule.Tests
             var order = new[] { a, b, c };
             model.InTransaction(() =>
             {
-                connections.CreateOrOverwriteExtensibileStorage(a, new Dictionary<int, int> { { Id(b), 203 } });
-                connections.CreateOrOverwriteExtensibileStorage(b, new Dictionary<int, int> { { Id(a), 203 }, { Id(c), bc } });
-                connections.CreateOrOverwriteExtensibileStorage(c, new Dictionary<int, int> { { Id(b), bc } });
+                connections.CreateOrOverwriteExtensibleStorage(a, new Dictionary<int, int> { { Id(b), 203 } });
+                connections.CreateOrOverwriteExtensibleStorage(b, new Dictionary<int, int> { { Id(a), 203 }, { Id(c), bc } });
+                connections.CreateOrOverwriteExtensibleStorage(c, new Dictionary<int, int> { { Id(b), bc } });
                 for (int i = 0; i < 3; i++)
                 {
                     order[i].get_Parameter(GlobalSettings.RbimAssemblySequenceParameterGuid).Set((i + 1).ToString());
                     order[i].get_Parameter(GlobalSettings.RbimDisassemblyTypologyParameterGuid).Set(typology);
-                    sequence.CreateOrOverwriteExtensibileStorage(order[i], i == 0 ? -1 : Id(order[i - 1]), i == 2 ? -1 : Id(order[i + 1]), false, 0);
+                    sequence.CreateOrOverwriteExtensibleStorage(order[i], i == 0 ? -1 : Id(order[i - 1]), i == 2 ? -1 : Id(order[i + 1]), false, 0);
                 }
                 return 0;
             });
@@ -132,7 +132,7 @@ namespace ReversibleBIMModule.Tests
         {
             Sequence();
             var d = model.AddRbimBox(3, model.AddRbimType("Pipe", "Copper", GlobalSettings.RbimInstallationServicesParameterGuid));
-            model.InTransaction(() => new ElementExStorage().CreateOrOverwriteExtensibileStorage(d, new Dictionary<int, int> { { Id(c), -1 } }));
+            model.InTransaction(() => new ElementExStorage().CreateOrOverwriteExtensibleStorage(d, new Dictionary<int, int> { { Id(c), -1 } }));
             Run(new SelectElementsInvalidForTotalRpCalculationCommand());
             Assert.Equal(new[] { d.Id }, model.UiDocument.Selection.GetElementIds());
         }

@@ -81,8 +81,8 @@ namespace ReversibleBIMModule.Tests
 
             Assert.Equal(new[] { "1", "2", "2" }, Numbers(elements.ToArray()));
             Assert.Equal(new[] { (-1, ids[1], false, -1), (ids[0], ids[2], true, 2), (ids[1], -1, true, 2) },
-                elements.Select(x => storage.GetOrCreateExtensibileStorageOnElement(x)).Select(x => (x.Previous, x.Next, x.InGroup, x.GroupId)));
-            var record = project.GetOrCreateExtensibileStorageOnElement(data.UniqueElement);
+                elements.Select(x => storage.GetOrCreateExtensibleStorageOnElement(x)).Select(x => (x.Previous, x.Next, x.InGroup, x.GroupId)));
+            var record = project.GetOrCreateExtensibleStorageOnElement(data.UniqueElement);
             Assert.Equal((ids[0], ids[2], 3), (record.FirstElementInSequence, record.LastElementInSequence, record.SequenceCount));
 
             // The previous/following 15 highlight walks the links.
@@ -104,7 +104,7 @@ namespace ReversibleBIMModule.Tests
 
             new DeleteElementFromSequenceEventHandler(ids[1]).Execute(new UIApplication(model.UiDocument));
             Assert.Equal(new[] { "1", "2", "3" }, Numbers(elements[0], elements[2], elements[3]));
-            Assert.Equal((ids[0], ids[3]), (storage.GetOrCreateExtensibileStorageOnElement(elements[2]).Previous, storage.GetOrCreateExtensibileStorageOnElement(elements[2]).Next));
+            Assert.Equal((ids[0], ids[3]), (storage.GetOrCreateExtensibleStorageOnElement(elements[2]).Previous, storage.GetOrCreateExtensibleStorageOnElement(elements[2]).Next));
         }
 
         [Fact]
@@ -118,12 +118,12 @@ namespace ReversibleBIMModule.Tests
             // As the sequence dialog's Idling handler does when fewer elements are left than the project record counts.
             var data = model.Data;
             var left = model.InTransaction(() => AssemblySequenceHelper.PruneModelFromCopiedElements(data, storage));
-            Assert.True(left.Count < project.GetOrCreateExtensibileStorageOnElement(data.UniqueElement, true).SequenceCount);
+            Assert.True(left.Count < project.GetOrCreateExtensibleStorageOnElement(data.UniqueElement, true).SequenceCount);
             AssemblySequenceHelper.OverwriteModelData(data, AssemblySequenceHelper.GetElementsForGapFixing(data, left));
 
-            var record = storage.GetOrCreateExtensibileStorageOnElement(elements[0]);
+            var record = storage.GetOrCreateExtensibleStorageOnElement(elements[0]);
             Assert.Equal((-1, -1), (record.Previous, record.Next));
-            var projectRecord = project.GetOrCreateExtensibileStorageOnElement(data.UniqueElement);
+            var projectRecord = project.GetOrCreateExtensibleStorageOnElement(data.UniqueElement);
             Assert.Equal((ids[0], ids[0], 1), (projectRecord.FirstElementInSequence, projectRecord.LastElementInSequence, projectRecord.SequenceCount));
         }
 

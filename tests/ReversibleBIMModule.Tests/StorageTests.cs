@@ -19,16 +19,16 @@ namespace ReversibleBIMModule.Tests
             var c = model.AddBox(2, 0, 0, 3, 1, 1);
             int ia = a.Id.IntegerValue, ib = b.Id.IntegerValue, ic = c.Id.IntegerValue;
 
-            model.InTransaction(() => storage.CreateOrUpdateExtensibileStorage(a, new Dictionary<int, int> { { ib, -1 } }));
+            model.InTransaction(() => storage.CreateOrUpdateExtensibleStorage(a, new Dictionary<int, int> { { ib, -1 } }));
             Assert.Equal(new Dictionary<int, int> { { ib, -1 } }, storage.GetAllConnectionsOnElement(a));
 
             // An update keeps a typed connection and adds the new one.
             model.InTransaction(() => storage.InsertOrUpdateConnectionType(a, ib, 201));
-            model.InTransaction(() => storage.CreateOrUpdateExtensibileStorage(a, new Dictionary<int, int> { { ib, -1 }, { ic, -1 } }));
+            model.InTransaction(() => storage.CreateOrUpdateExtensibleStorage(a, new Dictionary<int, int> { { ib, -1 }, { ic, -1 } }));
             Assert.Equal(new Dictionary<int, int> { { ib, 201 }, { ic, -1 } }, storage.GetAllConnectionsOnElement(a));
 
             // Removal marks both sides as removed, and they no longer count as existing.
-            model.InTransaction(() => storage.CreateOrOverwriteExtensibileStorage(b, new Dictionary<int, int> { { ia, 201 } }));
+            model.InTransaction(() => storage.CreateOrOverwriteExtensibleStorage(b, new Dictionary<int, int> { { ia, 201 } }));
             Assert.True(model.InTransaction(() => ((ElementExStorage)storage).RemoveConnectionBetweenElements(a, b)));
             Assert.Equal(-2, storage.GetAllConnectionsOnElement(a)[ib]);
             Assert.Equal(-2, storage.GetAllConnectionsOnElement(b)[ia]);
@@ -42,7 +42,7 @@ namespace ReversibleBIMModule.Tests
             using (var transaction = new Transaction(model.Document, "test"))
             {
                 transaction.Start();
-                storage.CreateOrOverwriteExtensibileStorage(a, new Dictionary<int, int> { { 5, -1 } });
+                storage.CreateOrOverwriteExtensibleStorage(a, new Dictionary<int, int> { { 5, -1 } });
                 transaction.RollBack();
             }
             Assert.False(a.GetEntity(ReversibileModuleExStorage.ExDataSchema).IsValid());
@@ -57,13 +57,13 @@ namespace ReversibleBIMModule.Tests
             IAssemblyStorage<AssemblySequenceExStorage> sequence = new AssemblyExStorage();
             IProjectStorage<ProjectExStorage> project = new ProjectStorage();
 
-            Assert.False(sequence.GetOrCreateExtensibileStorageOnElement(a).IsValid);
-            model.InTransaction(() => sequence.CreateOrOverwriteExtensibileStorage(a, 7, 9, true, 3));
-            model.InTransaction(() => project.CreateOrOverwriteExtensibileStorage(data.UniqueElement, a.Id.IntegerValue, 9, 2));
+            Assert.False(sequence.GetOrCreateExtensibleStorageOnElement(a).IsValid);
+            model.InTransaction(() => sequence.CreateOrOverwriteExtensibleStorage(a, 7, 9, true, 3));
+            model.InTransaction(() => project.CreateOrOverwriteExtensibleStorage(data.UniqueElement, a.Id.IntegerValue, 9, 2));
 
-            var record = sequence.GetOrCreateExtensibileStorageOnElement(a);
+            var record = sequence.GetOrCreateExtensibleStorageOnElement(a);
             Assert.Equal((7, 9, true, 3), (record.Previous, record.Next, record.InGroup, record.GroupId));
-            var projectRecord = project.GetOrCreateExtensibileStorageOnElement(data.UniqueElement);
+            var projectRecord = project.GetOrCreateExtensibleStorageOnElement(data.UniqueElement);
             Assert.Equal((a.Id.IntegerValue, 9, 2), (projectRecord.FirstElementInSequence, projectRecord.LastElementInSequence, projectRecord.SequenceCount));
             Assert.Equal(new ElementId(9), Helpers.AssemblySequenceHelper.GetLastElementInSequenceId(data));
             // Asked for another schema, the storage lists the elements carrying that one.

@@ -220,12 +220,12 @@ namespace ReversibleBIMModule.Tests
                 {
                     element.get_Parameter(GlobalSettings.RbimAssemblySequenceParameterGuid).Set(number);
                 }
-                connections.CreateOrOverwriteExtensibileStorage(a, new Dictionary<int, int> { { ib, 203 } });
-                connections.CreateOrOverwriteExtensibileStorage(b, new Dictionary<int, int> { { ia, 203 }, { ic, 205 } });
-                connections.CreateOrOverwriteExtensibileStorage(c, new Dictionary<int, int> { { ib, 205 } });
-                sequence.CreateOrOverwriteExtensibileStorage(a, -1, ib, false, 0);
-                sequence.CreateOrOverwriteExtensibileStorage(b, ia, ic, false, 0);
-                return sequence.CreateOrOverwriteExtensibileStorage(c, ib, -1, false, 0);
+                connections.CreateOrOverwriteExtensibleStorage(a, new Dictionary<int, int> { { ib, 203 } });
+                connections.CreateOrOverwriteExtensibleStorage(b, new Dictionary<int, int> { { ia, 203 }, { ic, 205 } });
+                connections.CreateOrOverwriteExtensibleStorage(c, new Dictionary<int, int> { { ib, 205 } });
+                sequence.CreateOrOverwriteExtensibleStorage(a, -1, ib, false, 0);
+                sequence.CreateOrOverwriteExtensibleStorage(b, ia, ic, false, 0);
+                return sequence.CreateOrOverwriteExtensibleStorage(c, ib, -1, false, 0);
             });
             var data = model.Data;
 

@@ -9,7 +9,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
     class AssemblyExStorage : IAssemblyStorage<AssemblySequenceExStorage>
     {
 
-        public AssemblySequenceExStorage CreateOrOverwriteExtensibileStorage(Element element, int previous, int next, bool inGroup, int groupId)
+        public AssemblySequenceExStorage CreateOrOverwriteExtensibleStorage(Element element, int previous, int next, bool inGroup, int groupId)
         {
             Entity entity = element.GetEntity(AssemblySequenceExStorage.ExDataSchema);
             if (entity == null || !entity.IsValid())
@@ -31,7 +31,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
             return AssemblySequenceExStorage.GetElementsWithSchema(revitModelData.RvtDocument, otherSchema);
         }
 
-        public AssemblySequenceExStorage GetOrCreateExtensibileStorageOnElement(Element element, bool isReadonly)
+        public AssemblySequenceExStorage GetOrCreateExtensibleStorageOnElement(Element element, bool isReadonly)
         {
             return new AssemblySequenceExStorage(element, isReadonly);
         }

@@ -19,7 +19,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
             return ReversibileModuleExStorage.Update(element, existing.ElementConnectionTypeMap);
         }
 
-        public ReversibileModuleExStorage GetOrCreateExtensibileStorageOnElement(Element element, bool isReadonly)
+        public ReversibileModuleExStorage GetOrCreateExtensibleStorageOnElement(Element element, bool isReadonly)
         {
             return new ReversibileModuleExStorage(element, isReadonly);
         }
@@ -125,7 +125,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
         /// Creates instance of Extensible Storage if null.
         /// Finds uncommon requests in order to update storage. Current storage has priority.
         /// </summary>
-        public ReversibileModuleExStorage CreateOrUpdateExtensibileStorage(Element element, Dictionary<int, int> newConnections)
+        public ReversibileModuleExStorage CreateOrUpdateExtensibleStorage(Element element, Dictionary<int, int> newConnections)
         {
             Entity entityConnections = element.GetEntity(ReversibileModuleExStorage.ExDataSchema);
             if (entityConnections == null || !entityConnections.IsValid())
@@ -136,7 +136,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
             return UpdateConnections(element, newConnections);
         }
 
-        public ReversibileModuleExStorage CreateOrOverwriteExtensibileStorage(Element element, Dictionary<int, int> connections)
+        public ReversibileModuleExStorage CreateOrOverwriteExtensibleStorage(Element element, Dictionary<int, int> connections)
         {
             Entity entityConnections = element.GetEntity(ReversibileModuleExStorage.ExDataSchema);
             if (entityConnections == null || !entityConnections.IsValid())

@@ -9,7 +9,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
     class ProjectStorage : IProjectStorage<ProjectExStorage>
     {
 
-        public ProjectExStorage CreateOrOverwriteExtensibileStorage(Element element, int firstElement, int lastElement, int totalNumberOfElementsInSequence)
+        public ProjectExStorage CreateOrOverwriteExtensibleStorage(Element element, int firstElement, int lastElement, int totalNumberOfElementsInSequence)
         {
             Entity entity = element.GetEntity(ProjectExStorage.ExDataSchema);
             if (entity == null || !entity.IsValid())
@@ -31,7 +31,7 @@ namespace ReversibleBIMModule.Helpers.ExtensibleStorage
             return ProjectExStorage.GetElementsWithSchema(revitModelData.RvtDocument, otherSchema);
         }
 
-        public ProjectExStorage GetOrCreateExtensibileStorageOnElement(Element element, bool isReadonly)
+        public ProjectExStorage GetOrCreateExtensibleStorageOnElement(Element element, bool isReadonly)
         {
             return new ProjectExStorage(element, isReadonly);
         }
