@@ -5,7 +5,7 @@ namespace ReversibleBIMModule
         /// <summary>
         /// Both links currently point to the same address.
         /// </summary>
-        internal const string HelpLinkAddres = "www.taldatia.example";
-        internal const string ProfilePageLinkAddres = "www.taldatia.example";
+        internal const string HelpLinkAddress = "www.taldatia.example";
+        internal const string ProfilePageLinkAddress = "www.taldatia.example";
     }
 }

@@ -44,7 +44,7 @@ namespace ReversibleBIMModule.Commands
                 return Autodesk.Revit.UI.Result.Succeeded;
             }
 
-            string saveDirectorypath = string.Empty;
+            string saveDirectoryPath = string.Empty;
             using (System.Windows.Forms.FolderBrowserDialog folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog())
             {
                 folderBrowserDialog.Description = "Please, select folder where type catalogs will be saved.";
@@ -59,7 +59,7 @@ namespace ReversibleBIMModule.Commands
                     return Autodesk.Revit.UI.Result.Succeeded;
                 }
 
-                saveDirectorypath = folderBrowserDialog.SelectedPath;
+                saveDirectoryPath = folderBrowserDialog.SelectedPath;
             }
 
             List<ElementId> reusePotEids = ReusePotentialAnalyzerHelper.GetAllReusePotentialElementIds(revitModelData);
@@ -178,7 +178,7 @@ namespace ReversibleBIMModule.Commands
                     }
                     // The file name is the family name, a space and the type name, so two types
                     // with equal names write to the same file.
-                    TypeCatalogHelper.CreateTypeCatalogForFamily(tableContent.ToString(), family.Name + " " + typeName, saveDirectorypath);
+                    TypeCatalogHelper.CreateTypeCatalogForFamily(tableContent.ToString(), family.Name + " " + typeName, saveDirectoryPath);
                 }
             }
 

@@ -103,10 +103,10 @@ namespace ReversibleBIMModule.Commands
                 case StorageType.ElementId:
                     // This default stays when the id is invalid or no element is found.
                     TypeCatalogParameterValue = "<By Category>";
-                    ElementId elementid = familyType.AsElementId(familyParameter);
-                    if (elementid != ElementId.InvalidElementId)
+                    ElementId elementId = familyType.AsElementId(familyParameter);
+                    if (elementId != ElementId.InvalidElementId)
                     {
-                        using (var element = familyDocument.GetElement(elementid))
+                        using (var element = familyDocument.GetElement(elementId))
                         {
                             if (element != null)
                             {

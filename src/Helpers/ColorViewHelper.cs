@@ -11,11 +11,11 @@ namespace ReversibleBIMModule.Helpers
 {
     internal class ColorViewHelper
     {
-        #region Precise color decission helpers
+        #region Precise color decision helpers
         internal static ElementColorHelper ElementColorHelper = new ElementColorHelper();
         internal static DisassemblyStepColor DisassemblyStepColor = new DisassemblyStepColor();
         internal static HazardTypeColor HazardTypeColor = new HazardTypeColor();
-        #endregion Precise color decission helpers
+        #endregion Precise color decision helpers
 
         /// <summary>
         /// Returns the id of the first solid fill pattern in the document, or null if there is
@@ -128,11 +128,11 @@ namespace ReversibleBIMModule.Helpers
             }
         }
 
-        internal static void ColorElementByDisassemblyNumber(RevitModelData revitModelData, ElementId elementId, ElementId solidFillPatternId, int disassemblysteps)
+        internal static void ColorElementByDisassemblyNumber(RevitModelData revitModelData, ElementId elementId, ElementId solidFillPatternId, int disassemblySteps)
         {
             using (OverrideGraphicSettings overPattern = new OverrideGraphicSettings())
             {
-                var color = DisassemblyStepColor.GetColor(disassemblysteps);
+                var color = DisassemblyStepColor.GetColor(disassemblySteps);
                 overPattern.SetSurfaceForegroundPatternColor(color);
                 overPattern.SetSurfaceBackgroundPatternColor(color);
                 overPattern.SetSurfaceForegroundPatternId(solidFillPatternId);

@@ -75,7 +75,7 @@ namespace ReversibleBIMModule.Helpers
 
         #endregion
 
-        #region Elements Hurdling
+        #region Elements Handling
 
         /// <summary>
         /// Reads the values that reports and scoring need from one element. Area and volume come
@@ -473,7 +473,7 @@ namespace ReversibleBIMModule.Helpers
             if (GetBooleanParameterValue(elementType, GlobalSettings.RbimMultifunctionalParameterGuid))
                 return "Multifunctional";
 
-            if (GetBooleanParameterValue(elementType, GlobalSettings.RbimVerticalComunicationParameterGuid))
+            if (GetBooleanParameterValue(elementType, GlobalSettings.RbimVerticalCommunicationParameterGuid))
                 return "Vertical Communication";
 
             if (GetBooleanParameterValue(elementType, GlobalSettings.RbimEquipmentParameterGuid))
@@ -528,7 +528,7 @@ namespace ReversibleBIMModule.Helpers
                 return RbmCommon.Models.MaterialProvider.GetRbimMaterial(rbimMaterialParameterValue);
             }
         }
-        #endregion Elements Hurdling
+        #endregion Elements Handling
 
         #region Load Report Data
 
@@ -1084,13 +1084,13 @@ namespace ReversibleBIMModule.Helpers
             Dictionary<int, RbmCommon.Models.ExportConnectionData> exportConnectionData = new Dictionary<int, RbmCommon.Models.ExportConnectionData>();
             exportConnectionData = connectedElementsLevelZero.ToDictionary(x => x.BasicInfo.ElementId, y => y);
 
-            foreach (var exportConectionDataItem in connectedElementsLevelZero)
+            foreach (var exportConnectionDataItem in connectedElementsLevelZero)
             {
-                foreach (var exportConectionDataConnection in exportConectionDataItem.Connections)
+                foreach (var exportConnectionDataConnection in exportConnectionDataItem.Connections)
                 {
-                    if (!exportConnectionData.ContainsKey(exportConectionDataConnection.Key))
+                    if (!exportConnectionData.ContainsKey(exportConnectionDataConnection.Key))
                     {
-                        exportConnectionData.Add(exportConectionDataConnection.Key, CreateExportList(revitModelData, storage, new List<ElementId>() { new ElementId(exportConectionDataConnection.Key) }, false).First());
+                        exportConnectionData.Add(exportConnectionDataConnection.Key, CreateExportList(revitModelData, storage, new List<ElementId>() { new ElementId(exportConnectionDataConnection.Key) }, false).First());
                     }
                 }
             }
@@ -1162,16 +1162,16 @@ namespace ReversibleBIMModule.Helpers
 
                         if (element is FamilySymbol familySymbol)
                         {
-                            foreach (ElementId simmilarTypeId in familySymbol.GetSimilarTypes())
+                            foreach (ElementId similarTypeId in familySymbol.GetSimilarTypes())
                             {
-                                using (Element simmilarType = revitModelData.RvtDocument.GetElement(simmilarTypeId))
+                                using (Element similarType = revitModelData.RvtDocument.GetElement(similarTypeId))
                                 {
-                                    if (simmilarType.get_Parameter(GlobalSettings.RbimLoadBearingParameterGuid)?.AsInteger() == 1)
+                                    if (similarType.get_Parameter(GlobalSettings.RbimLoadBearingParameterGuid)?.AsInteger() == 1)
                                     {
                                         // A similar type may already have been added, either by
                                         // the first pass or through another element.
-                                        if (!loadBearingTypes.ContainsKey(simmilarType.Id.IntegerValue))
-                                            loadBearingTypes.Add(simmilarType.Id.IntegerValue, simmilarType.Name);
+                                        if (!loadBearingTypes.ContainsKey(similarType.Id.IntegerValue))
+                                            loadBearingTypes.Add(similarType.Id.IntegerValue, similarType.Name);
                                     }
                                 }
                             }

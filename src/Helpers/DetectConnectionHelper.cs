@@ -31,9 +31,9 @@ namespace ReversibleBIMModule.Helpers
                                                     Dictionary<ElementId, SolidElementConnection> modelElements,
                                                     bool overwriteConnections)
         {
-            using (var transationStorageStore = new Transaction(revitModelData.RvtDocument, overwriteConnections ? "RBM-OverwriteStorage" : "RBM-UpdateStorage"))
+            using (var transactionStorageStore = new Transaction(revitModelData.RvtDocument, overwriteConnections ? "RBM-OverwriteStorage" : "RBM-UpdateStorage"))
             {
-                transationStorageStore.Start();
+                transactionStorageStore.Start();
                 // Overwrite replaces each element's stored map; update goes through
                 // CreateOrUpdateExtensibleStorage instead, so types already chosen are not meant
                 // to be replaced.
@@ -41,7 +41,7 @@ namespace ReversibleBIMModule.Helpers
                     OverwriteOrCreateElementStorage(revitModelData, modelElements);
                 else
                     UpdateOrCreateElementStorage(revitModelData, modelElements);
-                transationStorageStore.Commit();
+                transactionStorageStore.Commit();
             }
         }
 
@@ -115,18 +115,18 @@ namespace ReversibleBIMModule.Helpers
 
             // ensure validity of connection, if A-B intersects and B-A does not then A-B intersection is not valid
             var modelSolid = connectedElements[targetElement.Id];
-            var elementsToPruneFromComparrison = new HashSet<ElementId>();
+            var elementsToPruneFromComparison = new HashSet<ElementId>();
             foreach (var elementId in modelSolid.ConnectedToElements)
             {
                 // An id outside the compared elements is not a connection.
                 if (!connectedElements.TryGetValue(elementId, out var connectedElement) || !connectedElement.ConnectedToElements.Contains(modelSolid.ElementId))
                 {
-                    elementsToPruneFromComparrison.Add(elementId);
+                    elementsToPruneFromComparison.Add(elementId);
                 }
             }
             // Pruning is collected first and removed afterwards because a HashSet cannot be
             // changed while it is enumerated.
-            modelSolid.ConnectedToElements.RemoveWhere(x => elementsToPruneFromComparrison.Contains(x));
+            modelSolid.ConnectedToElements.RemoveWhere(x => elementsToPruneFromComparison.Contains(x));
         }
 
         /// <summary>
@@ -199,15 +199,15 @@ namespace ReversibleBIMModule.Helpers
             {
                 // Each element's list is checked against the others as it stands at that point, so
                 // earlier removals affect later checks.
-                var elementsToPruneFromComparrison = new HashSet<ElementId>();
+                var elementsToPruneFromComparison = new HashSet<ElementId>();
                 foreach (var elementId in modelElement.Value.ConnectedToElements)
                 {
                     if (!modelElements.TryGetValue(elementId, out var connectedElement) || !connectedElement.ConnectedToElements.Contains(modelElement.Key))
                     {
-                        elementsToPruneFromComparrison.Add(elementId);
+                        elementsToPruneFromComparison.Add(elementId);
                     }
                 }
-                modelElement.Value.ConnectedToElements.RemoveWhere(x => elementsToPruneFromComparrison.Contains(x));
+                modelElement.Value.ConnectedToElements.RemoveWhere(x => elementsToPruneFromComparison.Contains(x));
             }
         }
 

@@ -83,7 +83,7 @@ namespace ReversibleBIMModule.Helpers
         private double CalculateIndicatorRP7R(ref Dictionary<int, ReusePotentialElement> rpElements, ref ReusePotentialElement reusePotentialElement, int projectBuiltYear, bool stop)
         {
             int currentElementSequenceNumber = reusePotentialElement.SequenceNumber;
-            bool hasNoUsefulLiveConnectedElements = true;
+            bool hasNoUsefulLifeConnectedElements = true;
             if (reusePotentialElement.ElementBasicInfo.RemainingLifecycleValue == int.MinValue)
             {
                 CalculateIndicatorRP6(ref reusePotentialElement, projectBuiltYear);
@@ -113,7 +113,7 @@ namespace ReversibleBIMModule.Helpers
                     }
                     else if (diff > 0 && diff <= 8)
                     {
-                        hasNoUsefulLiveConnectedElements = false;
+                        hasNoUsefulLifeConnectedElements = false;
 
                         returnValue = 0.5;
                     }
@@ -121,7 +121,7 @@ namespace ReversibleBIMModule.Helpers
                     {
                         // Resets to 0.9 only while no neighbour in the 1 to 8 year band has been
                         // seen. After a 0.5, that lower value is kept.
-                        if (hasNoUsefulLiveConnectedElements && connectedElement.ElementBasicInfo.RemainingLifecycleValue <= reusePotentialElement.ElementBasicInfo.RemainingLifecycleValue)
+                        if (hasNoUsefulLifeConnectedElements && connectedElement.ElementBasicInfo.RemainingLifecycleValue <= reusePotentialElement.ElementBasicInfo.RemainingLifecycleValue)
                         {
                             returnValue = 0.9;
                         }
@@ -265,12 +265,12 @@ namespace ReversibleBIMModule.Helpers
         /// Scores the share of parallel links. For example, 3 parallel and 1 sequential gives 0.75,
         /// which scores 0.3. An element without links scores 0.1.
         /// </summary>
-        private double GetRP3Score(int paralel, int sequential)
+        private double GetRP3Score(int parallel, int sequential)
         {
-            int totalConnections = paralel + sequential;
+            int totalConnections = parallel + sequential;
 
             if (totalConnections == 0) { return 0.1; }
-            double percentage = (double)paralel / totalConnections;
+            double percentage = (double)parallel / totalConnections;
 
             if (percentage >= 0.8) { return 0.9; }
             if (percentage >= 0.5) { return 0.6; }

@@ -90,7 +90,7 @@ namespace ReversibleBIMModule.Helpers
             if (!SharedParameterExists(revitModelData.RvtDocument, RbmCommon.GlobalSettings.RbimInstallationServicesParameterGuid, true))
                 missingParameters.Add(typeParameter + "RBIM Installation Services");
 
-            if (!SharedParameterExists(revitModelData.RvtDocument, RbmCommon.GlobalSettings.RbimVerticalComunicationParameterGuid, true))
+            if (!SharedParameterExists(revitModelData.RvtDocument, RbmCommon.GlobalSettings.RbimVerticalCommunicationParameterGuid, true))
                 missingParameters.Add(typeParameter + "RBIM Vertical Communication");
 
             if (!SharedParameterExists(revitModelData.RvtDocument, RbmCommon.GlobalSettings.RbimElementConditionParameterGuid))

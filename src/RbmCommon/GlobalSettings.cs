@@ -54,7 +54,7 @@ namespace RbmCommon
         public static readonly Guid RbimInstallationServicesParameterGuid = new Guid("4c1e64f9-d7fa-4904-970e-5fcef5843b90");
 
         /// <summary>"RBIM Vertical Communication", type, yes/no.</summary>
-        public static readonly Guid RbimVerticalComunicationParameterGuid = new Guid("af874c92-3831-4f82-90ee-3652211c1597");
+        public static readonly Guid RbimVerticalCommunicationParameterGuid = new Guid("af874c92-3831-4f82-90ee-3652211c1597");
 
         /// <summary>"RBIM Element Condition", instance, text (a value of ElementConditionProvider).</summary>
         public static readonly Guid RbimElementConditionParameterGuid = new Guid("69842951-27fe-45ea-9cb5-2d5b2e63e414");

@@ -23,7 +23,7 @@ namespace ReversibleBIMModule.TC
     internal static class TransformationCapacityRulesHelper
     {
         // Schematic Design - Design Intent - rule 1
-        public static double Housing_Rule1_TypeOfStructure(string structureType, double structuralSpanMilimmeters)
+        public static double Housing_Rule1_TypeOfStructure(string structureType, double structuralSpanMillimeters)
         {
             // The spans are in millimetres and the bands are tested in ascending order, so each
             // bound is exclusive. For example, 7200 scores 0.9 and 7199 scores 0.7. Because of the
@@ -32,85 +32,85 @@ namespace ReversibleBIMModule.TC
             if (structureType == "cross-wall structure")
             {
                 // building span < 4.2 m
-                if (structuralSpanMilimmeters < 4200)
+                if (structuralSpanMillimeters < 4200)
                     return 0.3;
-                else if (structuralSpanMilimmeters < 5400)
+                else if (structuralSpanMillimeters < 5400)
                     return 0.3;
-                else if (structuralSpanMilimmeters < 7200)
+                else if (structuralSpanMillimeters < 7200)
                     return 0.7;
-                else if (structuralSpanMilimmeters < 8000)
+                else if (structuralSpanMillimeters < 8000)
                     return 0.9;
-                else if (structuralSpanMilimmeters > 7999)
+                else if (structuralSpanMillimeters > 7999)
                     return 0.9;
             }
             else if (structureType == "post-and-beam structure")
             {
                 // The upper bounds are exclusive. The last three bands all score 0.9, so any span
                 // of 4200 or more gives the same housing score.
-                if (structuralSpanMilimmeters < 2400)
+                if (structuralSpanMillimeters < 2400)
                     return 0.1;
-                else if (structuralSpanMilimmeters < 3200)
+                else if (structuralSpanMillimeters < 3200)
                     return 0.3;
-                else if (structuralSpanMilimmeters < 4200)
+                else if (structuralSpanMillimeters < 4200)
                     return 0.5;
-                else if (structuralSpanMilimmeters < 5400)
+                else if (structuralSpanMillimeters < 5400)
                     return 0.9;
-                else if (structuralSpanMilimmeters < 7200)
+                else if (structuralSpanMillimeters < 7200)
                     return 0.9;
-                else if (structuralSpanMilimmeters > 7199)
+                else if (structuralSpanMillimeters > 7199)
                     return 0.9;
             }
             else if (structureType == "load-bearing-façade structure")
             {
                 // This score rises and then falls with span. It peaks at 0.9 for 9000 to 10999 and
                 // drops back to 0.3 from 16000 upward.
-                if (structuralSpanMilimmeters < 6000)
+                if (structuralSpanMillimeters < 6000)
                     return 0.1;
-                else if (structuralSpanMilimmeters < 9000)
+                else if (structuralSpanMillimeters < 9000)
                     return 0.3;
-                else if (structuralSpanMilimmeters < 11000)
+                else if (structuralSpanMillimeters < 11000)
                     return 0.9;
-                else if (structuralSpanMilimmeters < 16000)
+                else if (structuralSpanMillimeters < 16000)
                     return 0.8;
-                else if (structuralSpanMilimmeters > 15999)
+                else if (structuralSpanMillimeters > 15999)
                     return 0.3;
             }
 
             // This is reached for an unrecognised structure type or a NaN span.
             return 0;
         }
-        public static double Office_Rule1_TypeOfStructure(string structureType, double structuralSpanMilimmeters)
+        public static double Office_Rule1_TypeOfStructure(string structureType, double structuralSpanMillimeters)
         {
             
             if (structureType == "cross-wall structure")
             {
                 // building span < 4.2 m
-                if (structuralSpanMilimmeters < 4200)
+                if (structuralSpanMillimeters < 4200)
                     return 0.1;
-                else if (structuralSpanMilimmeters < 5400)
+                else if (structuralSpanMillimeters < 5400)
                     return 0.3;
-                else if (structuralSpanMilimmeters < 7200)
+                else if (structuralSpanMillimeters < 7200)
                     return 0.5;
-                else if (structuralSpanMilimmeters < 8000)
+                else if (structuralSpanMillimeters < 8000)
                     return 0.7;
-                else if (structuralSpanMilimmeters > 7999)
+                else if (structuralSpanMillimeters > 7999)
                     return 0.9;
                 else
                     return 0;
             }
             else if (structureType == "post-and-beam structure")
             {
-                if (structuralSpanMilimmeters < 2400)
+                if (structuralSpanMillimeters < 2400)
                     return 0.1;
-                else if (structuralSpanMilimmeters < 3200)
+                else if (structuralSpanMillimeters < 3200)
                     return 0.1;
-                else if (structuralSpanMilimmeters < 4200)
+                else if (structuralSpanMillimeters < 4200)
                     return 0.3;
-                else if (structuralSpanMilimmeters < 5400)
+                else if (structuralSpanMillimeters < 5400)
                     return 0.7;
-                else if (structuralSpanMilimmeters < 7200)
+                else if (structuralSpanMillimeters < 7200)
                     return 0.7;
-                else if (structuralSpanMilimmeters > 7199)
+                else if (structuralSpanMillimeters > 7199)
                     return 0.9;
                 else
                     return 0;
@@ -119,15 +119,15 @@ namespace ReversibleBIMModule.TC
             {
                 // The score peaks at 0.9 for spans from 11000 to 15999 and falls to 0.5 from 16000
                 // upward.
-                if (structuralSpanMilimmeters < 6000)
+                if (structuralSpanMillimeters < 6000)
                     return 0.1;
-                else if (structuralSpanMilimmeters < 9000)
+                else if (structuralSpanMillimeters < 9000)
                     return 0.5;
-                else if (structuralSpanMilimmeters < 11000)
+                else if (structuralSpanMillimeters < 11000)
                     return 0.7;
-                else if (structuralSpanMilimmeters < 16000)
+                else if (structuralSpanMillimeters < 16000)
                     return 0.9;
-                else if (structuralSpanMilimmeters > 15999)
+                else if (structuralSpanMillimeters > 15999)
                     return 0.5;
                 else
                     return 0;
@@ -135,37 +135,37 @@ namespace ReversibleBIMModule.TC
 
             return 0;
         }
-        public static double Education_Rule1_TypeOfStructure(string structureType, double structuralSpanMilimmeters)
+        public static double Education_Rule1_TypeOfStructure(string structureType, double structuralSpanMillimeters)
         {
             if (structureType == "cross-wall structure")
             {
                 // building span < 4.2 m
-                if (structuralSpanMilimmeters < 4200)
+                if (structuralSpanMillimeters < 4200)
                     return 0.1;
-                else if (structuralSpanMilimmeters < 5400)
+                else if (structuralSpanMillimeters < 5400)
                     return 0.1;
-                else if (structuralSpanMilimmeters < 7200)
+                else if (structuralSpanMillimeters < 7200)
                     return 0.3;
-                else if (structuralSpanMilimmeters < 8000)
+                else if (structuralSpanMillimeters < 8000)
                     return 0.7;
-                else if (structuralSpanMilimmeters > 7999)
+                else if (structuralSpanMillimeters > 7999)
                     return 0.9;
                 else
                     return 0;
             }
             else if (structureType == "post-and-beam structure")
             {
-                if (structuralSpanMilimmeters < 2400)
+                if (structuralSpanMillimeters < 2400)
                     return 0.1;
-                else if (structuralSpanMilimmeters < 3200)
+                else if (structuralSpanMillimeters < 3200)
                     return 0.1;
-                else if (structuralSpanMilimmeters < 4200)
+                else if (structuralSpanMillimeters < 4200)
                     return 0.1;
-                else if (structuralSpanMilimmeters < 5400)
+                else if (structuralSpanMillimeters < 5400)
                     return 0.5;
-                else if (structuralSpanMilimmeters < 7200)
+                else if (structuralSpanMillimeters < 7200)
                     return 0.7;
-                else if (structuralSpanMilimmeters > 7199)
+                else if (structuralSpanMillimeters > 7199)
                     return 0.9;
                 else
                     return 0;
@@ -173,15 +173,15 @@ namespace ReversibleBIMModule.TC
             else if (structureType == "load-bearing-façade structure")
             {
                 // The score peaks at 0.9 for 11000 to 15999 and falls to 0.3 beyond that.
-                if (structuralSpanMilimmeters < 6000)
+                if (structuralSpanMillimeters < 6000)
                     return 0.1;
-                else if (structuralSpanMilimmeters < 9000)
+                else if (structuralSpanMillimeters < 9000)
                     return 0.1;
-                else if (structuralSpanMilimmeters < 11000)
+                else if (structuralSpanMillimeters < 11000)
                     return 0.5;
-                else if (structuralSpanMilimmeters < 16000)
+                else if (structuralSpanMillimeters < 16000)
                     return 0.9;
-                else if (structuralSpanMilimmeters > 15999)
+                else if (structuralSpanMillimeters > 15999)
                     return 0.3;
                 else
                     return 0;
@@ -194,12 +194,12 @@ namespace ReversibleBIMModule.TC
         /// from the order the methods are declared in, so any code that reads the array must use
         /// these indices.
         /// </summary>
-        public static double[] Results_Rule1(string structureType, double structuralSpanMilimmeters)
+        public static double[] Results_Rule1(string structureType, double structuralSpanMillimeters)
         {
             double[] values = new double[3];
-            values[0] = Office_Rule1_TypeOfStructure(structureType, structuralSpanMilimmeters); // office
-            values[1] = Housing_Rule1_TypeOfStructure(structureType, structuralSpanMilimmeters);
-            values[2] = Education_Rule1_TypeOfStructure(structureType, structuralSpanMilimmeters);
+            values[0] = Office_Rule1_TypeOfStructure(structureType, structuralSpanMillimeters); // office
+            values[1] = Housing_Rule1_TypeOfStructure(structureType, structuralSpanMillimeters);
+            values[2] = Education_Rule1_TypeOfStructure(structureType, structuralSpanMillimeters);
 
             return values;
         }

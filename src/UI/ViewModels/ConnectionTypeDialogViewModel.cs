@@ -13,7 +13,7 @@ namespace ReversibleBIMModule.UI.ViewModels
         private ElementInfo revitElementB;
         private ConnectionSubTypeVM currentConnectionType;
         private List<ConnectionCategoryVM> categories;
-        private List<string> colorPalet;
+        private List<string> colorPalette;
         private string previousActionButtonContent = null;
         private bool deleteConnection;
         private bool isValidForUpdate;
@@ -183,13 +183,13 @@ namespace ReversibleBIMModule.UI.ViewModels
         /// <summary>
         /// List with color structure
         /// </summary>
-        public List<string> ColorPalet
+        public List<string> ColorPalette
         {
-            get => colorPalet;
+            get => colorPalette;
             set
             {
-                colorPalet = value;
-                OnPropertyChanged("ColorPalet");
+                colorPalette = value;
+                OnPropertyChanged("ColorPalette");
             }
         }
 
@@ -211,7 +211,7 @@ namespace ReversibleBIMModule.UI.ViewModels
             SelectedElement1 = firstElement;
             SelectedElement2 = secondElement;
             // The first two colours are skipped; the rest are the palette the view shows.
-            ColorPalet = ConnectionSubTypesColors.ConnectionColorAsRGBString.Values.Skip(2).ToList();
+            ColorPalette = ConnectionSubTypesColors.ConnectionColorAsRGBString.Values.Skip(2).ToList();
 
             // Values at or above ConnectionsNotCreatedInProject count as existing connections, so
             // they are edited even when isEditMode is false.
